@@ -1,0 +1,6 @@
+using System;
+
+public delegate void ObjectHandler(object msg);
+public delegate void ActionHandler();
+internal delegate void StringPairHandler(string msg, string args);
+internal delegate int NativeCallback(IntPtr handle, IntPtr parameter);

@@ -1,0 +1,12 @@
+namespace MelroRa.Utils
+{
+    /// <summary>
+    /// Values count from zero in declaration order, so append new kinds.
+    /// </summary>
+    internal enum ExchangeType
+    {
+        Stock,
+        Commodity,
+        Forex
+    }
+}
