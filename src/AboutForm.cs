@@ -63,7 +63,7 @@ internal sealed class AboutForm : Form
         // Saved on every OK. The enabled state was already saved on each click, so Cancel does not
         // undo it.
         CredentialStore.SaveToggleSixteen(toggleCheckBox.Checked);
-        MessageBus.Publish(UiLayer.ConfigChange, -1, this, null);
+        MessageBus.Dispatch(UiLayer.ConfigChange, -1, this, null);
         DialogResult = DialogResult.OK;
     }
 

@@ -258,7 +258,7 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 						if (waited > 20)
 						{
 							Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158646390), new object[0]);
-							MessageBus.fbr(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158646390));
+							MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158646390));
 							break;
 						}
 						Thread.Sleep(1000);
@@ -292,7 +292,7 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 					if (waited > 20)
 					{
 						Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158646390), new object[0]);
-						MessageBus.fbr(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158646390));
+						MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158646390));
 						break;
 					}
 					Thread.Sleep(1000);

@@ -185,15 +185,15 @@ internal sealed class CredentialsForm : ClientFormBase
     /// <summary>
     /// Requests from any layer other than UIInternal are ignored and return null.
     /// </summary>
-    public override object HandleRequest(UiLayer layer, int action, object sender, object data)
+    public override object Dispatch(UiLayer layer, int action, object sender, object data)
     {
         object result = null;
-        Diagnostics.dbp(0, StringResources.bax(-1158674007), new object[] { layer });
+        Diagnostics.Log(TraceCategory.Info, StringResources.bax(-1158674007), new object[] { layer });
         if (layer == UiLayer.UIInternal)
         {
             result = this.HandleInternalRequest(action, data);
         }
-        Diagnostics.dbp(0, StringResources.bax(-1158673844), new object[] { layer });
+        Diagnostics.Log(TraceCategory.Info, StringResources.bax(-1158673844), new object[] { layer });
         return result;
     }
 
@@ -216,25 +216,25 @@ internal sealed class CredentialsForm : ClientFormBase
         List<AccountState> list = null;
         // The controller's answer to action 4 is read as a list of account states; a null,
         // non-list or empty result leaves the fields and the button untouched.
-        list = this.controller.__n738be46130307991bb438448(UiLayer.UIInternal, 4, this, null) as List<AccountState>;
+        list = this.controller.Dispatch(UiLayer.UIInternal, 4, this, null) as List<AccountState>;
         if ((list != null) && (list.Count != 0))
         {
             foreach (AccountState state in list)
             {
-                // Any fdz entry shows the save button before the fields are filled in.
-                if (state == AccountState.fdz)
+                // Any NEXT entry shows the save button before the fields are filled in.
+                if (state == AccountState.NEXT)
                 {
                     this.saveButton.Visible = true;
                 }
             }
-            Credentials secondary = CredentialStore.fee();
-            Credentials primary = CredentialStore.fdy();
+            Credentials secondary = CredentialStore.LoadBackupAccount();
+            Credentials primary = CredentialStore.LoadAccount();
             // Filling the boxes raises their TextChanged handlers, which recheck the fields and
             // may show or hide the save button again.
-            this.primaryUserTextBox.Text = primary.cmu();
-            this.primaryPasswordTextBox.Text = primary.cmv();
-            this.secondaryUserTextBox.Text = secondary.cmu();
-            this.secondaryPasswordTextBox.Text = secondary.cmv();
+            this.primaryUserTextBox.Text = primary.Key();
+            this.primaryPasswordTextBox.Text = primary.Value();
+            this.secondaryUserTextBox.Text = secondary.Key();
+            this.secondaryPasswordTextBox.Text = secondary.Value();
         }
     }
 
@@ -270,10 +270,10 @@ internal sealed class CredentialsForm : ClientFormBase
             // four fields are filled.
             Credentials accountInfo = new Credentials(this.secondaryUserTextBox.Text, this.secondaryPasswordTextBox.Text);
             Credentials primaryInfo = new Credentials(this.primaryUserTextBox.Text, this.primaryPasswordTextBox.Text);
-            CredentialStore.za(primaryInfo);
-            CredentialStore.zb(accountInfo);
+            CredentialStore.SaveAccount(primaryInfo);
+            CredentialStore.SaveBackupAccount(accountInfo);
             // Action 0 is sent to the controller only after both accounts have been stored.
-            this.controller.__n738be46130307991bb438448(UiLayer.UIInternal, 0, this, null);
+            this.controller.Dispatch(UiLayer.UIInternal, 0, this, null);
         }
     }
 

@@ -248,7 +248,7 @@ internal sealed class DataFromFT : EventReporter
             // because the state was set back to Running above.
             if (_thisThread == null)
             {
-                _thisThread = WorkerThread.GetThreadedMethod(new WorkerThread.TaskCallback(ProcessIncomingData));
+                _thisThread = WorkerThread.Start(new WorkerThread.TaskCallback(ProcessIncomingData));
             }
             _mreWriteEvent.Reset();
         }

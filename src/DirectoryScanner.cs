@@ -62,7 +62,7 @@ static class DirectoryScanner
                         #region LOG
                         Diagnostics.Log(TraceCategory.Info, StringResources.DecodeString(-1158657181), records[0].Name(), records[0].Symbol(), records.Count);
                         #endregion
-                        MessageBus.fbr(null, null, UiLayer.Backfill_Int, 0, state, args);
+                        MessageBus.BeginDispatch(null, null, UiLayer.Backfill_Int, 0, state, args);
                     }
                 }
             }

@@ -254,7 +254,7 @@ internal sealed class DocAquireImpl : EventReporter
 
             if (_threadedProcess == null)
             {
-                _threadedProcess = WorkerThread.GetThreadedMethod(new WorkerThread.TaskCallback(ProcessDataThread));
+                _threadedProcess = WorkerThread.Start(new WorkerThread.TaskCallback(ProcessDataThread));
             }
         }
         finally

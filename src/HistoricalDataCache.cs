@@ -115,12 +115,12 @@ internal sealed class HistoricalDataCache : EventReporter
                         // returned to the caller.
                         if ((bars == null) || (bars.Count <= 1))
                         {
-                            MessageBus.fbr(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158616278) + ticker.GetExchange());
-                            MessageBus.fbr(UiLayer.StatusBarUpdate, -1, null, StringResources.DecodeString(-1158616278) + ticker.GetExchange());
+                            MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158616278) + ticker.GetExchange());
+                            MessageBus.Dispatch(UiLayer.StatusBarUpdate, -1, null, StringResources.DecodeString(-1158616278) + ticker.GetExchange());
                         }
                         else
                         {
-                            MessageBus.fbr(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158616127) + ticker.GetExchange() + StringResources.DecodeString(-1158660452) + bars.Count.ToString());
+                            MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158616127) + ticker.GetExchange() + StringResources.DecodeString(-1158660452) + bars.Count.ToString());
                         }
                         result = bars;
                     }
@@ -366,7 +366,7 @@ internal sealed class HistoricalDataCache : EventReporter
             // AccountInfo.
             while ((registration == null) || (registration as AccountInfo == null))
             {
-                registration = MessageBus.fbr(UiLayer.GetRegistrationInfo, -1, this, null);
+                registration = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
             }
             if ((registration as AccountInfo).GetIsEnabled())
             {
@@ -552,7 +552,7 @@ internal sealed class HistoricalDataCache : EventReporter
                                 if (kind == DateCodeKind.FAIL)
                                 {
                                     Diagnostics.Log(TraceCategory.Verbose, StringResources.DecodeString(-1158671916), new object[] { symbol });
-                                    MessageBus.fbr(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158615874) + symbol);
+                                    MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158615874) + symbol);
                                     return result;
                                 }
                                 contractSymbol = baseSymbol;
@@ -809,7 +809,7 @@ internal sealed class HistoricalDataCache : EventReporter
         object registration = null;
         while ((registration == null) || (registration as AccountInfo == null))
         {
-            registration = MessageBus.fbr(UiLayer.GetRegistrationInfo, -1, this, null);
+            registration = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
         }
         if ((registration as AccountInfo).GetIsEnabled())
         {
@@ -976,7 +976,7 @@ internal sealed class HistoricalDataCache : EventReporter
                             if (kind == DateCodeKind.FAIL)
                             {
                                 Diagnostics.Log(TraceCategory.Verbose, StringResources.DecodeString(-1158671916), new object[] { symbol });
-                                MessageBus.fbr(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158615874) + symbol);
+                                MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158615874) + symbol);
                                 return result;
                             }
                             contractSymbol = baseSymbol;
@@ -1325,7 +1325,7 @@ internal sealed class HistoricalDataCache : EventReporter
         // The watchlist is fetched again whenever watchlistDirty is set or none is loaded yet.
         if (this.watchlistDirty || (this.watchlist == null))
         {
-            this.watchlist = MessageBus.fbr(UiLayer.GetWatchlist, -1, this, null) as List<TickerInfo>;
+            this.watchlist = MessageBus.Dispatch(UiLayer.GetWatchlist, -1, this, null) as List<TickerInfo>;
         }
         List<SecurityRecord> records = null;
         NetSQL.Table table = (NetSQL.Table)this.tables[symbol.ToLower()];
@@ -1485,8 +1485,8 @@ internal sealed class HistoricalDataCache : EventReporter
                 {
                     this.QueueSave(source, symbol, records, secondsPerBar);
                     ThrottleGate.MarkBlocked(symbol);
-                    MessageBus.fbr(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158615451) + symbol + StringResources.DecodeString(-1158660452) + records.Count.ToString());
-                    MessageBus.fbr(UiLayer.StatusBarUpdate, -1, null, StringResources.DecodeString(-1158615451) + symbol + StringResources.DecodeString(-1158660452) + records.Count.ToString());
+                    MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158615451) + symbol + StringResources.DecodeString(-1158660452) + records.Count.ToString());
+                    MessageBus.Dispatch(UiLayer.StatusBarUpdate, -1, null, StringResources.DecodeString(-1158615451) + symbol + StringResources.DecodeString(-1158660452) + records.Count.ToString());
                 }
                 else
                 {

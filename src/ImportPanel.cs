@@ -980,7 +980,7 @@ internal sealed class ImportPanel : ClientFormBase
 
                     Diagnostics.Log(TraceCategory.Info, StringResources.DecodeString(-1158657181), ticker, exch, ticks.Count);
                     // One request goes out per ticker, holding all of its parsed ticks.
-                    MessageBus.fbr(null, null, UiLayer.Backfill_Int, 0, (object)this, (object)args);
+                    MessageBus.BeginDispatch(null, null, UiLayer.Backfill_Int, 0, (object)this, (object)args);
                 }
 
                 // This pauses one second per ticker that reaches this point, on the calling
@@ -1063,7 +1063,7 @@ internal sealed class ImportPanel : ClientFormBase
         }
         else
         {
-            MessageBus.fbr(UiLayer.Backfill, BackfillFlags.TickSnapshot, BackfillFlags.SetDataSubscription, -1, (object)this, (object)items);
+            MessageBus.RouteCommand(UiLayer.Backfill, BackfillFlags.TickSnapshot, BackfillFlags.SetDataSubscription, -1, (object)this, (object)items);
         }
 
         btnFuturesShowHideTickers.Enabled = true;
@@ -1130,12 +1130,12 @@ internal sealed class ImportPanel : ClientFormBase
 
     private void btnSelectEquityTickers_ServerData_Handler(object sender, EventArgs e)
     {
-        MessageBus.fbr(UiLayer.AutoImport, -1, (object)this, (object)null);
+        MessageBus.Dispatch(UiLayer.AutoImport, -1, (object)this, (object)null);
         return;
     }
 
     private void btnAutoImport_Click(object sender, EventArgs e)
     {
-        MessageBus.fbr(UiLayer.AutoImport, -1, (object)this, (object)null);
+        MessageBus.Dispatch(UiLayer.AutoImport, -1, (object)this, (object)null);
     }
 }

@@ -319,7 +319,7 @@ internal sealed class LicenseManager : XmlConfigStore2 {
     }
 
     public static string GetLicenseFilePath() {
-        string location = PathProvider.fny();
+        string location = PathProvider.GetAppFolderPath();
         string fileName = GetProductFileBase() + StringResources.DecodeString(-1158626905);
         location = System.IO.Path.Combine(location, fileName);
         return location;
@@ -348,7 +348,7 @@ internal sealed class LicenseManager : XmlConfigStore2 {
     /// </summary>
     public static System.Drawing.Icon LoadIconFile() {
         System.Drawing.Icon retValue = null;
-        string assemblyLocation = PathProvider.fny();
+        string assemblyLocation = PathProvider.GetAppFolderPath();
         string fileName = GetProductFileBase() + StringResources.DecodeString(-1158626729);
         assemblyLocation = System.IO.Path.Combine(assemblyLocation, fileName);
         if (System.IO.File.Exists(assemblyLocation) == true) {
@@ -362,7 +362,7 @@ internal sealed class LicenseManager : XmlConfigStore2 {
     /// </summary>
     public static System.Drawing.Image LoadImageFile() {
         System.Drawing.Image retValue = null;
-        string assemblyLocation = PathProvider.fny();
+        string assemblyLocation = PathProvider.GetAppFolderPath();
         string fileName = GetProductFileBase() + StringResources.DecodeString(-1158626729);
         assemblyLocation = System.IO.Path.Combine(assemblyLocation, fileName);
         if (System.IO.File.Exists(assemblyLocation) == true) {
@@ -376,7 +376,7 @@ internal sealed class LicenseManager : XmlConfigStore2 {
     /// a log entry.
     /// </summary>
     public static System.Drawing.Image LoadLogoImage() {   
-        string location = PathProvider.fny();
+        string location = PathProvider.GetAppFolderPath();
         string fileName = StringResources.DecodeString(-1158626724);
         location = System.IO.Path.Combine(location, fileName);
         if (System.IO.File.Exists(location) == false) {
@@ -541,7 +541,7 @@ internal sealed class LicenseManager : XmlConfigStore2 {
                 // absent.
                 try {
                     string assemblyToInspect = null;
-                    assemblyToInspect = PathProvider.fny();
+                    assemblyToInspect = PathProvider.GetAppFolderPath();
                     assemblyToInspect = System.IO.Path.Combine(
                             assemblyToInspect,
                             StringResources.DecodeString(-1158626105));
@@ -1081,7 +1081,7 @@ internal sealed class LicenseManager : XmlConfigStore2 {
                 bool inspected = false;
                 try {
                     string assemblyToInspect = null;
-                    assemblyToInspect = PathProvider.fny();
+                    assemblyToInspect = PathProvider.GetAppFolderPath();
                     assemblyToInspect = System.IO.Path.Combine(
                             assemblyToInspect,
                             StringResources.DecodeString(-1158626105));

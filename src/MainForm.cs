@@ -139,7 +139,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
         System.Drawing.Icon icon;
         if (LicenseManager.CheckOnStart)
         {
-            icon = System.Drawing.Icon.ExtractAssociatedIcon(PathNormalizer.GetExecutablePath());
+            icon = System.Drawing.Icon.ExtractAssociatedIcon(PathNormalizer.GetCurrentModuleLocation());
             if (icon == null)
             {
                 icon = LicenseManager.GetProductIcon(ilSideBarIcons);
@@ -753,14 +753,14 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
             }
         }
 
-        MessageBus.Send(UiLayer.StatusBarUpdate, -1, null, StringResources.DecodeString(-1158636076));
+        MessageBus.Dispatch(UiLayer.StatusBarUpdate, -1, null, StringResources.DecodeString(-1158636076));
 
-        List<TickerInfo> lTickers = (List<TickerInfo>)MessageBus.Send(UiLayer.GetTickerList, -1, this, false);
+        List<TickerInfo> lTickers = (List<TickerInfo>)MessageBus.Dispatch(UiLayer.GetTickerList, -1, this, false);
         // Opens the backfill dialog when no tickers are listed or the unlimited option was chosen.
         // Otherwise one Backfill_Int command is sent per ticker.
         if (lTickers == null || lTickers.Count == 0 || bUnlimited)
         {
-            MessageBus.Send((AsyncCallback)null, null, UiLayer.BackfillDialog, iMaxRecordCount, this, null);
+            MessageBus.BeginDispatch((AsyncCallback)null, null, UiLayer.BackfillDialog, iMaxRecordCount, this, null);
             return;
         }
 
@@ -771,7 +771,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
             cmd[0] = ticker;
             cmd[1] = 60u;
             cmd[2] = null;
-            MessageBus.Send(UiLayer.Backfill_Int, iMaxRecordCount, this, cmd);
+            MessageBus.Dispatch(UiLayer.Backfill_Int, iMaxRecordCount, this, cmd);
         }
     }
 
@@ -1016,7 +1016,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
             object reply;
             do
             {
-                reply = MessageBus.Send(UiLayer.GetRegistrationInfo, -1, this, null);
+                reply = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
                 info = reply as AccountInfo;
             }
             while (info == null);

@@ -137,7 +137,7 @@ internal sealed class QuoteListForm : ClientFormBase
     }
 
 
-    public override object HandleCommand(UiLayer command, int value, object sender, object data)
+    public override object Dispatch(UiLayer command, int value, object sender, object data)
     {
         object result = null;
 
@@ -442,7 +442,7 @@ internal sealed class QuoteListForm : ClientFormBase
         {
             symlist.Add(item.Text);
         }
-        MessageBus.HandleRequest(UiLayer.SymbolMapping, -1, this, symlist);
+        MessageBus.Dispatch(UiLayer.SymbolMapping, -1, this, symlist);
     }
 
     private void QuoteConfigClick(object sender, EventArgs e)
@@ -529,7 +529,7 @@ internal sealed class QuoteListForm : ClientFormBase
         // does.
         do
         {
-            regObj = MessageBus.HandleRequest(UiLayer.GetRegistrationInfo, -1, this, null);
+            regObj = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
             regInfo = regObj as AccountInfo;
 
         } while (regInfo == null);
@@ -566,7 +566,7 @@ internal sealed class QuoteListForm : ClientFormBase
             args[0] = def;
             args[1] = 60u;
             args[2] = null;
-            MessageBus.HandleRequest(null, null, UiLayer.Backfill_Int, interval, this, args);
+            MessageBus.BeginDispatch(null, null, UiLayer.Backfill_Int, interval, this, args);
         }
     }
 
@@ -584,7 +584,7 @@ internal sealed class QuoteListForm : ClientFormBase
         else
         {
             if( _lv.SmallImageList == null )
-              _lv.SmallImageList = (ImageList)MessageBus.HandleRequest(UiLayer.GetUIResource, 0, this, null);
+              _lv.SmallImageList = (ImageList)MessageBus.Dispatch(UiLayer.GetUIResource, 0, this, null);
             // Blocks in a loop on the UI thread until the bus returns an AccountInfo. The result
             // is cached in the field, so this runs only until the first success.
             if (registrationInfo == null)
@@ -592,7 +592,7 @@ internal sealed class QuoteListForm : ClientFormBase
                 object regObj;
                 do
                 {
-                    regObj = MessageBus.HandleRequest(UiLayer.GetRegistrationInfo, -1, this, null);
+                    regObj = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
                     registrationInfo = regObj as AccountInfo;
                 }
                 while (registrationInfo == null);
@@ -820,7 +820,7 @@ internal sealed class QuoteListForm : ClientFormBase
                 entries.Add(entry);
             }
             ConfigXml.SaveList(segment, entries);
-            MessageBus.HandleRequest(UiLayer.WatchlistChanged, -1, this, null);
+            MessageBus.Dispatch(UiLayer.WatchlistChanged, -1, this, null);
             RefreshQuotes();
         }
     }
@@ -870,7 +870,7 @@ internal sealed class QuoteListForm : ClientFormBase
             }
         }
         if (removed == 0) return;
-        MessageBus.HandleRequest(UiLayer.ConfigChange, -1, this, null);
+        MessageBus.Dispatch(UiLayer.ConfigChange, -1, this, null);
         RefreshQuotes();
     }
 
@@ -1021,7 +1021,7 @@ internal sealed class QuoteListForm : ClientFormBase
                 exportModeFirstToolStripMenuItem.Checked = false;
                 CredentialStore.SaveTextOne(StringResources.DecodeString(-1158648712));
                 menu.Checked = true;
-                MessageBus.HandleRequest(UiLayer.ConfigChange, -1, this, null);
+                MessageBus.Dispatch(UiLayer.ConfigChange, -1, this, null);
             }
             else if (String.Compare(menu.Tag.ToString(), StringResources.DecodeString(-1158586724), true) == 0)
             {
@@ -1029,7 +1029,7 @@ internal sealed class QuoteListForm : ClientFormBase
                 displayModeFirstToolStripMenuItem.Checked = false;
                 CredentialStore.SaveTextTwo(StringResources.DecodeString(-1158648712));
                 menu.Checked = true;
-                MessageBus.HandleRequest(UiLayer.ConfigChange, -1, this, null);
+                MessageBus.Dispatch(UiLayer.ConfigChange, -1, this, null);
             }
         }
         else if (upperText == StringResources.DecodeString(-1158587181))
@@ -1040,7 +1040,7 @@ internal sealed class QuoteListForm : ClientFormBase
                 exportModeFirstToolStripMenuItem.Checked = false;
                 CredentialStore.SaveTextOne(StringResources.DecodeString(-1158648918));
                 menu.Checked = true;
-                MessageBus.HandleRequest(UiLayer.ConfigChange, -1, this, null);
+                MessageBus.Dispatch(UiLayer.ConfigChange, -1, this, null);
             }
             else if (String.Compare(menu.Tag.ToString(), StringResources.DecodeString(-1158586724), true) == 0)
             {
@@ -1048,7 +1048,7 @@ internal sealed class QuoteListForm : ClientFormBase
                 displayModeFirstToolStripMenuItem.Checked = false;
                 CredentialStore.SaveTextTwo(StringResources.DecodeString(-1158648918));
                 menu.Checked = true;
-                MessageBus.HandleRequest(UiLayer.ConfigChange, -1, this, null);
+                MessageBus.Dispatch(UiLayer.ConfigChange, -1, this, null);
             }
         }
         else if (upperText == StringResources.DecodeString(-1158586625))
@@ -1059,7 +1059,7 @@ internal sealed class QuoteListForm : ClientFormBase
             else
                 menu.Checked = true;
             CredentialStore.SaveToggleFive(menu.Checked);
-            MessageBus.HandleRequest(UiLayer.ConfigChange, -1, this, null);
+            MessageBus.Dispatch(UiLayer.ConfigChange, -1, this, null);
         }
         else if (menu.Tag != null && String.Compare(menu.Tag.ToString(), StringResources.DecodeString(-1158652623), true) == 0)
         {
@@ -1071,7 +1071,7 @@ internal sealed class QuoteListForm : ClientFormBase
             }
             string selectedName = menu.Text;
             XmlSettingsStore.WriteCurrentName(selectedName);
-            MessageBus.HandleRequest(UiLayer.ConfigChange, -1, this, null);
+            MessageBus.Dispatch(UiLayer.ConfigChange, -1, this, null);
             menu.Checked = true;
         }
     }
@@ -1079,12 +1079,12 @@ internal sealed class QuoteListForm : ClientFormBase
 
     private void LogOffHandler(object sender, EventArgs e)
     {
-        MessageBus.HandleRequest(UiLayer.LogOff, -1, this, null);
+        MessageBus.Dispatch(UiLayer.LogOff, -1, this, null);
     }
 
     private void OptionsMenuClick(object sender, EventArgs e)
     {
-        object regObj = MessageBus.HandleRequest(UiLayer.GetRegistrationInfo, -1, this, null);
+        object regObj = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
         AccountInfo regInfo = regObj as AccountInfo;
         // The three display submenus are hidden whenever registration info is available.
         if (regInfo != null)

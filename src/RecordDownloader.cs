@@ -32,7 +32,7 @@ internal sealed class RecordDownloader
             AccountInfo forTS = null;
             do
             {
-                object response = MessageBus.Send(UiLayer.GetRegistrationInfo, -1, null, null);
+                object response = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, null, null);
                 forTS = response as AccountInfo;
             }
             while (forTS == null);
@@ -193,7 +193,7 @@ internal sealed class RecordDownloader
             AccountInfo forTS = null;
             do
             {
-                object response = MessageBus.Send(UiLayer.GetRegistrationInfo, -1, null, null);
+                object response = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, null, null);
                 forTS = response as AccountInfo;
             }
             while (forTS == null);
@@ -389,7 +389,7 @@ internal sealed class RecordDownloader
             AccountInfo forTS = null;
             do
             {
-                object response = MessageBus.Send(UiLayer.GetRegistrationInfo, -1, null, null);
+                object response = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, null, null);
                 forTS = response as AccountInfo;
             }
             while (forTS == null);
@@ -567,7 +567,7 @@ internal sealed class RecordDownloader
             AccountInfo forTS = null;
             do
             {
-                object response = MessageBus.Send(UiLayer.GetRegistrationInfo, -1, null, null);
+                object response = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, null, null);
                 forTS = response as AccountInfo;
             }
             while (forTS == null);

@@ -50,7 +50,7 @@ internal sealed class ReportExporter
         object obj;
         do
         {
-            obj = MessageBus.Request(
+            obj = MessageBus.Dispatch(
                     UiLayer.GetRegistrationInfo,
                     -1,
                     null,
@@ -179,7 +179,7 @@ internal sealed class ReportExporter
             AccountInfo account = null;
             do
             {
-                obj = MessageBus.Request(
+                obj = MessageBus.Dispatch(
                         UiLayer.GetRegistrationInfo,
                         -1,
                         null,

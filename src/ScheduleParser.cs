@@ -444,9 +444,9 @@ internal sealed class ScheduleParser
       bool listed = false;
       DateTime dateTime = thursdays[index];
       DateTime monday;
-      // When cuw yields a date, it replaces the Thursday outright and the loaded list is not
+      // When IsClosedDate yields a date, it replaces the Thursday outright and the loaded list is not
       // consulted.
-      if (PathProvider.cuw(dateTime, out monday))
+      if (PathProvider.IsClosedDate(dateTime, out monday))
       {
         thursdays[index] = monday;
       }

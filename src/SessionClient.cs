@@ -179,7 +179,7 @@ internal sealed class SessionClient
     {
         var hasToken = false;
 
-        AccountInfo account = MessageBus.fbr(UiLayer.GetRegistrationInfo, -1, this, null) as AccountInfo;
+        AccountInfo account = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null) as AccountInfo;
 
         string httpUrl = null;
 
@@ -266,7 +266,7 @@ internal sealed class SessionClient
     internal bool VerifyCode(string httpUr, string refer)
     {
         bool valReturn = false;
-        object registration = MessageBus.fbr(UiLayer.GetRegistrationInfo, -1, this, null);
+        object registration = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
 
         // refer is appended as is. The fetch then appends "&asdfasdf=", so this URL already
         // carries a "?".

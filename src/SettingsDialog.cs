@@ -43,6 +43,11 @@ internal sealed partial class SettingsDialog : Form, AppController
     return obj;
   }
 
+  public AsyncCallResult BeginDispatch(AsyncCallback callback, object state, UiLayer layer, int action, object sender, object args)
+  {
+    return AsyncCallResult.Queue(this, callback, state, layer, action, sender, args);
+  }
+
   private object HandleUiInternal(UiLayer layer, int action, object sender, object args)
   {
     ActionKind2 key = (ActionKind2) action;
@@ -150,7 +155,7 @@ internal sealed partial class SettingsDialog : Form, AppController
         tab.Dispatch(UiLayer.UIInternal, 2, this, null);
       // The flag is cleared before the change notice goes out.
       this.isModified = false;
-      MessageBus.fbr(UiLayer.ConfigChange, -1, this, null);
+      MessageBus.Dispatch(UiLayer.ConfigChange, -1, this, null);
     }
     return valid;
   }

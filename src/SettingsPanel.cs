@@ -1085,7 +1085,7 @@ internal sealed class SettingsPanel : ClientFormBase
         txtTickLogPath.Text = CredentialStore.LoadTextEight();
         bool flagOption = CredentialStore.LoadToggleEighteen();
         cbOption.Checked = flagOption;
-        MessageBus.Send(UiLayer.GetUIResource, 0, this, null);
+        MessageBus.Dispatch(UiLayer.GetUIResource, 0, this, null);
 
         string tmpService = CredentialStore.LoadTextTwelve();
         // The service state comes from the stored text, not from the running process.
@@ -1157,7 +1157,7 @@ internal sealed class SettingsPanel : ClientFormBase
         {
             if (gbDBConnection.Visible)
             {
-                List<string> pluginDbList = MessageBus.Send(UiLayer.GetPluginDbList, -1, this, null) as List<string>;
+                List<string> pluginDbList = MessageBus.Dispatch(UiLayer.GetPluginDbList, -1, this, null) as List<string>;
                 string tmpPath = txtDBConnection.Text;
                 // Removes one trailing character from each side before the case-insensitive
                 // compare. For example, a path ending in a separator then matches the same path
@@ -1363,10 +1363,10 @@ internal sealed class SettingsPanel : ClientFormBase
                 return;
             }
 
-            bool flagStarted = (bool)MessageBus.Send(UiLayer.NinjaTraderCommand, 0, this, null);
+            bool flagStarted = (bool)MessageBus.Dispatch(UiLayer.NinjaTraderCommand, 0, this, null);
             if (flagStarted)
             {
-                MessageBus.Send(UiLayer.GetUIResource, 0, this, null);
+                MessageBus.Dispatch(UiLayer.GetUIResource, 0, this, null);
                 btnOptionService.Text = StringResources.DecodeString(-1158593998);
                 lblServiceStatus.Text = StringResources.DecodeString(-1158598539);
                 lblServiceStatus.BackColor = Color.Green;
@@ -1376,10 +1376,10 @@ internal sealed class SettingsPanel : ClientFormBase
         }
         else if (string.Compare(btnOptionService.Text, StringResources.DecodeString(-1158593998), true) == 0)
         {
-            bool flagStopped = (bool)MessageBus.Send(UiLayer.NinjaTraderCommand, 1, this, null);
+            bool flagStopped = (bool)MessageBus.Dispatch(UiLayer.NinjaTraderCommand, 1, this, null);
             if (flagStopped)
             {
-                MessageBus.Send(UiLayer.GetUIResource, 0, this, null);
+                MessageBus.Dispatch(UiLayer.GetUIResource, 0, this, null);
                 btnOptionService.Text = StringResources.DecodeString(-1158580490);
                 lblServiceStatus.BackColor = Color.OrangeRed;
                 lblServiceStatus.Text = StringResources.DecodeString(-1158598553);

@@ -155,7 +155,7 @@ internal sealed class SymbolPickerForm : global::System.Windows.Forms.Form
         object obj;
         // Asks again until the reply is an AccountInfo. The symbol limit below is read from it.
         do {
-            obj = MessageBus.Request(UiLayer.GetRegistrationInfo, -1, this, null);
+            obj = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
             accountInfo = (obj as AccountInfo);
         } while (accountInfo == null);
         if (accountInfo != null) {
@@ -177,7 +177,7 @@ internal sealed class SymbolPickerForm : global::System.Windows.Forms.Form
             segment = ExchangeSegment.Combo;
         }
 
-        obj = MessageBus.Request(UiLayer.GetAvailableSymbolList, (int)command, this, null);
+        obj = MessageBus.Dispatch(UiLayer.GetAvailableSymbolList, (int)command, this, null);
         availableSymbols = (obj as Dictionary<string, string>);
 
         selectedListView.HeaderStyle = ColumnHeaderStyle.None;

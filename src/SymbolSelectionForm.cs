@@ -133,7 +133,7 @@ internal sealed class SymbolSelectionForm : Form
         // then.
         while (accountInfo == null)
         {
-            object obj = MessageBus.fbr(UiLayer.GetRegistrationInfo, -1, this, null);
+            object obj = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
             accountInfo = (obj as AccountInfo);
         }
         // Trial is a flag bit within the provider value. Trial accounts keep the 50 limit, and all
@@ -158,7 +158,7 @@ internal sealed class SymbolSelectionForm : Form
         }
         // Maps each symbol to its category string. OnCategoryChanged compares that string with
         // GetSelectedCategory.
-        this.availableSymbols = MessageBus.fbr(UiLayer.GetAvailableSymbolList, (int)filter, this, null) as Dictionary<string, string>;
+        this.availableSymbols = MessageBus.Dispatch(UiLayer.GetAvailableSymbolList, (int)filter, this, null) as Dictionary<string, string>;
         this.limitLabel.Text = this.availableSymbols.Count.ToString();
         this.selectedListView.HeaderStyle = ColumnHeaderStyle.None;
         this.availableListView.HeaderStyle = ColumnHeaderStyle.None;

@@ -113,7 +113,7 @@ internal sealed class SymbolSelectionForm2 : ClientFormBase
         // not built before that.
         do
         {
-            result = MessageBus.Request( UiLayer.GetRegistrationInfo, -1, this, null );
+            result = MessageBus.Dispatch( UiLayer.GetRegistrationInfo, -1, this, null );
             account = result as AccountInfo;
         } while( account == null );
 
@@ -137,31 +137,31 @@ internal sealed class SymbolSelectionForm2 : ClientFormBase
         // available null and the list empty.
         if( m_Provider == DataProvider.MCXDirect )
         {
-            available = MessageBus.Request( UiLayer.GetAvailableSymbolList, 0, this, null ) as List<string>;
+            available = MessageBus.Dispatch( UiLayer.GetAvailableSymbolList, 0, this, null ) as List<string>;
         }
         else if( m_Provider == DataProvider.FnODirect )
         {
-            available = MessageBus.Request( UiLayer.GetAvailableSymbolList, 1, this, null ) as List<string>;
+            available = MessageBus.Dispatch( UiLayer.GetAvailableSymbolList, 1, this, null ) as List<string>;
         }
         else if( m_Provider == DataProvider.NCDEXDirect )
         {
-            available = MessageBus.Request( UiLayer.GetAvailableSymbolList, 2, this, null ) as List<string>;
+            available = MessageBus.Dispatch( UiLayer.GetAvailableSymbolList, 2, this, null ) as List<string>;
         }
         else if( m_Provider == DataProvider.CurrencyDer )
         {
-            available = MessageBus.Request( UiLayer.GetAvailableSymbolList, 3, this, null ) as List<string>;
+            available = MessageBus.Dispatch( UiLayer.GetAvailableSymbolList, 3, this, null ) as List<string>;
         }
         else if( m_Provider == DataProvider.Equity )
         {
-            available = MessageBus.Request( UiLayer.GetAvailableSymbolList, 4, this, null ) as List<string>;
+            available = MessageBus.Dispatch( UiLayer.GetAvailableSymbolList, 4, this, null ) as List<string>;
         }
         else if( m_Provider == DataProvider.Forex )
         {
-            available = MessageBus.Request( UiLayer.GetAvailableSymbolList, 5, this, null ) as List<string>;
+            available = MessageBus.Dispatch( UiLayer.GetAvailableSymbolList, 5, this, null ) as List<string>;
         }
         else if( m_Provider == DataProvider.Yahoo )
         {
-            available = MessageBus.Request( UiLayer.GetAvailableSymbolList, 6, this, null ) as List<string>;
+            available = MessageBus.Dispatch( UiLayer.GetAvailableSymbolList, 6, this, null ) as List<string>;
         }
 
         // Only the first string is used, split on commas. Empty pieces are skipped, so "A,,B,"

@@ -181,7 +181,8 @@ public enum UiLayer : int
     Disable = 56,
     GetPluginDbList = 57,
     GetData = 58,
-    None = 59
+    None = 59,
+    ProgressLog = 60
 }
 
 internal enum ListenerState : int
@@ -227,7 +228,18 @@ public enum TraceCategory : int
 {
     Info = 0,
     Warning = 1,
-    Error = 2
+    Error = 2,
+    Information = Info,
+    Warn = Warning,
+    Debug = 3,
+    Verbose = 4,
+    Trace = 5,
+    General = 6,
+    Default = 7,
+    Normal = 8,
+    Inner = 9,
+    Low_Impact = 10,
+    Medium_Impact = 11
 }
 
 internal enum SocketState : int
@@ -335,4 +347,205 @@ internal enum MessageType : byte
     ControlData = 224,
     CommandSuccess = 240,
     CommandError = 241
+}
+
+internal enum ValidationResult : int
+{
+    None = 0,
+    Valid = 1,
+    Invalid = 2,
+    Expired = 3
+}
+
+internal enum LicenseEdition : int
+{
+    Standard = 0,
+    Client = 1
+}
+
+internal enum BackfillFlags : int
+{
+    TickSnapshot = 0,
+    SetDataSubscription = 1
+}
+
+internal enum FetchMode : int
+{
+    Price = 0,
+    Time = 1,
+    Realtime = 2
+}
+
+internal enum ConnectionState : int
+{
+    Running = 0,
+    Dying = 1
+}
+
+internal enum ReceiveState : int
+{
+    Idle = 0,
+    Receiving = 1,
+    Busy = 2
+}
+
+internal enum ServiceState2 : int
+{
+    Running = 0,
+    Stopping = 1,
+    Stopped = 2
+}
+
+internal enum ScheduleKind : int
+{
+    Original = 0,
+    Upload = 1,
+    Deleted = 2
+}
+
+/// <summary>
+/// APPEND and REPLACE_EXISTING are the same modes as Append and Replace.
+/// </summary>
+internal enum ImportMode : int
+{
+    Append = 0,
+    APPEND = Append,
+    Replace = 1,
+    REPLACE_EXISTING = Replace,
+    Merge = 2,
+    Update = 3,
+    LastThreeRows = 4,
+    Csv = 5,
+    Schedule = 6,
+    WriteHQDatas = 7
+}
+
+/// <summary>
+/// The wizard protocol between a host and its page. The names of DataDirectoryForm stand for the
+/// same buttons: ClearDatabase, UploadDatabase and DownloadDatabase are next, previous and MT5.
+/// ContentChanged is what the settings dialog reads as ActionKind2.Confirm.
+/// </summary>
+internal enum ActionKind : int
+{
+    GO_NEXT = 0,
+    GO_PREVIOUS = 1,
+    GO_CONNECT_TO_MT5 = 2,
+    ContentChanged = 3,
+    GET_ACTIVE_BUTTONS = 4,
+    INITIALIZE = 5,
+    SET_SESSIONS = 6,
+    GET_BUTTON_DATAS = 7,
+    ClearDatabase = GO_NEXT,
+    UploadDatabase = GO_PREVIOUS,
+    DownloadDatabase = GO_CONNECT_TO_MT5,
+    GetAllowedActions = GET_ACTIVE_BUTTONS,
+    ConfigureButtons = INITIALIZE
+}
+
+/// <summary>
+/// The settings-page protocol: the dialog sends Validate (4) to every page, then Apply (2); a page
+/// reports a change with Confirm (3). The other names are the same four calls as the pages spell
+/// them.
+/// </summary>
+internal enum ActionKind2 : int
+{
+    Ok = 0,
+    Cancel = 1,
+    Apply = 2,
+    Confirm = 3,
+    Validate = 4,
+    SetConnection = 5,
+    NextStep = 6,
+    PreviousStep = 7,
+    EnterStep = 8,
+    ExitStep = 9,
+    IsInitialized = Ok,
+    Initialized = Cancel,
+    Unloaded = Apply,
+    ValidateData = Validate,
+    Save = Ok,
+    IsPermitted = Cancel,
+    ReloadRes = Ok,
+    ValidateMenus = Cancel,
+    RefreshResources = Apply,
+    ModifyResources = Confirm,
+    PreSaveResources = Validate
+}
+
+/// <summary>
+/// The buttons a wizard page allows; Upload, Erase and Download are DataDirectoryForm's names for
+/// the same three.
+/// </summary>
+internal enum AccountState : int
+{
+    PREV = 0,
+    NEXT = 1,
+    MT5 = 2,
+    Upload = PREV,
+    Erase = NEXT,
+    Download = MT5
+}
+
+/// <summary>
+/// The list index that GetAvailableSymbolList takes, in the order SymbolSelectionForm2 sends them.
+/// All asks the combo feed.
+/// </summary>
+internal enum SymbolFilter : int
+{
+    McxDirect = 0,
+    FnoDirect = 1,
+    NcdexDirect = 2,
+    CurrencyDer = 3,
+    Equity = 4,
+    Forex = 5,
+    Yahoo = 6,
+    Combo = 7,
+    ComboType2 = 8,
+    All = Combo
+}
+
+/// <summary>
+/// FAIL, FRONT, SECOND and THIRD are the same kinds as Undefined and the first three months.
+/// </summary>
+internal enum DateCodeKind : int
+{
+    Undefined = 0,
+    FAIL = Undefined,
+    FirstMonth = 1,
+    FRONT = FirstMonth,
+    SecondMonth = 2,
+    SECOND = SecondMonth,
+    ThirdMonth = 3,
+    THIRD = ThirdMonth,
+    FourthMonth = 4
+}
+
+internal enum CommandKind : int
+{
+    Start = 0,
+    Stop = 1
+}
+
+internal enum UpdateKind : int
+{
+    Processed = 0
+}
+
+internal enum AlertKind : int
+{
+    Range = 0
+}
+
+internal enum ResultCode : int
+{
+    Success = 0
+}
+
+internal enum DisableTarget : int
+{
+    Capture = 0
+}
+
+public enum PropertyId : int
+{
 }

@@ -143,12 +143,12 @@ internal sealed class WatchListForm : ClientFormBase
             break;
         case UiLayer.Refresh:
             ClearWatchList();
-            MessageBus.Request( UiLayer.Refresh, 1, this, null );
+            MessageBus.Dispatch( UiLayer.Refresh, 1, this, null );
             break;
         case UiLayer.Focus:
             if( intData != 0 )
             {
-                MessageBus.Request( UiLayer.Refresh, 1, this, null );
+                MessageBus.Dispatch( UiLayer.Refresh, 1, this, null );
             }
             break;
         case UiLayer.Selected:
@@ -312,7 +312,7 @@ internal sealed class WatchListForm : ClientFormBase
         //
         // Get next data
         //
-        MessageBus.Request( UiLayer.Refresh, 1, this, null );
+        MessageBus.Dispatch( UiLayer.Refresh, 1, this, null );
     }
 
     /// <summary>

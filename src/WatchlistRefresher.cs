@@ -167,7 +167,7 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
                 {
                     // The saved watchlist is returned only while registration info is available.
                     // Otherwise the result stays null.
-                    object ret0 = MessageBus.fbr(UiLayer.GetRegistrationInfo, -1, null, null);
+                    object ret0 = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, null, null);
                     AccountInfo task = ret0 as AccountInfo;
 
                     if (task == null)
@@ -290,7 +290,7 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
         // This loops until registration info arrives as AccountInfo. Nothing else ends the loop.
         do
         {
-            object ret1 = MessageBus.fbr(UiLayer.GetRegistrationInfo, -1, this, null);
+            object ret1 = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
             task = ret1 as AccountInfo;
         } while (task == null);
 
@@ -481,7 +481,7 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
         AccountInfo task = null;
         do
         {
-            object ret1 = MessageBus.fbr(UiLayer.GetRegistrationInfo, -1, this, null);
+            object ret1 = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
             task = ret1 as AccountInfo;
         } while (task == null);
 
@@ -629,7 +629,7 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
                     this.ParseWatchlist(path);
 
                     // The same watchlist object is published on every refresh.
-                    MessageBus.fbr(UiLayer.WatchlistRefresh, -1, this, this.watchlist);
+                    MessageBus.Dispatch(UiLayer.WatchlistRefresh, -1, this, this.watchlist);
 
                     if (index < this.watchlist.GetStartTicks())
                     {
@@ -992,7 +992,7 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
 
                 this.FillWorldIndices(path);
 
-                MessageBus.fbr(UiLayer.WatchlistRefresh, -1, this, this.worldIndices);
+                MessageBus.Dispatch(UiLayer.WatchlistRefresh, -1, this, this.worldIndices);
 
                 this.worldIndices
                     .SetStartTicks(

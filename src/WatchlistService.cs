@@ -49,7 +49,7 @@ internal sealed class WatchlistService
         }
 
         // Published after the lock is released.
-        MessageBus.Publish(UiLayer.WatchlistChanged, -1, this, null);
+        MessageBus.Dispatch(UiLayer.WatchlistChanged, -1, this, null);
     }
 
     internal void RemoveBySymbol(AppController host)
@@ -67,7 +67,7 @@ internal sealed class WatchlistService
                 }
             }
         }
-        MessageBus.Publish(UiLayer.WatchlistChanged, -1, this, null);
+        MessageBus.Dispatch(UiLayer.WatchlistChanged, -1, this, null);
     }
 
     internal List<TickerInfo> BuildSnapshot()
@@ -145,7 +145,7 @@ internal sealed class WatchlistService
             module.SetEndTicks(module.GetEndTicks() + 1);
             slot.GetHost().Dispatch(UiLayer.TickData, -1, this, slot);
 
-            MessageBus.Publish(UiLayer.WatchlistRefresh, -1, this, slot.GetModule());
+            MessageBus.Dispatch(UiLayer.WatchlistRefresh, -1, this, slot.GetModule());
         }
         catch
         {

@@ -46,8 +46,8 @@ namespace LordaTia
             watchlist.SetResults(new List<QuoteRecord>());
             dataProvider = provider;
             KeyFactory.fsc(provider);
-            feedThread = WorkerThread.cwc(FeedLoop);
-            watchdogThread = WorkerThread.cwc(WatchdogLoop);
+            feedThread = WorkerThread.Start(new WorkerThread.TaskCallback(FeedLoop));
+            watchdogThread = WorkerThread.Start(new WorkerThread.TaskCallback(WatchdogLoop));
         }
 		
 		public override object Dispatch(UiLayer message, int id, object sender, object data)
@@ -266,7 +266,7 @@ namespace LordaTia
                     AccountInfo account = null;
                     do
                     {
-                        account = MessageBus.fbr(UiLayer.GetRegistrationInfo, -1, this, null) as AccountInfo;
+                        account = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null) as AccountInfo;
                     }
                     while (account == null);
                     if (account.GetIsEnabled())
@@ -306,7 +306,7 @@ namespace LordaTia
                                 feedClient.Client.Close();
                                 feedClient.Close();
                                 feedClient = null;
-                                MessageBus.fbr(UiLayer.ConsoleLog, -1, this, Clock.CurrentTimeText() + " | GALVETRO WATCHDOG HAS FORCED REFRESH");
+                                MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, Clock.CurrentTimeText() + " | GALVETRO WATCHDOG HAS FORCED REFRESH");
                             }                            
                         }
                         else
@@ -409,7 +409,7 @@ namespace LordaTia
                         }
 						if (num2 > 0)
 						{
-							MessageBus.fbr(UiLayer.WatchlistRefresh, -1, this, watchlist);
+							MessageBus.Dispatch(UiLayer.WatchlistRefresh, -1, this, watchlist);
 						}
 						}
                     catch (Exception ex)
@@ -516,7 +516,7 @@ namespace LordaTia
                                 if (flag)
                                 {
                                     string msg = string.Format("{0}|Connection Established For {1} To {2}", Clock.CurrentTimeText(), GetSegmentName(dataProvider), location.Label());
-                                    MessageBus.fbr(UiLayer.ConsoleLog, -1, this, msg);
+                                    MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, msg);
                                     // Success clears the per-host error throttle and records where
                                     // the client is connected, which ResubscribeIfMoved compares
                                     // against.
@@ -560,7 +560,7 @@ namespace LordaTia
                             text7 = text7.Replace(location.FileName().ToString(), string.Empty);
                             text7 = text7.Replace(":" + location.Line().ToString(), string.Empty);
                             text7 = text7.Replace(location.Line().ToString(), string.Empty);
-                            MessageBus.fbr(UiLayer.ConsoleLog, -1, this, Clock.CurrentTimeText() + "|" + text7);
+                            MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, Clock.CurrentTimeText() + "|" + text7);
                         }
                         if (tcpClient != null)
                         {
@@ -595,7 +595,7 @@ namespace LordaTia
             // Spins until registration info is available; the registration code comes from it.
             do
             {
-                object result = MessageBus.fbr(UiLayer.GetRegistrationInfo, -1, this, null);
+                object result = MessageBus.Dispatch(UiLayer.GetRegistrationInfo, -1, this, null);
                 account = (result as AccountInfo);
             }
             while (account == null);
@@ -887,7 +887,7 @@ namespace LordaTia
             foreach (TickerInfo o in list)
             {
                 // One request per symbol, each with the fixed value 60.
-                MessageBus.fbr(UiLayer.Backfill_Int, 1, this, new object[]
+                MessageBus.Dispatch(UiLayer.Backfill_Int, 1, this, new object[]
 				{
 					o,
 					60u,
