@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("MelroRa")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+712fc121ba7e38a45b049e7196a739141253c8af")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+1da1aacda7fa646d6f7ec8191a2ca406378237df")]
 [assembly: System.Reflection.AssemblyProductAttribute("MelroRa")]
 [assembly: System.Reflection.AssemblyTitleAttribute("MelroRa")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
