@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("MelroRa")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+1da1aacda7fa646d6f7ec8191a2ca406378237df")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+9603c94137aab06f96d55aa022bf59e6c4a286cc")]
 [assembly: System.Reflection.AssemblyProductAttribute("MelroRa")]
 [assembly: System.Reflection.AssemblyTitleAttribute("MelroRa")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
