@@ -17,6 +17,10 @@ public sealed class Crc32 : HashAlgorithm
     protected static bool CacheEnabled;
     protected uint[] Table;
     private uint crc;
+    /// <summary>
+    /// The common reflected CRC-32 table (polynomial 0xEDB88320), which MatchFinder hashes with.
+    /// </summary>
+    public static readonly uint[] CrcTable = BuildTable(0xEDB88320u);
 
     static Crc32()
     {

@@ -289,6 +289,45 @@ public sealed partial class LzmaDecoder : IStreamCopier, IBufferReceiver
         public LengthDecoder()
         {
         }
+
+        public void Create(uint numPosStates)
+        {
+            for (uint posState = this.NumPosStates; posState < numPosStates; posState++)
+            {
+                this.LowCoder[posState] = new BitTreeDecoder(3);
+                this.MidCoder[posState] = new BitTreeDecoder(3);
+            }
+            this.NumPosStates = numPosStates;
+        }
+
+        public void Init()
+        {
+            this.Choice.Reset();
+            this.Choice2.Reset();
+            for (uint posState = 0; posState < this.NumPosStates; posState++)
+            {
+                this.LowCoder[posState].Init();
+                this.MidCoder[posState].Init();
+            }
+            this.HighCoder.Init();
+        }
+
+        /// <summary>
+        /// Length minus 2: 0 to 7 from the low tree of posState, 8 to 15 from its mid tree, 16 to
+        /// 271 from the shared high tree.
+        /// </summary>
+        public uint Decode(RangeDecoder rangeDecoder, uint posState)
+        {
+            if (this.Choice.DecodeBit(rangeDecoder) == 0)
+            {
+                return this.LowCoder[posState].Decode(rangeDecoder);
+            }
+            if (this.Choice2.DecodeBit(rangeDecoder) == 0)
+            {
+                return 8u + this.MidCoder[posState].Decode(rangeDecoder);
+            }
+            return 16u + this.HighCoder.Decode(rangeDecoder);
+        }
     }
 
     private sealed partial class LiteralDecoder
@@ -302,9 +341,107 @@ public sealed partial class LzmaDecoder : IStreamCopier, IBufferReceiver
         {
         }
 
+        /// <summary>
+        /// One model set per context: the low numPosBits bits of the position and the high
+        /// numPrevBits bits of the previous byte. For example, lc 3 and lp 0 give 8 sets.
+        /// </summary>
+        public void Create(int numPosBits, int numPrevBits)
+        {
+            if ((this.Coders != null) && (this.NumPrevBits == numPrevBits) && (this.NumPosBits == numPosBits))
+            {
+                return;
+            }
+            this.NumPosBits = numPosBits;
+            this.PosMask = (1u << numPosBits) - 1u;
+            this.NumPrevBits = numPrevBits;
+            this.Coders = new LiteralDecoder.LiteralState[1 << (numPrevBits + numPosBits)];
+            for (int i = 0; i < this.Coders.Length; i++)
+            {
+                this.Coders[i].Create();
+            }
+        }
+
+        public void Init()
+        {
+            for (int i = 0; i < this.Coders.Length; i++)
+            {
+                this.Coders[i].Init();
+            }
+        }
+
+        private uint GetState(uint pos, byte prevByte)
+        {
+            return ((pos & this.PosMask) << this.NumPrevBits) + ((uint) prevByte >> (8 - this.NumPrevBits));
+        }
+
+        public byte DecodeNormal(RangeDecoder rangeDecoder, uint pos, byte prevByte)
+        {
+            return this.Coders[this.GetState(pos, prevByte)].DecodeNormal(rangeDecoder);
+        }
+
+        public byte DecodeWithMatchByte(RangeDecoder rangeDecoder, uint pos, byte prevByte, byte matchByte)
+        {
+            return this.Coders[this.GetState(pos, prevByte)].DecodeWithMatchByte(rangeDecoder, matchByte);
+        }
+
+        /// <summary>
+        /// 0x300 models: 0x100 for the plain bit tree, then two sets of 0x100 used while the
+        /// decoded bits still agree with the match byte, picked by that byte's next bit.
+        /// </summary>
         internal struct LiteralState
         {
             private BitModel[] Decoders;
+
+            public void Create()
+            {
+                this.Decoders = new BitModel[0x300];
+            }
+
+            public void Init()
+            {
+                for (int i = 0; i < 0x300; i++)
+                {
+                    this.Decoders[i].Reset();
+                }
+            }
+
+            public byte DecodeNormal(RangeDecoder rangeDecoder)
+            {
+                uint symbol = 1;
+                do
+                {
+                    symbol = (symbol << 1) | this.Decoders[symbol].DecodeBit(rangeDecoder);
+                }
+                while (symbol < 0x100u);
+                return (byte) symbol;
+            }
+
+            /// <summary>
+            /// Once a decoded bit differs from the match byte's bit, the rest of the byte uses
+            /// the plain models.
+            /// </summary>
+            public byte DecodeWithMatchByte(RangeDecoder rangeDecoder, byte matchByte)
+            {
+                uint symbol = 1;
+                uint match = matchByte;
+                do
+                {
+                    uint matchBit = (match >> 7) & 1u;
+                    match <<= 1;
+                    uint bit = this.Decoders[((1u + matchBit) << 8) + symbol].DecodeBit(rangeDecoder);
+                    symbol = (symbol << 1) | bit;
+                    if (matchBit != bit)
+                    {
+                        while (symbol < 0x100u)
+                        {
+                            symbol = (symbol << 1) | this.Decoders[symbol].DecodeBit(rangeDecoder);
+                        }
+                        break;
+                    }
+                }
+                while (symbol < 0x100u);
+                return (byte) symbol;
+            }
         }
     }
 }

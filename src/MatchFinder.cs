@@ -173,11 +173,11 @@ public sealed class MatchFinder : InputWindow, IStreamBuffer, IExtendedBuffer
 
         if (_hashArray)
         {
-            UInt32 temp = Crc322.CrcTable[Buffer[cur]] ^ Buffer[cur + 1];
+            UInt32 temp = Crc32.CrcTable[Buffer[cur]] ^ Buffer[cur + 1];
             hash2Value = temp & (kHash2Size - 1);
             temp ^= ((UInt32)(Buffer[cur + 2]) << 8);
             hash3Value = temp & (kHash3Size - 1);
-            hashValue = (temp ^ (Crc322.CrcTable[Buffer[cur + 3]] << 5)) & _hashMask;
+            hashValue = (temp ^ (Crc32.CrcTable[Buffer[cur + 3]] << 5)) & _hashMask;
         }
         else
             hashValue = Buffer[cur] ^ ((UInt32)(Buffer[cur + 1]) << 8);
@@ -325,11 +325,11 @@ public sealed class MatchFinder : InputWindow, IStreamBuffer, IExtendedBuffer
 
             if (_hashArray)
             {
-                UInt32 temp3 = Crc322.CrcTable[Buffer[cur]] ^ Buffer[cur + 1];
+                UInt32 temp3 = Crc32.CrcTable[Buffer[cur]] ^ Buffer[cur + 1];
                 hash2Value = temp3 & (kHash2Size - 1);
                 temp3 ^= ((UInt32)(Buffer[cur + 2]) << 8);
                 hash3Value = temp3 & (kHash3Size - 1);
-                hashValue = (temp3 ^ (Crc322.CrcTable[Buffer[cur + 3]] << 5)) & _hashMask;
+                hashValue = (temp3 ^ (Crc32.CrcTable[Buffer[cur + 3]] << 5)) & _hashMask;
             }
             else
                 hashValue = Buffer[cur] ^ ((UInt32)(Buffer[cur + 1]) << 8);
