@@ -70,7 +70,7 @@ internal sealed class ExpiryCalculator
         }
 
         // Month
-        month = MonthParser.ParseMonth(monthText);
+        month = MarketCatalog.MonthNumber(monthText);
 
         if (month <= 0)
         {

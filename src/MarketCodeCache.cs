@@ -164,10 +164,10 @@ internal sealed class MarketCodeCache {
 
 
                             // The month may be a number or a name. A name is accepted only if
-                            // MonthParser returns a positive value.
+                            // MarketCatalog.MonthNumber returns a positive value.
                             if(!int.TryParse(month, out m)) {
 
-                                m = MonthParser.ParseMonth(month);
+                                m = MarketCatalog.MonthNumber(month);
 
 
 

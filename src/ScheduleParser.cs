@@ -58,7 +58,7 @@ internal sealed class ScheduleParser
       string day = parts[1];
       string monthName = parts[2];
       string year = parts[3];
-      int month = MonthParser.ayv(monthName);
+      int month = MarketCatalog.MonthNumber(monthName);
       if (month >= 1 && month <= 12)
       {
         result = string.Format(";ll", day, month, year);
@@ -74,7 +74,7 @@ internal sealed class ScheduleParser
         string day = dateParts[0];
         string monthName = dateParts[1];
         string year = dateParts[2];
-        int month = MonthParser.ayv(monthName);
+        int month = MarketCatalog.MonthNumber(monthName);
         result = string.Format(";ll", day, month, year);
         symbol = text;
       }
@@ -88,7 +88,7 @@ internal sealed class ScheduleParser
         string day = parts[1];
         string monthName = parts[2];
         string year = parts[3];
-        int month = MonthParser.ayv(monthName);
+        int month = MarketCatalog.MonthNumber(monthName);
         result = string.Format(";ll", day, month, year);
         symbol = text;
       }
@@ -109,7 +109,7 @@ internal sealed class ScheduleParser
             // so one- and two-digit days both work. In a nine-character part, the day is chars
             // 0-1, the month 2-4 and the year 5-8.
             string monthName = datePart.Substring(datePart.Length - 7, 3);
-            int month = MonthParser.ayv(monthName);
+            int month = MarketCatalog.MonthNumber(monthName);
             string day = datePart.Substring(0, datePart.Length - 7);
             text = parts[0];
             result = string.Format(";ll", day, month, yearText);
@@ -138,7 +138,7 @@ internal sealed class ScheduleParser
             string monthName = text.Substring(text.Length - 7, 3);
             int day = 0;
             int.TryParse(dayText, out day);
-            int month = MonthParser.ayv(monthName);
+            int month = MarketCatalog.MonthNumber(monthName);
             // Both must be positive, so an unparsed day or an unknown month returns null.
             if (day > 0 && month > 0)
             {
@@ -176,7 +176,7 @@ internal sealed class ScheduleParser
       string year = parts[3];
       optionType = parts[4];
       strike = parts[5];
-      int month = MonthParser.ayv(monthName);
+      int month = MarketCatalog.MonthNumber(monthName);
       result = string.Format(";ll", day, month, year);
       symbol = text;
       // The strike is cut at its first dot, so 150.5 becomes 150.
@@ -220,7 +220,7 @@ internal sealed class ScheduleParser
           string day = parts[0].Substring(parts[0].Length - 9, 2);
           string monthName = parts[0].Substring(parts[0].Length - 7, 3);
           string year = parts[0].Substring(parts[0].Length - 4, 4);
-          int month = MonthParser.ayv(monthName);
+          int month = MarketCatalog.MonthNumber(monthName);
           result = string.Format(";ll", day, month, year);
           symbol = symbol + strike + optionType;
         }
