@@ -211,8 +211,8 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 	{
 		int visibleCount = 0;
 		killedCount = 0;
-		List<NameValuePair> criteria = new List<NameValuePair>();
-		NameValuePair criterion = new NameValuePair(StringResources.DecodeString(-1158646321), null);
+		List<StringPair> criteria = new List<StringPair>();
+		StringPair criterion = new StringPair(StringResources.DecodeString(-1158646321), null);
 		criteria.Add(criterion);
 		List<WindowInfo> windows = WindowFinder.FindWindows(criteria);
 		Process[] processes = Process.GetProcesses();
@@ -246,7 +246,7 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 				}
 				if (!hasVisibleWindow)
 				{
-					EnvironmentChecks.fju();
+					EnvironmentChecks.DestroyTimer();
 					process.Kill();
 					killedCount++;
 					// The wait is bounded: at one second per loop, the code gives up after about
@@ -283,7 +283,7 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 			});
 			if (string.Compare(process.ProcessName, StringResources.DecodeString(-1158646291), true) == 0)
 			{
-				EnvironmentChecks.fju();
+				EnvironmentChecks.DestroyTimer();
 				process.Kill();
 				int waited = 0;
 				while (!process.HasExited)

@@ -114,8 +114,8 @@ sealed internal class DesktopAutomation
         int total = 0;
         iFechou = 0;
 
-        List<NameValuePair> iniSections = new List<NameValuePair>();
-        NameValuePair section = new NameValuePair(StringResources.DecodeString(-1158646321), null);
+        List<StringPair> iniSections = new List<StringPair>();
+        StringPair section = new StringPair(StringResources.DecodeString(-1158646321), null);
         iniSections.Add(section);
         // Windows are collected once, before the process list is taken. A window that appears
         // during the scan is not seen, and its process may be killed.
