@@ -72,9 +72,9 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
     private HistoricalDataCache _historicalDataCache;
     private QuoteCache _quoteCache;
     private CaptureSession _captureSession;
-    private ExportFolderWriter _exportWriter;
+    private DataFromFT _exportWriter;
     private MarketDataProcessor _marketDataProcessor;
-    private ExtraDataHandler _extraDataHandler;
+    private DocAquireImpl _extraDataHandler;
     private DataFeedManager _dataFeedManager;
     private BackgroundService _backgroundService;
     private ValidationResult _validation = ValidationResult.Invalid;
@@ -1603,7 +1603,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
         if (!_bSynchronousTimer)
         {
             // Timer ticks go only to feeds whose Enabled flag is false. Those are the
-            // FeedPollingClient instances from LaunchComponents, which rely on this 1 s tick.
+            // WatchlistRefresher instances from LaunchComponents, which rely on this 1 s tick.
             if ((_eProvider & DataProvider.Yahoo) == DataProvider.Yahoo && _yahooClient != null && !LicenseManager.YahooEnabled)
             {
                 _yahooClient.BeginDispatch(null, null, UiLayer.Timer, -1, null, null);
@@ -1741,7 +1741,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                     }
                     if (sender is QuoteListForm || sender is WatchlistForm || sender is QuoteFeedClient || sender is FolderWatcher
                         || sender is TickerListForm || sender is QuoteWatchForm || sender is ImportPanel || sender is MainForm
-                        || sender is ExtraDataHandler)
+                        || sender is DocAquireImpl)
                     {
                         if (_captureSession != null)
                         {
@@ -1781,14 +1781,14 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                     // when the folder setting is cleared.
                     if (!string.IsNullOrEmpty(sBackfillIntervalfolder) && System.IO.Directory.Exists(sBackfillIntervalfolder) && _exportWriter == null)
                     {
-                        _exportWriter = new ExportFolderWriter();
+                        _exportWriter = new DataFromFT();
                     }
                     if (CredentialStore.LoadToggleEighteen() && _marketDataProcessor == null)
                     {
                         _marketDataProcessor = new MarketDataProcessor();
                     }
                     SymbolLookup.LoadSymbolMap();
-                    ConfigReloader.Reload();
+                    FileLogger.Configure();
                     if (_channelSession != null)
                     {
                         _channelSession.Dispatch(UiLayer.ConfigChange, -1, this, null);
@@ -1932,6 +1932,14 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                     break;
                 case UiLayer.GetMainWindow:
                     rtv = this;
+                    break;
+                case UiLayer.GetUIResource:
+                    rtv = ilSideBarIcons;
+                    break;
+                case UiLayer.AutoImport:
+                    // The ticker-files folder is scanned on the thread pool; each file found is
+                    // queued as a backfill sent by the watcher.
+                    ThreadPool.QueueUserWorkItem(new WaitCallback(DirectoryScanner.ScanAndQueueFiles), new FolderWatcher());
                     break;
                 case UiLayer.DisplayMainWindowMsg:
                     object[] objs = data as object[];
@@ -2492,7 +2500,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
         Diagnostics.Log(TraceCategory.Info, StringResources.DecodeString(-1158642622), new object[] { folder });
         if (!string.IsNullOrEmpty(folder) && System.IO.Directory.Exists(folder))
         {
-            _exportWriter = new ExportFolderWriter();
+            _exportWriter = new DataFromFT();
         }
         Diagnostics.Log(TraceCategory.Info, StringResources.DecodeString(-1158642588), new object[0]);
 
@@ -2530,7 +2538,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
         else
         {
             // For each licensed market, a QuoteFeedClient is used when the Enabled flag is set,
-            // and otherwise a FeedPollingClient, which the main timer drives.
+            // and otherwise a WatchlistRefresher, which the main timer drives.
             if ((_eProvider & DataProvider.MCXDirect) == DataProvider.MCXDirect)
             {
                 if (LicenseManager.McxDirectEnabled)
@@ -2539,7 +2547,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                 }
                 else
                 {
-                    _mcxClient = new FeedPollingClient(DataProvider.MCXDirect);
+                    _mcxClient = new WatchlistRefresher(DataProvider.MCXDirect);
                 }
             }
             if ((_eProvider & DataProvider.NCDEXDirect) == DataProvider.NCDEXDirect)
@@ -2550,7 +2558,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                 }
                 else
                 {
-                    _ncdexClient = new FeedPollingClient(DataProvider.NCDEXDirect);
+                    _ncdexClient = new WatchlistRefresher(DataProvider.NCDEXDirect);
                 }
             }
             if ((_eProvider & DataProvider.CurrencyDer) == DataProvider.CurrencyDer)
@@ -2561,7 +2569,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                 }
                 else
                 {
-                    _curDerClient = new FeedPollingClient(DataProvider.CurrencyDer);
+                    _curDerClient = new WatchlistRefresher(DataProvider.CurrencyDer);
                 }
             }
             if ((_eProvider & DataProvider.Equity) == DataProvider.Equity)
@@ -2572,7 +2580,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                 }
                 else
                 {
-                    _equityClient = new FeedPollingClient(DataProvider.Equity);
+                    _equityClient = new WatchlistRefresher(DataProvider.Equity);
                 }
             }
             if ((_eProvider & DataProvider.Forex) == DataProvider.Forex)
@@ -2583,7 +2591,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                 }
                 else
                 {
-                    _forexClient = new FeedPollingClient(DataProvider.Forex);
+                    _forexClient = new WatchlistRefresher(DataProvider.Forex);
                 }
             }
             if ((_eProvider & DataProvider.FnODirect) == DataProvider.FnODirect)
@@ -2594,7 +2602,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                 }
                 else
                 {
-                    _fnoClient = new FeedPollingClient(DataProvider.FnODirect);
+                    _fnoClient = new WatchlistRefresher(DataProvider.FnODirect);
                 }
             }
             if ((_eProvider & DataProvider.Yahoo) == DataProvider.Yahoo)
@@ -2605,7 +2613,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                 }
                 else
                 {
-                    _yahooClient = new FeedPollingClient(DataProvider.Yahoo);
+                    _yahooClient = new WatchlistRefresher(DataProvider.Yahoo);
                 }
             }
         }
@@ -2613,10 +2621,10 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
 
         if (CredentialStore.IsStateDefault() && CredentialStore.LoadToggleTwenty())
         {
-            _extraDataHandler = new ExtraDataHandler();
+            _extraDataHandler = new DocAquireImpl();
         }
 
-        _mainPanel = new MainPanel();
+        _mainPanel = new QuoteListForm();
         _mainPanel.Dock = DockStyle.Fill;
         splitContainer1.Panel1.Controls.Add(_mainPanel);
         PathProvider.CompleteInitialization();
@@ -2654,7 +2662,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
         _bIsMainWindowInitialized = true;
         Diagnostics.Log(TraceCategory.Info, StringResources.DecodeString(-1158642345), new object[0]);
         Diagnostics.Log(TraceCategory.Info, StringResources.DecodeString(-1158642367), new object[0]);
-        ConfigReloader.Reload();
+        FileLogger.Configure();
         Diagnostics.Log(TraceCategory.Info, StringResources.DecodeString(-1158642317), new object[0]);
     }
 
