@@ -133,8 +133,8 @@ internal sealed class MarketDataClient
             
             foreach (DataRecord pPriceData2 in arrNewData)
             {
-                string strDate = $"{pPriceData2.fsi().Month.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.fsi().Day.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.fsi().Year.ToString()}";
-                string strDataLine = string.Format($"{StringResources.DecodeString(-1158645971)}", pPriceData2.edx(), pPriceData2.edw(), strDate, pPriceData2.fsg(), pPriceData2.edy(), pPriceData2.fsj(), pPriceData2.edz(), pPriceData2.fsh());
+                string strDate = $"{pPriceData2.GetDate().Month.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.GetDate().Day.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.GetDate().Year.ToString()}";
+                string strDataLine = string.Format($"{StringResources.DecodeString(-1158645971)}", pPriceData2.GetSymbol(), pPriceData2.GetName(), strDate, pPriceData2.GetOpen(), pPriceData2.GetHigh(), pPriceData2.GetLow(), pPriceData2.GetClose(), pPriceData2.GetVolume());
 
                 sw.WriteLine(strDataLine);
             }
@@ -220,8 +220,8 @@ internal sealed class MarketDataClient
                         dtStartDate = dtStartDate.AddDays(1);
                         foreach (DataRecord pPriceData2 in arrNewData)
                         {
-                            string strDate = $"{pPriceData2.fsi().Month.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.fsi().Day.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.fsi().Year.ToString()}";
-                            string strDataLine = string.Format($"{StringResources.DecodeString(-1158645971)}", pPriceData2.edx(), pPriceData2.edw(), strDate, pPriceData2.fsg(), pPriceData2.edy(), pPriceData2.fsj(), pPriceData2.edz(), pPriceData2.fsh());
+                            string strDate = $"{pPriceData2.GetDate().Month.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.GetDate().Day.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.GetDate().Year.ToString()}";
+                            string strDataLine = string.Format($"{StringResources.DecodeString(-1158645971)}", pPriceData2.GetSymbol(), pPriceData2.GetName(), strDate, pPriceData2.GetOpen(), pPriceData2.GetHigh(), pPriceData2.GetLow(), pPriceData2.GetClose(), pPriceData2.GetVolume());
 
                             sw.WriteLine(strDataLine);
                         }
@@ -391,14 +391,14 @@ internal sealed class MarketDataClient
                                 }
 
                                 DataRecord pNewData = new DataRecord();
-                                pNewData.edx(strSymbol);
-                                pNewData.edw(strSymbol);
-                                pNewData.edz(fOpen);
-                                pNewData.edy(fLow);
-                                pNewData.edx(fClose);
-                                pNewData.edw(fHigh);
-                                pNewData.edw(iCnt);
-                                pNewData.edw(dtDate);
+                                pNewData.SetSymbol(strSymbol);
+                                pNewData.SetName(strSymbol);
+                                pNewData.SetClose(fOpen);
+                                pNewData.SetHigh(fLow);
+                                pNewData.SetLow(fClose);
+                                pNewData.SetOpen(fHigh);
+                                pNewData.SetVolume(iCnt);
+                                pNewData.SetDate(dtDate);
                                 arrNewData.Add(pNewData);
                                 nCounter++;
                             }
@@ -756,8 +756,8 @@ internal sealed class MarketDataClient
         {
             // Month, day and year are not padded. For 5 March 2012 the parts are 3, 5 and 2012,
             // joined by one separator.
-            string strDate = $"{pPriceData2.fsi().Month.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.fsi().Day.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.fsi().Year.ToString()}";
-            string strDataLine = string.Format($"{StringResources.DecodeString(-1158645971)}", pPriceData2.edx(), pPriceData2.edw(), strDate, pPriceData2.fsg(), pPriceData2.edy(), pPriceData2.fsj(), pPriceData2.edz(), pPriceData2.fsh());
+            string strDate = $"{pPriceData2.GetDate().Month.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.GetDate().Day.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.GetDate().Year.ToString()}";
+            string strDataLine = string.Format($"{StringResources.DecodeString(-1158645971)}", pPriceData2.GetSymbol(), pPriceData2.GetName(), strDate, pPriceData2.GetOpen(), pPriceData2.GetHigh(), pPriceData2.GetLow(), pPriceData2.GetClose(), pPriceData2.GetVolume());
             sw.WriteLine(strDataLine);
         }
         sw.Flush();
@@ -878,17 +878,17 @@ internal sealed class MarketDataClient
                             }
 
                             DataRecord pNewData = new DataRecord();
-                            pNewData.edx(strSymbol);
-                            pNewData.edw(strSymbol);
-                            pNewData.edw(dtDate);
-                            pNewData.edz(fOpen);
-                            pNewData.edy(fHigh);
-                            pNewData.edx(fLow);
-                            pNewData.edw(fClose);
+                            pNewData.SetSymbol(strSymbol);
+                            pNewData.SetName(strSymbol);
+                            pNewData.SetDate(dtDate);
+                            pNewData.SetClose(fOpen);
+                            pNewData.SetHigh(fHigh);
+                            pNewData.SetLow(fLow);
+                            pNewData.SetOpen(fClose);
                             // Volume goes through float and is then truncated, so "1234.7" becomes
                             // 1234. Float holds about seven significant digits, so 123456789 is
                             // stored as 123456792.
-                            pNewData.edw((int)fVolume);
+                            pNewData.SetVolume((int)fVolume);
                             arrNewData.Add(pNewData);
                         }
                     }
@@ -912,8 +912,8 @@ internal sealed class MarketDataClient
         _controller.Dispatch(UiLayer.ConsoleLog, -1, this, $"{StringResources.DecodeString(-1158668601)}" + arrNewData.Count.ToString() + $"{StringResources.DecodeString(-1158668554)}" + strSymbol);
         foreach (DataRecord pPriceData2 in arrNewData)
         {
-            string strDate = $"{pPriceData2.fsi().Month.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.fsi().Day.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.fsi().Year.ToString()}";
-            string strDataLine = string.Format($"{StringResources.DecodeString(-1158645971)}", pPriceData2.edx(), pPriceData2.edw(), strDate, pPriceData2.fsg(), pPriceData2.edy(), pPriceData2.fsj(), pPriceData2.edz(), pPriceData2.fsh());
+            string strDate = $"{pPriceData2.GetDate().Month.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.GetDate().Day.ToString()}{StringResources.DecodeString(-1158655281)}{pPriceData2.GetDate().Year.ToString()}";
+            string strDataLine = string.Format($"{StringResources.DecodeString(-1158645971)}", pPriceData2.GetSymbol(), pPriceData2.GetName(), strDate, pPriceData2.GetOpen(), pPriceData2.GetHigh(), pPriceData2.GetLow(), pPriceData2.GetClose(), pPriceData2.GetVolume());
             sw.WriteLine(strDataLine);
         }
         sw.Flush();
@@ -1088,13 +1088,13 @@ internal sealed class MarketDataClient
                                 }
 
                                 DataRecord pNewData = new DataRecord();
-                                pNewData.edx(strSymbolTmp);
-                                pNewData.edw(dtDate);
-                                pNewData.edz(fOpen);
-                                pNewData.edy(fHigh);
-                                pNewData.edx(fLow);
-                                pNewData.edw(fClose);
-                                pNewData.edw((int)fVolume);
+                                pNewData.SetSymbol(strSymbolTmp);
+                                pNewData.SetDate(dtDate);
+                                pNewData.SetClose(fOpen);
+                                pNewData.SetHigh(fHigh);
+                                pNewData.SetLow(fLow);
+                                pNewData.SetOpen(fClose);
+                                pNewData.SetVolume((int)fVolume);
                                 arrNewData.Add(pNewData);
                             }
                             sr.Dispose();

@@ -208,12 +208,12 @@ internal sealed class ScheduleDownloader
                         td.GetSymbol(),
                         td.GetName(),
                         a,
-                        td.GetIndustry(),
-                        td.GetReleaseTime(),
-                        td.GetPrice(),
-                        td.GetRank(),
-                        td.GetWeekChange(),
-                        td.GetDirection());
+                        td.GetCurrentQuarterChange(),
+                        td.GetNextQuarterChange(),
+                        td.GetCurrentYearChange(),
+                        td.GetNextYearChange(),
+                        td.GetCurrentQuarterEps(),
+                        td.GetNextYearEps());
                     stw.WriteLine(strCsvLine);
                 }
             }

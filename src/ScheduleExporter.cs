@@ -52,8 +52,8 @@ internal sealed class ScheduleExporter
 			{
 				// The date is written as month, day, year without zero padding. Example: 7 March
 				// 2009 gives 3, 7 and 2009 joined by the separator.
-				String strDate = comItem.Date.Month.ToString() + StringResources.DecodeString(-1158655281) + comItem.Date.Day.ToString() + StringResources.DecodeString(-1158655281) + comItem.Date.Year.ToString();
-				String tmpStr = String.Format(StringResources.DecodeString(-1158645971), comItem.Symbol, comItem.Name, strDate, comItem.Open, comItem.High, comItem.Low, comItem.Close, comItem.Volume);
+				String strDate = comItem.GetDate().Month.ToString() + StringResources.DecodeString(-1158655281) + comItem.GetDate().Day.ToString() + StringResources.DecodeString(-1158655281) + comItem.GetDate().Year.ToString();
+				String tmpStr = String.Format(StringResources.DecodeString(-1158645971), comItem.GetSymbol(), comItem.GetName(), strDate, comItem.GetOpen(), comItem.GetHigh(), comItem.GetLow(), comItem.GetClose(), comItem.GetVolume());
 				mainF.WriteLine(tmpStr);
 			}
 		}
@@ -124,8 +124,8 @@ internal sealed class ScheduleExporter
 				surDate = surDate.AddDays(1.0);
 				foreach (DataRecord comItem in tmpAvl)
 				{
-					String strDate = comItem.Date.Month.ToString() + StringResources.DecodeString(-1158655281) + comItem.Date.Day.ToString() + StringResources.DecodeString(-1158655281) + comItem.Date.Year.ToString();
-					String tmpStr = String.Format(StringResources.DecodeString(-1158645971), comItem.Symbol, comItem.Name, strDate, comItem.Open, comItem.High, comItem.Low, comItem.Close, comItem.Volume);
+					String strDate = comItem.GetDate().Month.ToString() + StringResources.DecodeString(-1158655281) + comItem.GetDate().Day.ToString() + StringResources.DecodeString(-1158655281) + comItem.GetDate().Year.ToString();
+					String tmpStr = String.Format(StringResources.DecodeString(-1158645971), comItem.GetSymbol(), comItem.GetName(), strDate, comItem.GetOpen(), comItem.GetHigh(), comItem.GetLow(), comItem.GetClose(), comItem.GetVolume());
 					mainF.WriteLine(tmpStr);
 				}
 			}
@@ -267,14 +267,14 @@ internal sealed class ScheduleExporter
 								}
 
 								DataRecord newI_tve = new DataRecord();
-								newI_tve.Symbol = itCode_tve;
-								newI_tve.Name = itName_tve;
-								newI_tve.Close = closeN_tve;
-								newI_tve.High = highN_tve;
-								newI_tve.Low = lowN_tve;
-								newI_tve.Open = openN_tve;
-								newI_tve.Volume = volN_tve;
-								newI_tve.Date = surDate;
+								newI_tve.SetSymbol(itCode_tve);
+								newI_tve.SetName(itName_tve);
+								newI_tve.SetClose(closeN_tve);
+								newI_tve.SetHigh(highN_tve);
+								newI_tve.SetLow(lowN_tve);
+								newI_tve.SetOpen(openN_tve);
+								newI_tve.SetVolume(volN_tve);
+								newI_tve.SetDate(surDate);
 
 								empty_tve.Add(newI_tve);
 
@@ -353,8 +353,8 @@ internal sealed class ScheduleExporter
 		List<DataRecord> tmpAvl = LoadTrackEntries(itemCode, surtDate, enDate);
 		foreach (DataRecord comItem in tmpAvl)
 		{
-			String strDate = comItem.Date.Month.ToString() + StringResources.DecodeString(-1158655281) + comItem.Date.Day.ToString() + StringResources.DecodeString(-1158655281) + comItem.Date.Year.ToString();
-			String tmpStr = String.Format(StringResources.DecodeString(-1158645971), comItem.Symbol, comItem.Name, strDate, comItem.Open, comItem.High, comItem.Low, comItem.Close, comItem.Volume);
+			String strDate = comItem.GetDate().Month.ToString() + StringResources.DecodeString(-1158655281) + comItem.GetDate().Day.ToString() + StringResources.DecodeString(-1158655281) + comItem.GetDate().Year.ToString();
+			String tmpStr = String.Format(StringResources.DecodeString(-1158645971), comItem.GetSymbol(), comItem.GetName(), strDate, comItem.GetOpen(), comItem.GetHigh(), comItem.GetLow(), comItem.GetClose(), comItem.GetVolume());
 			sysW_tve.WriteLine(tmpStr);
 		}
 		sysW_tve.Flush();
@@ -541,14 +541,14 @@ internal sealed class ScheduleExporter
 								DataRecord newI_tve = new DataRecord();
 								// Month-page records carry the requested code as symbol and an
 								// empty name.
-								newI_tve.Symbol = itemCode;
-								newI_tve.Name = String.Empty;
-								newI_tve.Close = closeV_tve;
-								newI_tve.High = highV_tve;
-								newI_tve.Low = lowV_tve;
-								newI_tve.Open = openV_tve;
-								newI_tve.Volume = volV_tve;
-								newI_tve.Date = tmpDT_tve;
+								newI_tve.SetSymbol(itemCode);
+								newI_tve.SetName(String.Empty);
+								newI_tve.SetClose(closeV_tve);
+								newI_tve.SetHigh(highV_tve);
+								newI_tve.SetLow(lowV_tve);
+								newI_tve.SetOpen(openV_tve);
+								newI_tve.SetVolume(volV_tve);
+								newI_tve.SetDate(tmpDT_tve);
 								tmpCVar.Add(newI_tve);
 							}
 							catch (Exception e)
@@ -734,8 +734,8 @@ internal sealed class ScheduleExporter
 		List<DataRecord> tmpAvl = LoadEntriesInRange(surtStrt, strt, end);
 		foreach (DataRecord comItem in tmpAvl)
 		{
-			String strDate = comItem.Date.Month.ToString() + StringResources.DecodeString(-1158655281) + comItem.Date.Day.ToString() + StringResources.DecodeString(-1158655281) + comItem.Date.Year.ToString();
-			String tmpStr = String.Format(StringResources.DecodeString(-1158645971), comItem.Symbol, comItem.Name, strDate, comItem.Open, comItem.High, comItem.Low, comItem.Close, comItem.Volume);
+			String strDate = comItem.GetDate().Month.ToString() + StringResources.DecodeString(-1158655281) + comItem.GetDate().Day.ToString() + StringResources.DecodeString(-1158655281) + comItem.GetDate().Year.ToString();
+			String tmpStr = String.Format(StringResources.DecodeString(-1158645971), comItem.GetSymbol(), comItem.GetName(), strDate, comItem.GetOpen(), comItem.GetHigh(), comItem.GetLow(), comItem.GetClose(), comItem.GetVolume());
 			sysW_tve.WriteLine(tmpStr);
 		}
 		sysW_tve.Flush();
@@ -909,14 +909,14 @@ internal sealed class ScheduleExporter
 								Diagnostics.Log(TraceCategory.Warning, StringResources.DecodeString(-1158660955), volS_tve);
 							}
 							DataRecord newI_tve = new DataRecord();
-							newI_tve.Symbol = fileName;
-							newI_tve.Name = fileName;
-							newI_tve.Close = closeV_tve;
-							newI_tve.High = highV_tve;
-							newI_tve.Low = lowV_tve;
-							newI_tve.Open = openV_tve;
-							newI_tve.Volume = volV_tve;
-							newI_tve.Date = tmpDT_tve;
+							newI_tve.SetSymbol(fileName);
+							newI_tve.SetName(fileName);
+							newI_tve.SetClose(closeV_tve);
+							newI_tve.SetHigh(highV_tve);
+							newI_tve.SetLow(lowV_tve);
+							newI_tve.SetOpen(openV_tve);
+							newI_tve.SetVolume(volV_tve);
+							newI_tve.SetDate(tmpDT_tve);
 							empty_tve.Add(newI_tve);
 							haveCo_tve++;
 						}
@@ -938,7 +938,7 @@ internal sealed class ScheduleExporter
 			// produced records, that step counts from the day after the last one.
 			if (empty_tve.Count > 0)
 			{
-				surDate = empty_tve[empty_tve.Count - 1].Date;
+				surDate = empty_tve[empty_tve.Count - 1].GetDate();
 				surDate = surDate.AddDays(1.0);
 			}
 			if (haveCo_tve == 0)
@@ -1037,14 +1037,14 @@ internal sealed class ScheduleExporter
 				{
 					DateTime tmpDT_tve = new DateTime(recYear_tve, recMon_tve, recDay_tve);
 					DataRecord newI_tve = new DataRecord();
-					newI_tve.Symbol = dirArray_tve;
-					newI_tve.Name = dirArray_tve;
-					newI_tve.Close = closeV_tve;
-					newI_tve.High = highV_tve;
-					newI_tve.Low = lowV_tve;
-					newI_tve.Open = openV_tve;
-					newI_tve.Volume = volV_tve;
-					newI_tve.Date = tmpDT_tve;
+					newI_tve.SetSymbol(dirArray_tve);
+					newI_tve.SetName(dirArray_tve);
+					newI_tve.SetClose(closeV_tve);
+					newI_tve.SetHigh(highV_tve);
+					newI_tve.SetLow(lowV_tve);
+					newI_tve.SetOpen(openV_tve);
+					newI_tve.SetVolume(volV_tve);
+					newI_tve.SetDate(tmpDT_tve);
 					empty_tve.Add(newI_tve);
 				}
 			}
