@@ -254,7 +254,7 @@ sealed class FeedImporter
                     remaining = content;
                     remaining = remaining.Substring(index, remaining.Length - index);
                     content = remaining;
-                    index = StringTagHelper.FindTagIndexFromStart(StringResources.DecodeString(-1158661850), content);
+                    index = StringTagHelper.FindTagIndexFrom(StringResources.DecodeString(-1158661850), content, 0);
                     rowText = content.Substring(0, index);
                     content = content.Substring(index, content.Length - index);
                     rowCount++;
@@ -284,7 +284,7 @@ sealed class FeedImporter
                             cellRest = rowText;
                             cellRest = cellRest.Substring(index, cellRest.Length - index);
                             rowText = cellRest;
-                            index = StringTagHelper.FindTagIndexFromStart(StringResources.DecodeString(-1158661675), rowText);
+                            index = StringTagHelper.FindTagIndexFrom(StringResources.DecodeString(-1158661675), rowText, 0);
                             cellText = rowText.Substring(0, index);
                             cellText = StringTagHelper.StripTags(cellText);
                             rowText = rowText.Substring(index, rowText.Length - index);

@@ -798,7 +798,7 @@ internal sealed class MarketDataClient
             if (iIndex >= 0)
             {
                 strFile = strFile.Substring(iIndex);
-                iIndex = StringTagHelper.FindTagIndexFromStart($"{StringResources.DecodeString(-1158669141)}", strFile);
+                iIndex = StringTagHelper.FindTagIndexFrom($"{StringResources.DecodeString(-1158669141)}", strFile, 0);
                 if (iIndex >= 0)
                 {
                     strFile = strFile.Substring(0, iIndex);

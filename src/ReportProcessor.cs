@@ -242,7 +242,7 @@ internal sealed class ReportProcessor
                          str4 = str7;
                          str4 = str4.Substring(index, str4.Length - index);
                          str7 = str4;
-                         index = StringTagHelper.FindTagIndexFromStart(StringResources.DecodeString(-1158661850), str7);
+                         index = StringTagHelper.FindTagIndexFrom(StringResources.DecodeString(-1158661850), str7, 0);
                         str12 = str7.Substring(0, index);
                         str7 = str7.Substring(index, str7.Length - index);
                         num4++;
@@ -277,7 +277,7 @@ internal sealed class ReportProcessor
                                         str19 = str12;
                                         str19 = str19.Substring(num2, str19.Length - num2);  
                                         str12 = str19;
-                                        num2 = StringTagHelper.FindTagIndexFromStart(StringResources.DecodeString(-1158661675), str12);
+                                        num2 = StringTagHelper.FindTagIndexFrom(StringResources.DecodeString(-1158661675), str12, 0);
                                         str20 = str12.Substring(0, num2);
                                         str20 = StringTagHelper.StripTags(str20);
                                         str12 = str12.Substring(num2, str12.Length - num2);

@@ -431,7 +431,7 @@ internal sealed class ScheduleExporter
 						tmpStr_tve = allString_tve;
 						tmpStr_tve = tmpStr_tve.Substring(doneCi_tve, tmpStr_tve.Length - doneCi_tve);
 						allString_tve = tmpStr_tve;
-						doneCi_tve = StringTagHelper.FindTagIndexFromStart(StringResources.DecodeString(-1158661850), allString_tve);
+						doneCi_tve = StringTagHelper.FindTagIndexFrom(StringResources.DecodeString(-1158661850), allString_tve, 0);
 						eachTup_tve = allString_tve.Substring(0, doneCi_tve);
 						allString_tve = allString_tve.Substring(doneCi_tve, allString_tve.Length - doneCi_tve);
 						count_tve++;
@@ -462,7 +462,7 @@ internal sealed class ScheduleExporter
 									tupI_tve = eachTup_tve;
 									tupI_tve = tupI_tve.Substring(doneCi_tve, tupI_tve.Length - doneCi_tve);
 									eachTup_tve = tupI_tve;
-									doneCi_tve = StringTagHelper.FindTagIndexFromStart(StringResources.DecodeString(-1158661675), eachTup_tve);
+									doneCi_tve = StringTagHelper.FindTagIndexFrom(StringResources.DecodeString(-1158661675), eachTup_tve, 0);
 									eachVal_tve = eachTup_tve.Substring(0, doneCi_tve);
 									eachVal_tve = StringTagHelper.StripTags(eachVal_tve);
 									eachVal_tve = eachVal_tve.Replace(StringResources.DecodeString(-1158660591), String.Empty);
@@ -790,7 +790,7 @@ internal sealed class ScheduleExporter
 					tmpStr_tve = allString_tve;
 					tmpStr_tve = tmpStr_tve.Substring(doneCi_tve, tmpStr_tve.Length - doneCi_tve);
 					allString_tve = tmpStr_tve;
-					doneCi_tve = StringTagHelper.FindTagIndexFromStart(StringResources.DecodeString(-1158661850), allString_tve);
+					doneCi_tve = StringTagHelper.FindTagIndexFrom(StringResources.DecodeString(-1158661850), allString_tve, 0);
 					eachTup_tve = allString_tve.Substring(0, doneCi_tve);
 					allString_tve = allString_tve.Substring(doneCi_tve, allString_tve.Length - doneCi_tve);
 					count_tve++;
@@ -825,7 +825,7 @@ internal sealed class ScheduleExporter
 								tupI_tve = eachTup_tve;
 								tupI_tve = tupI_tve.Substring(doneCi_tve, tupI_tve.Length - doneCi_tve);
 								eachTup_tve = tupI_tve;
-								doneCi_tve = StringTagHelper.FindTagIndexFromStart(StringResources.DecodeString(-1158661675), eachTup_tve);
+								doneCi_tve = StringTagHelper.FindTagIndexFrom(StringResources.DecodeString(-1158661675), eachTup_tve, 0);
 								if (doneCi_tve == -1)
 								{
 									Diagnostics.Log(TraceCategory.Warning, StringResources.DecodeString(-1158668147), eachTup_tve);
