@@ -714,7 +714,7 @@ internal sealed class ExchangeConfig : XmlConfigStore2
     /// Builds the exchange map on the first call, then looks up the requested name. A build that
     /// ran into trouble is not retried, because the map is non-null from then on.
     /// </summary>
-    private static Calendar AddExchangeDetails(string pExchangeDetailsName)
+    internal static Calendar AddExchangeDetails(string pExchangeDetailsName)
     {
         Calendar _ExchangeDetails = null;
         lock (typeof(ExchangeConfig))

@@ -34,7 +34,7 @@ internal sealed class FeedDataLoader : XmlConfigStore2
     }
 
     // get securty list
-    private static List<LocalizedEntry> DownloadEntries()
+    internal static List<LocalizedEntry> DownloadEntries()
     {
         List<LocalizedEntry> secList = new List<LocalizedEntry>();
         string fileName = "SecID.ini";
@@ -268,7 +268,7 @@ internal sealed class FeedDataLoader : XmlConfigStore2
                     {
                         if (string.Compare(attr.Name, "Name", true) == 0)
                         {
-                            hi.Label = attr.Value.ToString();
+                            hi.Label(attr.Value.ToString());
                         }
                         else if (string.Compare(attr.Name, "Date", true) == 0)
                         {
@@ -303,7 +303,7 @@ internal sealed class FeedDataLoader : XmlConfigStore2
                                         // This throws for impossible dates such as month 13 or day
                                         // 31 in a 30-day month. The catch drops the holiday.
                                         DateTime dt = new DateTime(year, month, day);
-                                        hi.Stamp = dt;
+                                        hi.Stamp(dt);
                                         holidayList.Add(hi);
                                     }
                                     catch

@@ -28,7 +28,7 @@ internal sealed class ModuleRegistry
                 // Entries are loaded once and cached. A null load is retried on the next call.
                 if (entries == null)
                 {
-                    entries = ConfigStore3.LoadEntries();
+                    entries = FeedDataLoader.DownloadEntries();
                 }
                 if (entries != null)
                 {

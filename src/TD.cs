@@ -549,3 +549,19 @@ internal enum DisableTarget : int
 public enum PropertyId : int
 {
 }
+
+/// <summary>
+/// The feed sources whose server locations ExchangeConfig keeps; one per DataProvider segment.
+/// </summary>
+internal enum DataSource : int
+{
+    MCXDirect = 0,
+    FnODirect = 1,
+    NCDEXDirect = 2,
+    CurrencyDer = 3,
+    Equity = 4,
+    Forex = 5,
+    Yahoo = 6,
+    Combo = 7,
+    ComboType2 = 8
+}

@@ -468,7 +468,7 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
         string url = "?i={0}&f=sl228bv228mda7o4y1n:nd";
 
         // Pick up default world indices
-        List<LocalizedEntry> international = ConfigStore3.LoadEntries();
+        List<LocalizedEntry> international = FeedDataLoader.DownloadEntries();
         worldIndices = new ScanResult();
 
         worldIndices

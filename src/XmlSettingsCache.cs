@@ -3,6 +3,19 @@ using Microsoft.Win32;
 
 internal sealed partial class XmlSettingsCache
 {
+    /// <summary>
+    /// The cached registry value; null or empty until it has been read.
+    /// </summary>
+    private static string emptyText;
+
+    /// <summary>
+    /// Name of the settings file, which prefixes the failure messages.
+    /// </summary>
+    private static string GetCacheFileName()
+    {
+        return System.IO.Path.GetFileName(XmlSettingsStore.GetSettingsPath());
+    }
+
     public static string GetCachedRegistryValue()
     {
         // Locking on the type lets only one thread read the registry and fill the cache.

@@ -30,12 +30,12 @@ internal class XmlSettingsStore
         }
         else
         {
-            string l = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // CodeBase is given as a URI; its local path is the folder of the program's file.
+            string l = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             settingsPath = System.IO.Path.Combine(l, StringResources.DecodeString(-1158652571));
             backupPath = System.IO.Path.Combine(l, StringResources.DecodeString(-1158652647));
-            // CodeBase is given as a URI rather than a plain path. When the lower-cased path
-            // starts with the decoded prefix, six characters are cut from both paths together so
-            // the backup stays beside the main file.
+            // When the lower-cased path starts with the decoded prefix, six characters are cut
+            // from both paths together so the backup stays beside the main file.
             if (settingsPath.ToLower().StartsWith(StringResources.DecodeString(-1158644849)))
             {
                 settingsPath = settingsPath.Substring(6);
@@ -51,13 +51,50 @@ internal class XmlSettingsStore
         return settingsPath;
     }
 
+    /// <summary>
+    /// Plain name of the defaults shipped beside the program. A settings file made on a first
+    /// start takes a copy of the sections under its root.
+    /// </summary>
+    internal const string DefaultsFileName = "MelroRa.defaults.xml";
+
+    /// <summary>
+    /// Creates the settings file when neither it nor its backup exists: a root element named
+    /// RootElementName holding a copy of the sections in the shipped defaults, if present.
+    /// </summary>
+    internal static void EnsureConfigFile()
+    {
+        lock (typeof(XmlSettingsStore))
+        {
+            ResolvePaths();
+            if (System.IO.File.Exists(settingsPath) || System.IO.File.Exists(backupPath))
+            {
+                return;
+            }
+            XmlDocument document = new XmlDocument();
+            XmlElement root = document.CreateElement(RootElementName);
+            document.AppendChild(root);
+            string defaults = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(settingsPath), DefaultsFileName);
+            if (System.IO.File.Exists(defaults))
+            {
+                XmlDocument shipped = new XmlDocument();
+                shipped.XmlResolver = null;
+                shipped.Load(defaults);
+                foreach (XmlNode section in shipped.DocumentElement.ChildNodes)
+                {
+                    root.AppendChild(document.ImportNode(section, true));
+                }
+            }
+            document.Save(settingsPath);
+        }
+    }
+
     internal static System.Xml.XmlDocument LoadDocument()
     {
         System.Xml.XmlDocument document = new System.Xml.XmlDocument();
         // With no resolver, a DTD or external entity named in the file is not fetched while
         // loading.
         document.XmlResolver = null;
-        ResolvePaths();
+        EnsureConfigFile();
         try
         {
             document.Load(settingsPath);
