@@ -180,7 +180,7 @@ public sealed class ItemSelectionDialog : Form
         this.btnCheckAll.TabIndex = 2;
         this.btnCheckAll.Text = "Check all";
         this.btnCheckAll.UseVisualStyleBackColor = true;
-        this.btnCheckAll.Click += new System.EventHandler(this.btnRemove_Click);
+        this.btnCheckAll.Click += new System.EventHandler(this.btnCheckAll_Click);
         // 
         // btnRemove
         // 
@@ -190,7 +190,7 @@ public sealed class ItemSelectionDialog : Form
         this.btnRemove.TabIndex = 1;
         this.btnRemove.Text = "Remove all";
         this.btnRemove.UseVisualStyleBackColor = true;
-        this.btnRemove.Click += new System.EventHandler(this.btnCheckAll_Click);
+        this.btnRemove.Click += new System.EventHandler(this.btnRemove_Click);
         // 
         // panel3
         // 

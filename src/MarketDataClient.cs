@@ -159,7 +159,7 @@ internal sealed class MarketDataClient
         }
         else if (String.Compare(sExchange.GetScope(), $"{StringResources.DecodeString(-1158645471)}", true) == 0)
         {
-            DataLoader.bsp(strOutput, $"{StringResources.DecodeString(-1158654710)}", strTempFileName);
+            DataLoader.ImportStandardCsv(strOutput, $"{StringResources.DecodeString(-1158654710)}", strTempFileName);
         }
 
         // Deleted before the second phase, which creates a new file at the same path.
@@ -250,7 +250,7 @@ internal sealed class MarketDataClient
             }
             else if (String.Compare(sExchange.GetScope(), $"{StringResources.DecodeString(-1158645471)}", true) == 0)
             {
-                DataLoader.bsp(strOutput, $"{StringResources.DecodeString(-1158654710)}", strTempFileName);
+                DataLoader.ImportStandardCsv(strOutput, $"{StringResources.DecodeString(-1158654710)}", strTempFileName);
             }
 
             if (File.Exists(strTempFileName) == true)

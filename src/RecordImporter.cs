@@ -163,7 +163,7 @@ sealed class RecordImporter
 		}
 		else if(string.Compare(entry.GetScope(), StringResources.DecodeString(-1158645471), true) == 0)
 		{
-			DataLoader.LoadFromCsv(root_folder, ticktype, src_path);
+			DataLoader.ImportStandardCsv(root_folder, ticktype, src_path);
 		}
 
 		// The collected rows live only in this temp file, so they are gone after this line.

@@ -214,7 +214,7 @@ internal sealed class RecordLog : IDisposable
             while (true)
             {
                 filepos -= PriceBar3.RecordLength();
-                if (filepos <= LogHeader.HeaderLength())
+                if (filepos < LogHeader.HeaderLength())
                     break;
 
                 stream.Seek(filepos, SeekOrigin.Begin);
@@ -236,10 +236,10 @@ internal sealed class RecordLog : IDisposable
             buffer.Clear();
 
             //second loop to move backwards comparing buffer
-            while (true && filepos > LogHeader.HeaderLength())
+            while (true && filepos >= LogHeader.HeaderLength())
             {
                 // Steps back over stored bars that are not older than the earliest incoming bar,
-                // so the rewrite replaces them.
+                // so the rewrite replaces them. It stops on the newest bar to keep.
                 stream.Seek(filepos, SeekOrigin.Begin);
                 byte[] bytesrecord = new byte[PriceBar3.RecordLength()];
                 stream.Read(bytesrecord, 0, PriceBar3.RecordLength());
@@ -250,7 +250,8 @@ internal sealed class RecordLog : IDisposable
                 filepos -= PriceBar3.RecordLength();
             }
 
-            //setposition
+            //setposition, just after the last bar kept
+            filepos += PriceBar3.RecordLength();
             if (filepos < 0)
                 filepos = 0;
 
@@ -306,7 +307,7 @@ internal sealed class RecordLog : IDisposable
                 masterheader = LogHeader.ParseHeader(0, headerbuffer);
 
                 byte[] bytesrecord = null;
-                while (filereader.stream.Position + PriceBar3.RecordLength() < filereader.stream.Length)
+                while (filereader.stream.Position + PriceBar3.RecordLength() <= filereader.stream.Length)
                 {
                     bytesrecord = new byte[PriceBar3.RecordLength()];
                     bytesread = filereader.stream.Read(bytesrecord, 0, PriceBar3.RecordLength());

@@ -155,7 +155,7 @@ internal sealed class ReportExporter
             }
             else if (String.Compare(entry.GetScope(), StringResources.DecodeString(-1158645471), true) == 0)
             {
-                DataLoader.SendFile(
+                DataLoader.ImportStandardCsv(
                     target,
                     entry.GetValue().ToUpper(),
                     tempPath);

@@ -248,7 +248,7 @@ internal sealed class ScheduleDownloader
         else if (string.Compare(dc.GetScope(), "MQ", true) == 0)
         {
             // The label chosen with the category travels with the file to the queue.
-            DataLoader.SendToQueue(targetPath, label, strTempFilePath);
+            DataLoader.ImportStandardCsv(targetPath, label, strTempFilePath);
         }
         // The file is removed straight after the handoff, so each destination call must have
         // finished reading it by the time it returns.

@@ -78,7 +78,7 @@ internal sealed class ScheduleExporter
 		}
 		else if (String.Compare(property.GetScope(), StringResources.DecodeString(-1158645471), true) == 0)
 		{
-			DataLoader.ShowOutDataLog(rottDir, StringResources.DecodeString(-1158658742), tmpF_tve);
+			DataLoader.ImportStandardCsv(rottDir, StringResources.DecodeString(-1158658742), tmpF_tve);
 		}
 		File.Delete(tmpF_tve);
 		// Daily archives are never requested before 1 March 2008, and earlier start dates are
@@ -146,7 +146,7 @@ internal sealed class ScheduleExporter
 		}
 		else if (String.Compare(property.GetScope(), StringResources.DecodeString(-1158645471), true) == 0)
 		{
-			DataLoader.ShowOutDataLog(rottDir, StringResources.DecodeString(-1158658742), tmpF_tve);
+			DataLoader.ImportStandardCsv(rottDir, StringResources.DecodeString(-1158658742), tmpF_tve);
 		}
 		File.Delete(tmpF_tve);
 	}

@@ -356,11 +356,16 @@ internal sealed class WorkspaceView : ClientFormBase
 		{
 			EntryStore.RemoveEntry(panel.GetPath(), panel.GetCategory());
 		}
+		else
+		{
+			// Keeps the tab whose entry is kept.
+			e.Cancel = true;
+		}
 	}
 
 	private void DefineSymbol_Click(object sender, EventArgs e)
 	{
-		SymbolEntryForm form = new SymbolEntryForm();
+		LordaTia.SymbolEntryForm form = new LordaTia.SymbolEntryForm();
 		DialogResult dialogResult = form.ShowDialog();
 		if (dialogResult == DialogResult.Cancel)
 		{
