@@ -294,7 +294,7 @@ internal sealed class ExpiryCalculator
                             }
                             else if (previous.Year == (current.Year - 1))
                             {
-                                if (previous.Month != 12 && current.Month != 1)
+                                if (previous.Month != 12 || current.Month != 1)
                                 {
                                     throw new Exception(
                                         "Unexpected month ordering in CD_EXPIRY_DATES resource (CDExpiryDates.txt)");

@@ -111,71 +111,71 @@ public sealed class FeedbackForm : Form
             if (rbNet.Checked) //the checked item contributes to the i value
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "Software Network";
+                wt = wt.Length > 0 ? wt + ", Software Network" : "Software Network";
 
             }
 
             if (rbReh.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "Apex Add In";
+                wt = wt.Length > 0 ? wt + ", Apex Add In" : "Apex Add In";
             }
             if (rbReep.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "Orion Add In";
+                wt = wt.Length > 0 ? wt + ", Orion Add In" : "Orion Add In";
             }
             if (rbReeg.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "Concept Add In";
+                wt = wt.Length > 0 ? wt + ", Concept Add In" : "Concept Add In";
             }
             if (rbRei.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "ZenraNix Add In";
+                wt = wt.Length > 0 ? wt + ", ZenraNix Add In" : "ZenraNix Add In";
             }
 
             if (rbFee.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "Function Editor C";
+                wt = wt.Length > 0 ? wt + ", Function Editor C" : "Function Editor C";
             }
 
             if (rbFea.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "Function Editor A";
+                wt = wt.Length > 0 ? wt + ", Function Editor A" : "Function Editor A";
             }
 
             if (rbReg.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "Trading Station All";
+                wt = wt.Length > 0 ? wt + ", Trading Station All" : "Trading Station All";
             }
 
             if (rbRee.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "IPC Add In";
+                wt = wt.Length > 0 ? wt + ", IPC Add In" : "IPC Add In";
             }
 
             if (rbTrb.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "Trader Basic";
+                wt = wt.Length > 0 ? wt + ", Trader Basic" : "Trader Basic";
             }
 
             if (rbTrd.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "Trader Desktop";
+                wt = wt.Length > 0 ? wt + ", Trader Desktop" : "Trader Desktop";
             }
 
             if (rbReel.Checked)
             {
                 i++;
-                wt = wt.Length > 0 ? wt + ", " : "Alpha Point Add In";
+                wt = wt.Length > 0 ? wt + ", Alpha Point Add In" : "Alpha Point Add In";
             }
 
             if (LicenseManager.IsFuturesProduct()) { wt = "Trial Terminal"; }

@@ -13,11 +13,11 @@ internal sealed class LoginPage : ClientFormBase
 {
     private bool _loginSubmitted;
     private CookieCollection _cookies;
-    private WebSession _session;
+    private WebSession2 _session;
     private IContainer components = null;
     private WebBrowser webBrowser;
 
-    public LoginPage(WebSession session)
+    public LoginPage(WebSession2 session)
     {
         _session = session;
         InitializeComponent();
@@ -113,7 +113,7 @@ internal sealed class LoginPage : ClientFormBase
                 }
             }
         }
-        _session.SetCookies(_cookies);
+        WebSession2.SetCookies(_cookies);
 
         // The tab is removed only when this page sits directly in a ContentTab inside an
         // FATabStrip.

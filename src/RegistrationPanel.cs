@@ -757,7 +757,7 @@ public sealed class RegistrationPanel : UserControl
 		if (chkFNO.Checked && chkFNO.Visible) agString += agString == null ? "FnODirect" : ",FnODirect";
 		if (chkSBI.Checked && chkSBI.Visible) agString += agString == null ? "CurrencyDER" : ",CurrencyDER";
 		if (chkYahoo.Checked && chkYahoo.Visible) agString += agString == null ? "YAHOO" : ",YAHOO";
-		if (chkEOD.Checked&&chkEOD.Checked) agString += agString == null ? "EOD" : ",EOD";
+		if (chkEOD.Checked&&chkEOD.Visible) agString += agString == null ? "EOD" : ",EOD";
 		// If nothing else is selected and the empty node entry is chosen, the result stays an
 		// empty string and still counts as missing.
 		if (LicenseManager.ProductCode == 66 && cmbNodeName.SelectedItem != null)

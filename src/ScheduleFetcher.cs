@@ -100,7 +100,7 @@ internal sealed class ScheduleFetcher
 
 
         // читаем файл и пишем его во временный файл
-        WebSession GoHTTP = WebSession.GetInstance();
+        WebSession2 GoHTTP = WebSession2.GetInstance();
 
 
         // GetTempFileName creates an empty file. The finally block deletes it whether or not the
@@ -113,7 +113,7 @@ internal sealed class ScheduleFetcher
         List<SecurityRecord> result = new List<SecurityRecord>();
         try
         {
-            GoHTTP.DownloadPage(fetchCommandLine, StringResources.DecodeString(-1158618765), fetchFileNameINI);
+            GoHTTP.SendMessage(fetchCommandLine, StringResources.DecodeString(-1158618765), fetchFileNameINI);
 
             FileStream fs = null;
             StreamReader sr = null;

@@ -270,7 +270,7 @@ internal sealed class SessionClient
 
         // refer is appended as is. The fetch then appends "&asdfasdf=", so this URL already
         // carries a "?".
-        httpUr = httpUr + @"/gim/frmds chng.aspx?usr=1&lng=1&curl=" + refer;
+        httpUr = httpUr + @"/gim/frmdschng.aspx?usr=1&lng=1&curl=" + refer;
 
 
 
