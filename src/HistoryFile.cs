@@ -7,7 +7,7 @@ using System.Text;
 /// </summary>
 internal sealed class HistoryFile
 {
-    private Market market;
+    private ExchangeSegment market;
     private ushort sequence;
     private ushort checksum;
     private List<SecurityRecord> records;
@@ -28,12 +28,12 @@ internal sealed class HistoryFile
         kind = value;
     }
 
-    internal Market Market()
+    internal ExchangeSegment Market()
     {
         return market;
     }
 
-    internal void Market(Market value)
+    internal void Market(ExchangeSegment value)
     {
         market = value;
     }
@@ -76,7 +76,7 @@ internal sealed class HistoryFile
     {
         int recordSize = SecurityRecord.RecordSize();
         MessageType fileKind = (MessageType)data[0];
-        Market fileMarket = (Market)data[1];
+        ExchangeSegment fileMarket = (ExchangeSegment)data[1];
         ushort fileSequence = BitConverter.ToUInt16(data, 2);
         // Read back as stored; nothing here compares it with the record bytes.
         ushort fileChecksum = BitConverter.ToUInt16(data, 4);

@@ -145,12 +145,12 @@ internal sealed class HistoryLoader
                     {
                         // When the header value does not parse, the session offset in minutes is
                         // converted to seconds (e.g. 330 min → 19,800 s).
-                        offsetSeconds = calendar.GetSession().OffsetMinutes() * 60;
+                        offsetSeconds = calendar.GetTradingSession().OffsetMinutes() * 60;
                     }
                     // TradeTiger always uses the session offset, whatever the header says.
                     if (string.Compare(feed, "TradeTiger", true) == 0)
                     {
-                        offsetSeconds = calendar.GetSession().OffsetMinutes() * 60;
+                        offsetSeconds = calendar.GetTradingSession().OffsetMinutes() * 60;
                     }
                     while ((line = reader.ReadLine()) != null)
                     {
@@ -209,26 +209,26 @@ internal sealed class HistoryLoader
                                 DateTime time = baseTime.AddSeconds(elapsed);
                                 // 09:15 gives minute 555. Both session bounds are inclusive.
                                 int minuteOfDay = time.Hour *60 + time.Minute;
-                                if (minuteOfDay >= calendar.GetSession().StartMinute() && minuteOfDay <= calendar.GetSession().EndMinute())
+                                if (minuteOfDay >= calendar.GetTradingSession().StartMinute() && minuteOfDay <= calendar.GetTradingSession().EndMinute())
                                 {
-                                    // Slots follow BarAggregator's layout: Low holds open, Ask
-                                    // holds low, High holds high, Bid holds close, Open holds
+                                    // Slots follow BarAggregator's layout: Bid holds open, Ask
+                                    // holds high, High holds low, Low holds close, Open holds
                                     // volume and Close is 0. The date goes in the same slots the
                                     // aggregator reads.
                                     SecurityRecord record = new SecurityRecord();
                                     record.Name(symbolName);
                                     record.Symbol(feedName);
-                                    record.Low(open);
+                                    record.Low(close);
                                     record.Session((byte)time.Day);
-                                    record.Ask(low);
+                                    record.Ask(high);
                                     record.Flags((byte)time.Hour);
-                                    record.High(high);
+                                    record.High(low);
                                     record.Lot((ushort)0);
                                     record.Sector((ushort)0);
                                     record.Category((byte)time.Minute);
                                     record.Decimals((byte)time.Month);
                                     record.Close(0f);
-                                    record.Bid(close);
+                                    record.Bid(open);
                                     record.Exchange((byte)time.Second);
                                     record.Open(volume);
                                     record.Volume((ushort)time.Year);

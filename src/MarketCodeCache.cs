@@ -700,7 +700,7 @@ internal sealed class MarketCodeCache {
 
                 // The record's setters are used as slots. Bid holds open, Ask holds high, High
                 // holds low, Low holds close, and Open holds quantity. Volume holds the year,
-                // Decimals the day and Session the month. Flags, Category and Exchange hold the
+                // Decimals the month and Session the day. Flags, Category and Exchange hold the
                 // hour, minute and second.
                 SecurityRecord candle = new SecurityRecord();
                 candle.Name(scheme_name);
@@ -711,8 +711,8 @@ internal sealed class MarketCodeCache {
                 candle.Low(fc);
                 candle.Open(qtty);
                 candle.Volume((ushort)y);
-                candle.Decimals((byte)d);
-                candle.Session((byte)m);
+                candle.Decimals((byte)m);
+                candle.Session((byte)d);
                 candle.Flags((byte)hrs);
                 candle.Category((byte)min);
                 candle.Exchange((byte)sec);

@@ -78,98 +78,7 @@ internal sealed class RecordDownloader
             SessionClient objvalu = SessionClient.ForMarket(DataProvider.MCXDirect);
             object obj = objvalu.SendRequest(MYrequest, StringResources.DecodeString(-1158672353), requestval);
 
-            string Covertedobj = null;
-
-            if (obj is string)
-                Covertedobj = obj as string;
-
-            if (obj is byte[])
-            {
-                byte[] Actprice = obj as byte[];
-                Actprice = LzmaCodec.DecompressBytes(Actprice);
-                Covertedobj = Encoding.ASCII.GetString(Actprice);
-            }
-
-            string[] newline = Covertedobj.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-
-            foreach (string line in newline)
-            {
-                if (!string.IsNullOrEmpty(line))
-                {
-                    string[] FieldObj = line.Split(',');
-
-                    if (FieldObj.Length < 7)
-                    {
-                        Diagnostics.Log(TraceCategory.General, StringResources.DecodeString(-1158656488), new object[] { line });
-                    }
-                    else
-                    {
-                        string convertDate = FieldObj[0];
-                        long ObstoTocksDate = 0;
-                        float open = -1, high = -1, low = -1, close = -1, volume = -1, OI = 0;
-
-                        if (!long.TryParse(FieldObj[1], out ObstoTocksDate))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656449), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[2], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out open))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656449), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[3], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out high))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656296), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[4], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out low))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656263), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[5], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out close))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656357), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[6], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out volume))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656325), new object[] { line });
-                        }
-                        else
-                        {
-                            if (FieldObj.Length > 7)
-                            {
-                                if (!float.TryParse(FieldObj[7], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out OI))
-                                {
-                                    FileLogger.WriteFormatted(StringResources.DecodeString(-1158656166), new object[] { line });
-                                    OI = 0;
-                                }
-                            }
-
-                            DateTime idt = new DateTime(2010, 1, 1, 0, 0, 0);
-                            // Datetime started from 1-1-2010
-                            idt = idt.AddSeconds(ObstoTocksDate);
-
-                            SecurityRecord cp = new SecurityRecord();
-                            cp.Name(convertDate.ToUpper());
-                            cp.Symbol(symbol);
-                            cp.Low(close);
-                            cp.Session((byte)idt.Day);
-                            cp.Ask(high);
-                            cp.Flags((byte)idt.Hour);
-                            cp.High(low);
-                            cp.Lot((UInt16)0);
-                            cp.Sector((UInt16)0);
-                            cp.Category((byte)idt.Minute);
-                            cp.Decimals((byte)idt.Month);
-                            cp.Close(OI);
-                            cp.Bid(open);
-                            cp.Exchange((byte)idt.Second);
-                            cp.Open(volume);
-                            cp.Volume((UInt16)idt.Year);
-                            cp.Id((uint)60);
-                            evx.Add(cp);
-                        }
-                    }
-                }
-            }
+            ReadReply(obj, symbol, evx);
         }
         catch (Exception e)
         {
@@ -239,98 +148,7 @@ internal sealed class RecordDownloader
             SessionClient objvalu = SessionClient.ForMarket(DataProvider.MCXDirect);
             object obj = objvalu.SendRequest(MYrequest, StringResources.DecodeString(-1158672353), requestval);
 
-            string Covertedobj = null;
-
-            if (obj is string)
-                Covertedobj = obj as string;
-
-            if (obj is byte[])
-            {
-                byte[] Actprice = obj as byte[];
-                Actprice = LzmaCodec.DecompressBytes(Actprice);
-                Covertedobj = Encoding.ASCII.GetString(Actprice);
-            }
-
-            string[] newline = Covertedobj.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-
-            foreach (string line in newline)
-            {
-                if (!string.IsNullOrEmpty(line))
-                {
-                    string[] FieldObj = line.Split(',');
-
-                    if (FieldObj.Length < 7)
-                    {
-                        Diagnostics.Log(TraceCategory.General, StringResources.DecodeString(-1158656488), new object[] { line });
-                    }
-                    else
-                    {
-                        string convertDate = FieldObj[0];
-                        long ObstoTocksDate = 0;
-                        float open = -1, high = -1, low = -1, close = -1, volume = -1, OI = 0;
-
-                        if (!long.TryParse(FieldObj[1], out ObstoTocksDate))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656449), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[2], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out open))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656449), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[3], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out high))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656296), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[4], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out low))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656263), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[5], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out close))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656357), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[6], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out volume))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656325), new object[] { line });
-                        }
-                        else
-                        {
-                            if (FieldObj.Length > 7)
-                            {
-                                if (!float.TryParse(FieldObj[7], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out OI))
-                                {
-                                    FileLogger.WriteFormatted(StringResources.DecodeString(-1158656166), new object[] { line });
-                                    OI = 0;
-                                }
-                            }
-
-                            DateTime idt = new DateTime(2010, 1, 1, 0, 0, 0);
-                            // Datetime started from 1-1-2010
-                            idt = idt.AddSeconds(ObstoTocksDate);
-
-                            SecurityRecord cp = new SecurityRecord();
-                            cp.Name(convertDate.ToUpper());
-                            cp.Symbol(symbol);
-                            cp.Low(close);
-                            cp.Session((byte)idt.Day);
-                            cp.Ask(high);
-                            cp.Flags((byte)idt.Hour);
-                            cp.High(low);
-                            cp.Lot((UInt16)0);
-                            cp.Sector((UInt16)0);
-                            cp.Category((byte)idt.Minute);
-                            cp.Decimals((byte)idt.Month);
-                            cp.Close(OI);
-                            cp.Bid(open);
-                            cp.Exchange((byte)idt.Second);
-                            cp.Open(volume);
-                            cp.Volume((UInt16)idt.Year);
-                            cp.Id((uint)60);
-                            evx.Add(cp);
-                        }
-                    }
-                }
-            }
+            ReadReply(obj, symbol, evx);
         }
         catch (Exception e)
         {
@@ -419,98 +237,7 @@ internal sealed class RecordDownloader
             SessionClient objvalu = SessionClient.ForMarket(DataProvider.MCXDirect);
             object obj = objvalu.SendRequest(MYrequest, StringResources.DecodeString(-1158672353), requestval);
 
-            string Covertedobj = null;
-
-            if (obj is string)
-                Covertedobj = obj as string;
-
-            if (obj is byte[])
-            {
-                byte[] Actprice = obj as byte[];
-                Actprice = LzmaCodec.DecompressBytes(Actprice);
-                Covertedobj = Encoding.ASCII.GetString(Actprice);
-            }
-
-            string[] newline = Covertedobj.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-
-            foreach (string line in newline)
-            {
-                if (!string.IsNullOrEmpty(line))
-                {
-                    string[] FieldObj = line.Split(',');
-
-                    if (FieldObj.Length < 7)
-                    {
-                        Diagnostics.Log(TraceCategory.General, StringResources.DecodeString(-1158656488), new object[] { line });
-                    }
-                    else
-                    {
-                        string convertDate = FieldObj[0];
-                        long ObstoTocksDate = 0;
-                        float open = -1, high = -1, low = -1, close = -1, volume = -1, OI = 0;
-
-                        if (!long.TryParse(FieldObj[1], out ObstoTocksDate))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656449), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[2], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out open))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656449), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[3], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out high))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656296), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[4], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out low))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656263), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[5], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out close))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656357), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[6], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out volume))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656325), new object[] { line });
-                        }
-                        else
-                        {
-                            if (FieldObj.Length > 7)
-                            {
-                                if (!float.TryParse(FieldObj[7], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out OI))
-                                {
-                                    FileLogger.WriteFormatted(StringResources.DecodeString(-1158656166), new object[] { line });
-                                    OI = 0;
-                                }
-                            }
-
-                            DateTime idt = new DateTime(2010, 1, 1, 0, 0, 0);
-                            // Datetime started from 1-1-2010
-                            idt = idt.AddSeconds(ObstoTocksDate);
-
-                            SecurityRecord cp = new SecurityRecord();
-                            cp.Name(convertDate.ToUpper());
-                            cp.Symbol(symbol);
-                            cp.Low(close);
-                            cp.Session((byte)idt.Day);
-                            cp.Ask(high);
-                            cp.Flags((byte)idt.Hour);
-                            cp.High(low);
-                            cp.Lot((UInt16)0);
-                            cp.Sector((UInt16)0);
-                            cp.Category((byte)idt.Minute);
-                            cp.Decimals((byte)idt.Month);
-                            cp.Close(OI);
-                            cp.Bid(open);
-                            cp.Exchange((byte)idt.Second);
-                            cp.Open(volume);
-                            cp.Volume((UInt16)idt.Year);
-                            cp.Id((uint)60);
-                            evx.Add(cp);
-                        }
-                    }
-                }
-            }
+            ReadReply(obj, symbol, evx);
         }
         catch (Exception e)
         {
@@ -597,98 +324,7 @@ internal sealed class RecordDownloader
             SessionClient objvalu = SessionClient.ForMarket(DataProvider.MCXDirect);
             object obj = objvalu.SendRequest(MYrequest, StringResources.DecodeString(-1158672353), requestval);
 
-            string Covertedobj = null;
-
-            if (obj is string)
-                Covertedobj = obj as string;
-
-            if (obj is byte[])
-            {
-                byte[] Actprice = obj as byte[];
-                Actprice = LzmaCodec.DecompressBytes(Actprice);
-                Covertedobj = Encoding.ASCII.GetString(Actprice);
-            }
-
-            string[] newline = Covertedobj.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-
-            foreach (string line in newline)
-            {
-                if (!string.IsNullOrEmpty(line))
-                {
-                    string[] FieldObj = line.Split(',');
-
-                    if (FieldObj.Length < 7)
-                    {
-                        Diagnostics.Log(TraceCategory.General, StringResources.DecodeString(-1158656488), new object[] { line });
-                    }
-                    else
-                    {
-                        string convertDate = FieldObj[0];
-                        long ObstoTocksDate = 0;
-                        float open = -1, high = -1, low = -1, close = -1, volume = -1, OI = 0;
-
-                        if (!long.TryParse(FieldObj[1], out ObstoTocksDate))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656449), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[2], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out open))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656449), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[3], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out high))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656296), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[4], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out low))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656263), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[5], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out close))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656357), new object[] { line });
-                        }
-                        else if (!float.TryParse(FieldObj[6], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out volume))
-                        {
-                            FileLogger.WriteFormatted(StringResources.DecodeString(-1158656325), new object[] { line });
-                        }
-                        else
-                        {
-                            if (FieldObj.Length > 7)
-                            {
-                                if (!float.TryParse(FieldObj[7], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out OI))
-                                {
-                                    FileLogger.WriteFormatted(StringResources.DecodeString(-1158656166), new object[] { line });
-                                    OI = 0;
-                                }
-                            }
-
-                            DateTime idt = new DateTime(2010, 1, 1, 0, 0, 0);
-                            // Datetime started from 1-1-2010
-                            idt = idt.AddSeconds(ObstoTocksDate);
-
-                            SecurityRecord cp = new SecurityRecord();
-                            cp.Name(convertDate.ToUpper());
-                            cp.Symbol(symbol);
-                            cp.Low(close);
-                            cp.Session((byte)idt.Day);
-                            cp.Ask(high);
-                            cp.Flags((byte)idt.Hour);
-                            cp.High(low);
-                            cp.Lot((UInt16)0);
-                            cp.Sector((UInt16)0);
-                            cp.Category((byte)idt.Minute);
-                            cp.Decimals((byte)idt.Month);
-                            cp.Close(OI);
-                            cp.Bid(open);
-                            cp.Exchange((byte)idt.Second);
-                            cp.Open(volume);
-                            cp.Volume((UInt16)idt.Year);
-                            cp.Id((uint)60);
-                            evx.Add(cp);
-                        }
-                    }
-                }
-            }
+            ReadReply(obj, symbol, evx);
         }
         catch (Exception e)
         {
@@ -696,6 +332,108 @@ internal sealed class RecordDownloader
         }
 
         return evx;
+    }
+
+    /// <summary>
+    /// Reads a reply of the history server into bars: text as it is, bytes LZMA-decoded first. Lines
+    /// are name,seconds since 2010-01-01,open,high,low,close,volume[,open interest]; shorter or
+    /// unreadable lines are logged and skipped. Exceptions go to the caller, which keeps the bars
+    /// read so far.
+    /// </summary>
+    internal static void ReadReply(object obj, string symbol, List<SecurityRecord> evx)
+    {
+        string Covertedobj = null;
+
+        if (obj is string)
+            Covertedobj = obj as string;
+
+        if (obj is byte[])
+        {
+            byte[] Actprice = obj as byte[];
+            Actprice = LzmaCodec.DecompressBytes(Actprice);
+            Covertedobj = Encoding.ASCII.GetString(Actprice);
+        }
+
+        string[] newline = Covertedobj.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+
+        foreach (string line in newline)
+        {
+            if (!string.IsNullOrEmpty(line))
+            {
+                string[] FieldObj = line.Split(',');
+
+                if (FieldObj.Length < 7)
+                {
+                    Diagnostics.Log(TraceCategory.General, StringResources.DecodeString(-1158656488), new object[] { line });
+                }
+                else
+                {
+                    string convertDate = FieldObj[0];
+                    long ObstoTocksDate = 0;
+                    float open = -1, high = -1, low = -1, close = -1, volume = -1, OI = 0;
+
+                    if (!long.TryParse(FieldObj[1], out ObstoTocksDate))
+                    {
+                        FileLogger.WriteFormatted(StringResources.DecodeString(-1158656449), new object[] { line });
+                    }
+                    else if (!float.TryParse(FieldObj[2], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out open))
+                    {
+                        FileLogger.WriteFormatted(StringResources.DecodeString(-1158656449), new object[] { line });
+                    }
+                    else if (!float.TryParse(FieldObj[3], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out high))
+                    {
+                        FileLogger.WriteFormatted(StringResources.DecodeString(-1158656296), new object[] { line });
+                    }
+                    else if (!float.TryParse(FieldObj[4], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out low))
+                    {
+                        FileLogger.WriteFormatted(StringResources.DecodeString(-1158656263), new object[] { line });
+                    }
+                    else if (!float.TryParse(FieldObj[5], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out close))
+                    {
+                        FileLogger.WriteFormatted(StringResources.DecodeString(-1158656357), new object[] { line });
+                    }
+                    else if (!float.TryParse(FieldObj[6], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out volume))
+                    {
+                        FileLogger.WriteFormatted(StringResources.DecodeString(-1158656325), new object[] { line });
+                    }
+                    else
+                    {
+                        if (FieldObj.Length > 7)
+                        {
+                            if (!float.TryParse(FieldObj[7], NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringResources.DecodeString(-1158611143)), out OI))
+                            {
+                                FileLogger.WriteFormatted(StringResources.DecodeString(-1158656166), new object[] { line });
+                                OI = 0;
+                            }
+                        }
+
+                        DateTime idt = new DateTime(2010, 1, 1, 0, 0, 0);
+                        // Datetime started from 1-1-2010
+                        idt = idt.AddSeconds(ObstoTocksDate);
+
+                        SecurityRecord cp = new SecurityRecord();
+                        cp.Name(convertDate.ToUpper());
+                        cp.Symbol(symbol);
+                        cp.Low(close);
+                        cp.Session((byte)idt.Day);
+                        cp.Ask(high);
+                        cp.Flags((byte)idt.Hour);
+                        cp.High(low);
+                        cp.Lot((UInt16)0);
+                        cp.Sector((UInt16)0);
+                        cp.Category((byte)idt.Minute);
+                        cp.Decimals((byte)idt.Month);
+                        cp.Close(OI);
+                        cp.Bid(open);
+                        cp.Exchange((byte)idt.Second);
+                        cp.Open(volume);
+                        cp.Volume((UInt16)idt.Year);
+                        cp.Id((uint)60);
+                        evx.Add(cp);
+                    }
+                }
+            }
+        }
     }
 
     public static long ToEpochUnits(DateTime Date)
