@@ -6,6 +6,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using LordaTia;
 
 internal sealed class MainForm : Form, AppController, ICommandRouter
 {
