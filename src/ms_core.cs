@@ -145,13 +145,8 @@ internal sealed class UsageRegistry
     {
         if (_filepath != null) return _filepath;
 
-        string executingPath = IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+        string executingPath = IO.Path.GetDirectoryName(PathNormalizer.GetCurrentModuleLocation());
         _filepath = IO.Path.Combine(executingPath, "MSL---DO---NOT---DELETE---.xml");
-
-        // This is for local .NET, file path starts with file://
-        // This causes error in reading file using XmlDocument.Load
-        if (_filepath.ToLower().StartsWith(@"file:\"))
-            _filepath = _filepath.Substring(6);
 
         return _filepath;
     }
@@ -292,6 +287,9 @@ internal sealed class UsageRegistry
 
     internal static void ClearEntries()
     {
+        if (_boards == null)
+            BoardList();
+
         _boards.Clear();
         SaveBoardList(_boards);
 
