@@ -396,7 +396,7 @@ internal sealed class HistoricalDataCache : EventReporter
                         // null.
                         if (string.Compare(feed, StringResources.DecodeString(-1158654710), true) == 0)
                         {
-                            Calendar calendar = CalendarFactory.btx(StringResources.DecodeString(-1158654710));
+                            Calendar calendar = CalendarFactory.GetCalendar(StringResources.DecodeString(-1158654710));
                             string contractSymbol = null;
                             string baseSymbol = null;
                             symbol = SymbolLookup.MapFromDisplay(symbol);
@@ -603,7 +603,7 @@ internal sealed class HistoricalDataCache : EventReporter
 
                         if (string.Compare(feed, StringResources.DecodeString(-1158658704), true) == 0)
                         {
-                            Calendar indexCalendar = CalendarFactory.btx(StringResources.DecodeString(-1158658704));
+                            Calendar indexCalendar = CalendarFactory.GetCalendar(StringResources.DecodeString(-1158658704));
                             symbol = SymbolLookup.MapFromDisplay(symbol);
                             string code = null;
                             Hashtable labels = MarketCodeCache.GetLabels();
@@ -656,7 +656,7 @@ internal sealed class HistoricalDataCache : EventReporter
 
                         if (string.Compare(feed, StringResources.DecodeString(-1158645583), true) == 0)
                         {
-                            Calendar cryptoCalendar = CalendarFactory.btx(StringResources.DecodeString(-1158645583));
+                            Calendar cryptoCalendar = CalendarFactory.GetCalendar(StringResources.DecodeString(-1158645583));
                             symbol = SymbolLookup.MapFromDisplay(symbol);
                             symbol = StringResources.DecodeString(-1158645583) + symbol;
                             bool weekend = false;
@@ -681,7 +681,7 @@ internal sealed class HistoricalDataCache : EventReporter
 
                         if (string.Compare(feed, StringResources.DecodeString(-1158656139), true) == 0)
                         {
-                            Calendar forexCalendar = CalendarFactory.btx(StringResources.DecodeString(-1158656139));
+                            Calendar forexCalendar = CalendarFactory.GetCalendar(StringResources.DecodeString(-1158656139));
                             symbol = SymbolLookup.MapFromDisplay(symbol);
                             symbol = feed + symbol;
                             bool weekend = false;
@@ -708,7 +708,7 @@ internal sealed class HistoricalDataCache : EventReporter
 
                         if (string.Compare(feed, StringResources.DecodeString(-1158647190), true) == 0)
                         {
-                            Calendar fundCalendar = CalendarFactory.btx(StringResources.DecodeString(-1158647190));
+                            Calendar fundCalendar = CalendarFactory.GetCalendar(StringResources.DecodeString(-1158647190));
                             symbol = SymbolLookup.MapFromDisplay(symbol);
                             symbol = feed + symbol;
                             if (days > 1)

@@ -145,12 +145,12 @@ internal sealed class HistoryLoader
                     {
                         // When the header value does not parse, the session offset in minutes is
                         // converted to seconds (e.g. 330 min → 19,800 s).
-                        offsetSeconds = calendar.GetSession().OffsetMinutes() * 60;
+                        offsetSeconds = calendar.GetTradingSession().OffsetMinutes() * 60;
                     }
                     // TradeTiger always uses the session offset, whatever the header says.
                     if (string.Compare(feed, "TradeTiger", true) == 0)
                     {
-                        offsetSeconds = calendar.GetSession().OffsetMinutes() * 60;
+                        offsetSeconds = calendar.GetTradingSession().OffsetMinutes() * 60;
                     }
                     while ((line = reader.ReadLine()) != null)
                     {
@@ -209,7 +209,7 @@ internal sealed class HistoryLoader
                                 DateTime time = baseTime.AddSeconds(elapsed);
                                 // 09:15 gives minute 555. Both session bounds are inclusive.
                                 int minuteOfDay = time.Hour *60 + time.Minute;
-                                if (minuteOfDay >= calendar.GetSession().StartMinute() && minuteOfDay <= calendar.GetSession().EndMinute())
+                                if (minuteOfDay >= calendar.GetTradingSession().StartMinute() && minuteOfDay <= calendar.GetTradingSession().EndMinute())
                                 {
                                     // Slots follow BarAggregator's layout: Low holds open, Ask
                                     // holds low, High holds high, Bid holds close, Open holds

@@ -193,8 +193,8 @@ internal sealed class QuoteRequestHandler : EventReporter
 		}
 		else
 		{
-			Calendar calendar = CalendarFactory.Create(entry.GetValue());
-			DateTime dateTime = calendar.ConvertTime(DateTime.Now);
+			Calendar calendar = CalendarFactory.GetCalendar(entry.GetValue());
+			DateTime dateTime = calendar.GetTradingDateBasedonTime(DateTime.Now);
 			// Time is checked in the entry's calendar. Weekends and hours before 09:00 are
 			// rejected; there is no closing-hour check.
 			if (dateTime.DayOfWeek == DayOfWeek.Saturday || dateTime.DayOfWeek == DayOfWeek.Sunday || dateTime.Hour < 9)

@@ -38,7 +38,7 @@ internal sealed class ScheduleFetcher
         DateTime lastDateTimeLine = new DateTime(2000, 1, 1);
 
 
-        Calendar calendar = CalendarFactory.GetSymbolCharacteristic(file);
+        Calendar calendar = CalendarFactory.GetCalendar(file);
         // This timestamp is placed into the request line below.
         long perfLongStart = Clock.UnixMilliseconds();
 

@@ -325,7 +325,7 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
         foreach (TickerInfo item in savedWatchlist)
         {
             calendarState = false;
-            Calendar feed = CalendarFactory.btx(item.GetDescription());
+            Calendar feed = CalendarFactory.GetCalendar(item.GetDescription());
             if (feed != null)
             {
                 calendarState = feed.fkb();

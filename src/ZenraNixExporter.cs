@@ -1184,8 +1184,8 @@ sealed class ZenraNixExporter : IDisposable
                     // its name arguments.
                     calendar = CalendarFactory.GetCalendar(extendedName);
 
-                    si1 = calendar.GetSession().GetStart();
-                    si2 = calendar.GetSession().GetEnd();
+                    si1 = calendar.GetTradingSession().StartMinute();
+                    si2 = calendar.GetTradingSession().EndMinute();
 
                     // The session bounds are split as minutes into hours and minutes and written
                     // as HHmm. For example, 570 gives 9 and 30, "0930", and 930.
