@@ -1,18 +1,17 @@
 /// <summary>
-/// The folder of the equity tick files the backfill page sends from, kept with the user's settings.
+/// The equity tickers folder (ImportPanel).
+/// Kept in the settings file under Config/TickersPath, empty until one is saved.
 /// </summary>
-internal static class CacheItemStore
+internal sealed class CacheItemStore : XmlConfigStore2
 {
-    private const string ValueName = "EquityTickFolder";
-
     internal static string GetActiveName()
     {
-        object value = CredentialStore.LoadValue(ValueName);
-        return (value == null) ? string.Empty : value.ToString();
+        string[] values = ReadAttributeValues("Config", "TickersPath", new string[] { "Value" });
+        return (values.Length == 0 || values[0] == null) ? string.Empty : values[0];
     }
 
-    internal static void SetActiveName(string folder)
+    internal static void SetActiveName(string value)
     {
-        CredentialStore.SaveValue(ValueName, folder ?? string.Empty);
+        WriteAttributeValues("Config", "TickersPath", new string[] { "Value" }, new string[] { value });
     }
 }

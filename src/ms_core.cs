@@ -145,13 +145,8 @@ internal sealed class UsageRegistry
     {
         if (_filepath != null) return _filepath;
 
-        string executingPath = IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+        string executingPath = IO.Path.GetDirectoryName(PathNormalizer.GetCurrentModuleLocation());
         _filepath = IO.Path.Combine(executingPath, "MSL---DO---NOT---DELETE---.xml");
-
-        // This is for local .NET, file path starts with file://
-        // This causes error in reading file using XmlDocument.Load
-        if (_filepath.ToLower().StartsWith(@"file:\"))
-            _filepath = _filepath.Substring(6);
 
         return _filepath;
     }
@@ -292,6 +287,9 @@ internal sealed class UsageRegistry
 
     internal static void ClearEntries()
     {
+        if (_boards == null)
+            BoardList();
+
         _boards.Clear();
         SaveBoardList(_boards);
 
@@ -796,7 +794,7 @@ internal sealed class QuoteCache : EventReporter
             if (startTimewmrt[kv.GetCode()] == null)
             {
                 orgStartTime = new DateTime(data.GetEndTicks() * _metaTicksIn60Secs);
-                frm = CalendarFactory.ToTradingContract(kv.GetCode());
+                frm = CalendarFactory.GetCalendar(kv.GetCode());
 
                 if (frm == null)
                 {
@@ -856,7 +854,7 @@ internal sealed class QuoteCache : EventReporter
             {
                 orgTime = new DateTime(data.GetEndTicks() * _metaTicksIn60Secs);
 
-                dateHolder = CalendarFactory.ToTradingContract(kv.GetCode());
+                dateHolder = CalendarFactory.GetCalendar(kv.GetCode());
                 lastTickTime = dateHolder.GetTradingDateBasedonTime(orgTime);
 
                 tickTimes[kv.GetCode()] = lastTickTime;
