@@ -159,7 +159,7 @@ internal sealed class ConfigXml : XmlSettingsStore
     /// </summary>
     internal static List<string> GetListByKind(DataProvider provider)
     {
-        return GetList(GetSegment(provider));
+        return GetList(KeyFactory.GetSegment(provider));
     }
 
     /// <summary>
@@ -212,32 +212,6 @@ internal sealed class ConfigXml : XmlSettingsStore
             }
         }
         return map;
-    }
-
-    private static ExchangeSegment GetSegment(DataProvider provider)
-    {
-        switch (provider)
-        {
-            case DataProvider.MCXDirect:
-                return ExchangeSegment.COMMODITY;
-            case DataProvider.FnODirect:
-                return ExchangeSegment.FNO;
-            case DataProvider.CurrencyDer:
-                return ExchangeSegment.CD;
-            case DataProvider.NCDEXDirect:
-                return ExchangeSegment.NCDEX;
-            case DataProvider.Equity:
-                return ExchangeSegment.EQUITY;
-            case DataProvider.Forex:
-                return ExchangeSegment.FX;
-            case DataProvider.Yahoo:
-                return ExchangeSegment.WO;
-            case DataProvider.Combo:
-                return ExchangeSegment.Combo;
-            case DataProvider.ComboType2:
-                return ExchangeSegment.ComboType2;
-        }
-        return ExchangeSegment.INVALID;
     }
 
     /// <summary>
