@@ -363,9 +363,10 @@ sealed class ZenraNixExporter : IDisposable
                         {
                             //if not finished symbol yet, open it
 
-                            symbol = quote.GetId();
-                            // Ids are cut to their first 14 characters before any lookup. Two ids
-                            // that share those 14 characters therefore write to the same security.
+                            symbol = quote.GetSymbol();
+                            // Symbols are cut to their first 14 characters before any lookup. Two
+                            // symbols that share those 14 characters therefore write to the same
+                            // security.
                             if (symbol.Length > 14)
                             {
                                 symbol = symbol.Substring(0, 14);
@@ -398,50 +399,50 @@ sealed class ZenraNixExporter : IDisposable
                                         EnsureSecurity(symbol, quote.GetName(), _interval, true);
                                     }
 
-                                    // When the moment count has not changed since the last write,
-                                    // the last record is overwritten in place instead of a new one
-                                    // being appended.
-                                    if (quote.GetOldCount() == quote.CountMoments())
+                                    // When the bar's time has not changed since the last write, the
+                                    // last record is overwritten in place instead of a new one being
+                                    // appended.
+                                    if (quote.GetFirstTicks() == quote.GetLastTicks())
                                     {
                                         _mlWriter1.ChangeLastPriceRecord(
-                                            quote.GetDateYear(),
-                                            quote.GetTimeMinutes(),
-                                            (float)quote.GetOpenPrice(),
-                                            (float)quote.GetMaxPrice(),
-                                            (float)quote.GetMinPrice(),
-                                            (float)quote.GetLastPrice(),
+                                            quote.GetDate(),
+                                            quote.GetTime(),
+                                            (float)quote.GetOpen(),
+                                            (float)quote.GetHigh(),
+                                            (float)quote.GetLow(),
+                                            (float)quote.GetClose(),
                                             (float)quote.GetVolume(),
-                                            quote.GetOpenInt()
+                                            quote.GetAverage()
                                             );
                                     }
                                     else
                                     {
-                                        // For an item marked NewlyCreated, any record already at
-                                        // the same date and time is deleted first so the append
-                                        // does not leave two. A failing delete is ignored.
-                                        if (quote.GetOldCount() == IntradayItem.NewlyCreated)
+                                        // For an item never written (DefaultTicks), any record
+                                        // already at the same date and time is deleted first so the
+                                        // append does not leave two. A failing delete is ignored.
+                                        if (quote.GetFirstTicks() == IntradayItem.DefaultTicks)
                                         {
                                             try
                                             {
-                                                _mlWriter1.DeleteIntradaySecRecord(quote.GetDateYear(), quote.GetTimeMinutes());
+                                                _mlWriter1.DeleteIntradaySecRecord(quote.GetDate(), quote.GetTime());
                                             }
                                             catch
                                             {
                                             }
                                         }
                                         _mlWriter1.AppendIntradayDataRec(
-                                            quote.GetDateYear(),
-                                            quote.GetTimeMinutes(),
-                                            (float)quote.GetOpenPrice(),
-                                            (float)quote.GetMaxPrice(),
-                                            (float)quote.GetMinPrice(),
-                                            (float)quote.GetLastPrice(),
+                                            quote.GetDate(),
+                                            quote.GetTime(),
+                                            (float)quote.GetOpen(),
+                                            (float)quote.GetHigh(),
+                                            (float)quote.GetLow(),
+                                            (float)quote.GetClose(),
                                             (float)quote.GetVolume(),
-                                            quote.GetOpenInt()
+                                            quote.GetAverage()
                                             );
-                                        // Storing the count sends the next call with an unchanged
-                                        // count to the ChangeLastPriceRecord branch.
-                                        quote.SetOldCount(quote.CountMoments());
+                                        // Storing the time sends the next call with an unchanged
+                                        // time to the ChangeLastPriceRecord branch.
+                                        quote.SetFirstTicks(quote.GetLastTicks());
                                     }
                                 }
                                 catch (Exception ex)

@@ -24,6 +24,7 @@ namespace METALIBLib
     /// </summary>
     public enum PERIODICITY
     {
-        INTRADAY
+        INTRADAY,
+        DAILY
     }
 }

@@ -2,7 +2,8 @@
 // (a charting program's data folder writer), which can't be had here. Only the members the
 // program calls. A data directory is kept as plain text files, so an export can be read back:
 //   securities.txt  the list of securities, one a line, tab-separated: file number, symbol, name,
-//                   periodicity, interval, session start and stop (HHmm);
+//                   periodicity, interval, session start and stop (HHmm), the last three
+//                   empty for a DAILY security;
 //   F<number>.txt   one per security, one record a line, comma-separated in invariant culture:
 //                   date (yyyyMMdd), time (HHmm), open, high, low, close, volume, open interest.
 // A security's records are read when it is opened and written when it is closed (CloseSecurity,
@@ -80,13 +81,34 @@ namespace METALIBLib
             {
                 throw new COMException("Security exists: " + symbol + " " + interval);
             }
-            string[][] list = ReadList();
-            int number = list.Length == 0 ? 1 : list.Max(e => int.Parse(e[0], CultureInfo.InvariantCulture)) + 1;
-            string line = string.Join("\t", number.ToString(CultureInfo.InvariantCulture), symbol, name, PERIODICITY.INTRADAY.ToString(), interval.ToString(),
+            AddSecurity(symbol, name, PERIODICITY.INTRADAY, interval.ToString(),
                 startTime.ToString("0000", CultureInfo.InvariantCulture), stopTime.ToString("0000", CultureInfo.InvariantCulture));
-            File.AppendAllLines(Path.Combine(directory, ListFileName), new[] { line });
-            File.WriteAllText(Path.Combine(directory, "F" + number.ToString(CultureInfo.InvariantCulture) + ".txt"), string.Empty);
-            OpenSecurity(number.ToString(CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// Adds a security of a periodicity without interval or session (DAILY) to the list and
+        /// leaves it open for its records.
+        /// </summary>
+        public virtual void AppendSecurity(string symbol, string name, PERIODICITY periodicity)
+        {
+            if (ReadList().Any(e => string.Equals(e[1], symbol, StringComparison.OrdinalIgnoreCase) && e[3] == periodicity.ToString()))
+            {
+                throw new COMException("Security exists: " + symbol + " " + periodicity);
+            }
+            AddSecurity(symbol, name, periodicity, string.Empty, string.Empty, string.Empty);
+        }
+
+        /// <summary>
+        /// Opens the first security of the list with that symbol.
+        /// </summary>
+        public virtual void OpenSecurityBySymbol(string symbol)
+        {
+            string[] entry = ReadList().FirstOrDefault(e => string.Equals(e[1], symbol, StringComparison.OrdinalIgnoreCase));
+            if (entry == null)
+            {
+                throw new COMException("No security " + symbol);
+            }
+            OpenSecurity(entry[0]);
         }
 
         public virtual void CloseSecurity()
@@ -101,6 +123,12 @@ namespace METALIBLib
         }
 
         public virtual void AppendIntradayDataRec(int date, int time, float open, float high, float low, float close, float volume, float openInterest)
+        {
+            RequireSecurity();
+            records.Add(new Record(date, time, open, high, low, close, volume, openInterest));
+        }
+
+        public virtual void AppendDataRec(int date, int time, float open, float high, float low, float close, float volume, float openInterest)
         {
             RequireSecurity();
             records.Add(new Record(date, time, open, high, low, close, volume, openInterest));
@@ -197,6 +225,16 @@ namespace METALIBLib
         /// </summary>
         public virtual void UpdateChart()
         {
+        }
+
+        private void AddSecurity(string symbol, string name, PERIODICITY periodicity, string interval, string startTime, string stopTime)
+        {
+            string[][] list = ReadList();
+            int number = list.Length == 0 ? 1 : list.Max(e => int.Parse(e[0], CultureInfo.InvariantCulture)) + 1;
+            string line = string.Join("\t", number.ToString(CultureInfo.InvariantCulture), symbol, name, periodicity.ToString(), interval, startTime, stopTime);
+            File.AppendAllLines(Path.Combine(directory, ListFileName), new[] { line });
+            File.WriteAllText(Path.Combine(directory, "F" + number.ToString(CultureInfo.InvariantCulture) + ".txt"), string.Empty);
+            OpenSecurity(number.ToString(CultureInfo.InvariantCulture));
         }
 
         private void OpenSecurity(string number)
