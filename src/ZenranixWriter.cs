@@ -40,12 +40,14 @@ internal sealed class ZenranixWriter : IDisposable
         {
             string[] fields = line.Split(',');
             string[] dateParts = (fields.Length >= 8) ? fields[2].Trim().Split(dateSeparator, StringSplitOptions.None) : new string[0];
-            int month, day, year;
-            float open, high, low, close, volume, openInterest = 0;
-            if (dateParts.Length != 3 || !int.TryParse(dateParts[0], out month) || !int.TryParse(dateParts[1], out day) || !int.TryParse(dateParts[2], out year)
-                || !float.TryParse(fields[3], out open) || !float.TryParse(fields[4], out high) || !float.TryParse(fields[5], out low)
-                || !float.TryParse(fields[6], out close) || !float.TryParse(fields[7], out volume)
-                || (fields.Length > 8 && !float.TryParse(fields[8], out openInterest)))
+            int month = 0, day = 0, year = 0;
+            float open = 0, high = 0, low = 0, close = 0, volume = 0, openInterest = 0;
+            bool parsed = dateParts.Length == 3
+                && int.TryParse(dateParts[0], out month) && int.TryParse(dateParts[1], out day) && int.TryParse(dateParts[2], out year)
+                && float.TryParse(fields[3], out open) && float.TryParse(fields[4], out high) && float.TryParse(fields[5], out low)
+                && float.TryParse(fields[6], out close) && float.TryParse(fields[7], out volume)
+                && (fields.Length == 8 || float.TryParse(fields[8], out openInterest));
+            if (!parsed)
             {
                 Diagnostics.Log(TraceCategory.Warning, "Zenranix import skips line {0}", new object[] { line });
                 continue;
