@@ -2,10 +2,29 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using Xunit;
 
 public class ExportTests
 {
+    private sealed class LogController : ClientFormBase
+    {
+        public readonly List<string> Lines = new List<string>();
+
+        public override object Dispatch(UiLayer layer, int code, object sender, object data)
+        {
+            if (layer == UiLayer.ConsoleLog)
+            {
+                Lines.Add(data.ToString());
+            }
+            return null;
+        }
+    }
+
+    private static string S(int id)
+    {
+        return StringResources.DecodeString(id);
+    }
     private static string NewFolder()
     {
         string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -89,5 +108,55 @@ public class ExportTests
         Assert.Equal(new[] { 10.0, 11, 13, 14 }, bars.Select(b => b.GetClose()));
         Assert.Equal(new[] { 400.0, 500, 600, 700 }, bars.Select(b => b.GetVolume()));
         Assert.Equal(new[] { 12.0, 15, 11 }, new[] { bars[2].GetOpen(), bars[2].GetHigh(), bars[2].GetLow() });
+    }
+
+    /// <summary>
+    /// A stored entry whose scope is the third charting target (the standard CSV folder), with
+    /// one feed of its market in the settings: the day page the exporter downloads is fed from a
+    /// local file (WebClient reads an address that is no URI as a path), written in the page's
+    /// own tag and month names. Each row becomes the program's day line, which the standard CSV
+    /// folder keeps per symbol; under the string stand-in that line is the format's token.
+    /// </summary>
+    [Fact]
+    public void StoredEntryDownloadFedWithALocalPageWritesItsRecordsForTheChosenProgram()
+    {
+        string folder = NewFolder();
+        string market = S(-1158658742);
+        XmlDocument original = XmlSettingsStore.LoadDocument();
+        XmlDocument settings = XmlSettingsStore.LoadDocument();
+        XmlNode channel = settings.DocumentElement.SelectSingleNode("WorldChannel")
+            ?? settings.DocumentElement.AppendChild(settings.CreateElement("WorldChannel"));
+        XmlElement security = settings.CreateElement("Security");
+        security.SetAttribute("Exchange", "ABC");
+        channel.AppendChild(settings.CreateElement(market)).AppendChild(settings.CreateElement("Securities")).AppendChild(security);
+        XmlSettingsStore.SaveDocument(settings);
+
+        string block = S(-1158661830), row = S(-1158661850), cell = S(-1158661675);
+        Func<string[], string> rowOf = cells => "<" + row + ">" + string.Concat(cells.Select(c => "<" + cell + ">" + c + "</" + cell + ">")) + "</" + row + ">";
+        string page = string.Concat(Enumerable.Repeat("<" + block + ">", 4))
+            + rowOf(new[] { "Date", "Open", "High", "Low", "Close" })
+            + rowOf(new[] { "7 " + S(-1158660249), "10", "12", "9", "11" })
+            + rowOf(new[] { "8 " + S(-1158660249), "11", "13", "10", "12" })
+            + "</" + block + ">";
+        string workingFolder = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = folder;
+        File.WriteAllText(S(-1158667919), page);
+
+        StoredEntry entry = new StoredEntry();
+        entry.SetScope(S(-1158645471));
+        LogController controller = new LogController();
+        try
+        {
+            new ScheduleExporter(controller).ExportSchedule(new DateTime(2024, 3, 7), new DateTime(2024, 3, 7), Path.Combine(folder, "eod"), entry);
+        }
+        finally
+        {
+            Environment.CurrentDirectory = workingFolder;
+            XmlSettingsStore.SaveDocument(original);
+        }
+
+        Assert.Contains(S(-1158661512) + "ABC" + S(-1158661522) + "2", controller.Lines);
+        Assert.Equal(new[] { S(-1158645971) }, DataLoader.GetSymbols(Path.Combine(folder, "eod"), market));
+        Assert.Equal(new[] { S(-1158645971), S(-1158645971) }, File.ReadAllLines(Path.Combine(folder, "eod", market, S(-1158645971) + ".csv")));
     }
 }
