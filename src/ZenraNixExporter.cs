@@ -364,8 +364,9 @@ sealed class ZenraNixExporter : IDisposable
                             //if not finished symbol yet, open it
 
                             symbol = quote.GetSymbol();
-                            // Ids are cut to their first 14 characters before any lookup. Two ids
-                            // that share those 14 characters therefore write to the same security.
+                            // Symbols are cut to their first 14 characters before any lookup. Two
+                            // symbols that share those 14 characters therefore write to the same
+                            // security.
                             if (symbol.Length > 14)
                             {
                                 symbol = symbol.Substring(0, 14);
@@ -398,9 +399,9 @@ sealed class ZenraNixExporter : IDisposable
                                         EnsureSecurity(symbol, quote.GetName(), _interval, true);
                                     }
 
-                                    // When the last tick time has not changed since the last write,
-                                    // the last record is overwritten in place instead of a new one
-                                    // being appended.
+                                    // When the bar's time has not changed since the last write, the
+                                    // last record is overwritten in place instead of a new one being
+                                    // appended.
                                     if (quote.GetFirstTicks() == quote.GetLastTicks())
                                     {
                                         _mlWriter1.ChangeLastPriceRecord(
@@ -416,7 +417,7 @@ sealed class ZenraNixExporter : IDisposable
                                     }
                                     else
                                     {
-                                        // For an item never written (still at DefaultTicks), any record
+                                        // For an item never written (DefaultTicks), any record
                                         // already at the same date and time is deleted first so the
                                         // append does not leave two. A failing delete is ignored.
                                         if (quote.GetFirstTicks() == IntradayItem.DefaultTicks)
@@ -439,7 +440,7 @@ sealed class ZenraNixExporter : IDisposable
                                             (float)quote.GetVolume(),
                                             quote.GetAverage()
                                             );
-                                        // Storing the tick time sends the next call with an unchanged
+                                        // Storing the time sends the next call with an unchanged
                                         // time to the ChangeLastPriceRecord branch.
                                         quote.SetFirstTicks(quote.GetLastTicks());
                                     }
