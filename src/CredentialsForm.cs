@@ -202,10 +202,14 @@ internal sealed class CredentialsForm : ClientFormBase
         object result = null;
         switch (action)
         {
-            // Action 5 refills the fields from the store; every other action does nothing and
-            // returns null.
+            // Action 5 refills the fields from the store. Action 4 is the settings dialog's
+            // validate, whose answer it casts to bool: this page saves through its own button, so
+            // it never holds the dialog back. Every other action does nothing and returns null.
             case 5:
                 this.LoadCredentials();
+                break;
+            case 4:
+                result = true;
                 break;
         }
         return result;

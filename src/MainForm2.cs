@@ -24,8 +24,8 @@ public sealed class MainForm2 : Form, AppController
     {
         InitializeComponent();
 
-        // The wizard starts with a single StartPanel. The list changes only through SET_SESSIONS.
-        StartPanel Session = new StartPanel(this);
+        // The wizard starts with a single WizardPanel. The list changes only through SET_SESSIONS.
+        WizardPanel Session = new WizardPanel(this);
 
         uiSessions.Add(Session);
         activeSessionNumber = 1;

@@ -32,6 +32,26 @@ internal sealed partial class SettingsDialog : Form, AppController
     this.TopMost = true;
   }
 
+  public SettingsDialog(SettingsPage page)
+    : this(page, null)
+  {
+  }
+
+  /// <summary>
+  /// A dialog of the one page that the SettingsPage names; arg goes to the symbol-mapping page.
+  /// The same OK/Apply/Cancel protocol runs over that page alone.
+  /// </summary>
+  public SettingsDialog(SettingsPage page, object arg)
+  {
+    this.InitializeComponent();
+    this.AddTab(page, arg);
+    this.isModified = false;
+    if (!CredentialStore.LoadToggleFive())
+      return;
+    this.TopLevel = true;
+    this.TopMost = true;
+  }
+
   /// <summary>
   /// Only UIInternal messages are handled; any other layer gets null.
   /// </summary>
@@ -72,24 +92,24 @@ internal sealed partial class SettingsDialog : Form, AppController
     CommandTab startupTab = new CommandTab(";oc", startupPanel);
     this.tabControl.TabPages.Add(startupTab);
     this.tabs.Add(startupTab);
-    ConnectionSettingsPanel connectionPanel = new ConnectionSettingsPanel(this);
+    ConfigPanel connectionPanel = new ConfigPanel(this);
     CommandTab connectionTab = new CommandTab(";nt", connectionPanel);
     this.tabControl.TabPages.Add(connectionTab);
     this.tabs.Add(connectionTab);
-    CredentialsPanel credentialsPanel = new CredentialsPanel(this);
+    CredentialsForm credentialsPanel = new CredentialsForm(this);
     CommandTab credentialsTab = new CommandTab(";oa", credentialsPanel);
     this.tabControl.TabPages.Add(credentialsTab);
     this.tabs.Add(credentialsTab);
-    AlertTab alertPanel = new AlertTab(this);
+    ConfigPanel alertPanel = new ConfigPanel(this);
     CommandTab alertTab = new CommandTab(";oe", alertPanel);
     this.tabControl.TabPages.Add(alertTab);
     this.tabs.Add(alertTab);
     XmlSettingsStore.ReadCurrentName();
-    ExportTab exportPanel = new ExportTab(this);
+    SettingsPanel exportPanel = new SettingsPanel(this);
     CommandTab exportTab = new CommandTab(";oi", exportPanel);
     this.tabControl.TabPages.Add(exportTab);
     this.tabs.Add(exportTab);
-    TraderLauncherForm launcherPanel = new TraderLauncherForm(this);
+    ConfigPanel launcherPanel = new ConfigPanel(this);
     CommandTab launcherTab = new CommandTab(";zs", launcherPanel);
     this.tabControl.TabPages.Add(launcherTab);
     this.tabs.Add(launcherTab);
@@ -97,6 +117,67 @@ internal sealed partial class SettingsDialog : Form, AppController
     CommandTab pathTab = new CommandTab(";z?", pathPanel);
     this.tabControl.TabPages.Add(pathTab);
     this.tabs.Add(pathTab);
+  }
+
+  /// <summary>
+  /// The market pages pick the symbols of one provider; the charting pages are SettingsPanel
+  /// narrowed to the group whose name SettingsPanel compares; YahooRelogin is the account page,
+  /// which saves through its own button.
+  /// </summary>
+  private void AddTab(SettingsPage page, object arg)
+  {
+    ClientFormBase panel = null;
+    switch (page)
+    {
+      case SettingsPage.Equity:
+        panel = new SymbolSelectionForm2(this, DataProvider.Equity);
+        break;
+      case SettingsPage.FX:
+        panel = new SymbolSelectionForm2(this, DataProvider.Forex);
+        break;
+      case SettingsPage.WO:
+        panel = new SymbolSelectionForm2(this, DataProvider.Yahoo);
+        break;
+      case SettingsPage.MCXDirect:
+        panel = new SymbolSelectionForm2(this, DataProvider.MCXDirect);
+        break;
+      case SettingsPage.FnODirect:
+        panel = new SymbolSelectionForm2(this, DataProvider.FnODirect);
+        break;
+      case SettingsPage.NCDEXDirect:
+        panel = new SymbolSelectionForm2(this, DataProvider.NCDEXDirect);
+        break;
+      case SettingsPage.CurDerDirect:
+        panel = new SymbolSelectionForm2(this, DataProvider.CurrencyDer);
+        break;
+      case SettingsPage.ChartingSWZenranix:
+        panel = new SettingsPanel(this, StringResources.DecodeString(-1158645711));
+        break;
+      case SettingsPage.ChartingSWNinjaTrader:
+        panel = new SettingsPanel(this, StringResources.DecodeString(-1158645737));
+        break;
+      case SettingsPage.ChartingSWDroidTrader:
+        panel = new SettingsPanel(this, StringResources.DecodeString(-1158645471));
+        break;
+      // The database folder and program file of this group are what ComWorker and
+      // DesktopAutomation start and automate.
+      case SettingsPage.ChartingSWAmibrokerTickDB:
+        panel = new SettingsPanel(this, StringResources.DecodeString(-1158641525));
+        break;
+      // The account group's folder and toggle are where DataFeedManager keeps the history files.
+      case SettingsPage.ChartingSWMetaTrader:
+        panel = new SettingsPanel(this, StringResources.DecodeString(-1158592766));
+        break;
+      case SettingsPage.SymbolMappingSetting:
+        panel = new PairEditorControl(this, arg);
+        break;
+      case SettingsPage.YahooRelogin:
+        panel = new CredentialsForm(this);
+        break;
+    }
+    CommandTab tab = new CommandTab(page.ToString(), panel);
+    this.tabControl.TabPages.Add(tab);
+    this.tabs.Add(tab);
   }
 
   private object OnSettingChanged(object sender, object args)

@@ -1481,7 +1481,8 @@ internal sealed class SettingsPanel : ClientFormBase
         if (ofd.ShowDialog() == DialogResult.OK)
         {
             string tmpPath = ofd.SelectedPath;
-            if (!Directory.Exists(tmpPath))
+            // A folder without the helper file is taken only after the user confirms it.
+            if (Directory.Exists(tmpPath))
             {
                 string tmpFile = Path.Combine(tmpPath, StringResources.DecodeString(-1158597826));
                 if (!File.Exists(tmpFile) && MessageBox.Show(tmpPath + StringResources.DecodeString(-1158597677), StringResources.DecodeString(-1158642729), MessageBoxButtons.YesNo) == DialogResult.No)

@@ -164,11 +164,11 @@ internal sealed class SymbolSelectionForm2 : ClientFormBase
             available = MessageBus.Dispatch( UiLayer.GetAvailableSymbolList, 6, this, null ) as List<string>;
         }
 
-        // Only the first string is used, split on commas. Empty pieces are skipped, so "A,,B,"
-        // yields A and B.
+        // Only the first string is used, split on '|', the separator the feed client joins the
+        // symbols with. Empty pieces are skipped, so "A||B|" yields A and B.
         if( available != null && available.Count > 0 && available[0] != null )
         {
-            string[] symbols = available[0].Split( new char[] { ',' } );
+            string[] symbols = available[0].Split( new char[] { '|' } );
             foreach( string symbol in symbols )
             {
                 if( !string.IsNullOrEmpty( symbol ) )
@@ -696,6 +696,15 @@ internal sealed class SymbolSelectionForm2 : ClientFormBase
                 // Once the check handler is attached, each check passes the licence limit in
                 // listViewAvailable_ItemCheck, so symbols beyond the limit stay unchecked.
                 match.Checked = true;
+                // While the form is being built the handler is not attached yet (and a list
+                // without a window raises no ItemCheck), so the row is added here; otherwise the
+                // next save would keep only the symbols ticked after opening.
+                if( match.Checked && match.Tag == null )
+                {
+                    ListViewItem selected = new ListViewItem( match.Text );
+                    match.Tag = selected;
+                    listViewSelected.Items.Add( selected );
+                }
             }
         }
     }
