@@ -548,6 +548,14 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 		return result;
 	}
 
+	/// <summary>
+	/// True while this worker holds no connection to the charting application.
+	/// </summary>
+	public bool IsSuspended()
+	{
+		return this.comInstance == null;
+	}
+
 	private string dataFolder;
 
 	private string commandFile;

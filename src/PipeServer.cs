@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Win32.SafeHandles;
 using MelroRa;
+using MyNamedPipe = MelroRa.MyNamedPipe;
 
 /// <summary>
 /// Server side of a named pipe that reads and writes length-prefixed messages.

@@ -80,7 +80,7 @@ internal sealed class QuoteClient : IChartDataBridge
                 {
                     Application.DoEvents();
                     Thread.Sleep(10);
-                    if (GetCachedValue(StringResources.DecodeString(-1158584667)) != string.Empty)
+                    if (LookupEntry(StringResources.DecodeString(-1158584667)) != string.Empty)
                         break;
                 }
             }
@@ -330,7 +330,7 @@ internal sealed class QuoteClient : IChartDataBridge
     /// Sends type 0, then one string joining the thirteen fields with a separator in parameter
     /// order. Numbers use invariant culture, so 1.5 is sent as "1.5" on any locale.
     /// </summary>
-    public int SendRecord(
+    public int AddDetailedEntry(
       string value1,
       string value2,
       string value3,
@@ -355,7 +355,7 @@ internal sealed class QuoteClient : IChartDataBridge
     /// <summary>
     /// Message type 3 followed by the code.
     /// </summary>
-    public int SendCode(
+    public int ClearEntry(
       int code)
     {
         if (EnsureConnected(true) != 0)
@@ -373,7 +373,7 @@ internal sealed class QuoteClient : IChartDataBridge
     public int ResetEntry(
       int mode)
     {
-        if (EnsureConnected(mode == 1) == 0 && !errorShown && channel != null && channel.IsConnected() && GetCachedValue(StringResources.DecodeString(-1158584667)) == true.ToString(CultureInfo.InvariantCulture))
+        if (EnsureConnected(mode == 1) == 0 && !errorShown && channel != null && channel.IsConnected() && LookupEntry(StringResources.DecodeString(-1158584667)) == true.ToString(CultureInfo.InvariantCulture))
             return 0;
         return -1;
     }
@@ -411,7 +411,7 @@ internal sealed class QuoteClient : IChartDataBridge
         if (EnsureConnected(true) != 0)
             return 0.0;
         double num = 0.0;
-        string str = GetCachedValue(key);
+        string str = LookupEntry(key);
         if (str.Length == 0)
             return 0.0;
         try
@@ -431,7 +431,7 @@ internal sealed class QuoteClient : IChartDataBridge
         if (EnsureConnected(true) != 0)
             return 0;
         int num = 0;
-        string str = GetCachedValue(key);
+        string str = LookupEntry(key);
         if (str.Length == 0)
             return 0;
         try
@@ -448,7 +448,7 @@ internal sealed class QuoteClient : IChartDataBridge
     /// An unknown key is registered with an empty value and returned empty, and later pushes
     /// replace it. Keys are never removed. A null key makes Hashtable throw ArgumentNullException.
     /// </summary>
-    public string GetCachedValue(
+    public string LookupEntry(
       string key)
     {
         if (EnsureConnected(true) != 0)
@@ -597,7 +597,7 @@ internal sealed class QuoteClient : IChartDataBridge
     {
         if (EnsureConnected(true) != 0)
             return string.Empty;
-        string str = GetCachedValue(StringResources.DecodeString(-1158583933) + symbol);
+        string str = LookupEntry(StringResources.DecodeString(-1158583933) + symbol);
         if (channel != null)
         {
             ProtocolChannel current = channel;
@@ -620,7 +620,7 @@ internal sealed class QuoteClient : IChartDataBridge
     {
         if (EnsureConnected(true) != 0)
             return string.Empty;
-        string str = GetCachedValue(StringResources.DecodeString(-1158583722) + symbol);
+        string str = LookupEntry(StringResources.DecodeString(-1158583722) + symbol);
         if (channel != null)
         {
             ProtocolChannel current = channel;
@@ -700,7 +700,7 @@ internal sealed class QuoteClient : IChartDataBridge
     {
         if (EnsureConnected(true) != 0)
             return string.Empty;
-        string str = GetCachedValue(StringResources.DecodeString(-1158583599) + symbol);
+        string str = LookupEntry(StringResources.DecodeString(-1158583599) + symbol);
         if (channel != null)
         {
             ProtocolChannel current = channel;
@@ -723,7 +723,7 @@ internal sealed class QuoteClient : IChartDataBridge
     {
         if (EnsureConnected(true) != 0)
             return string.Empty;
-        string str = GetCachedValue(StringResources.DecodeString(-1158583663) + symbol);
+        string str = LookupEntry(StringResources.DecodeString(-1158583663) + symbol);
         if (channel != null)
         {
             ProtocolChannel current = channel;
@@ -783,7 +783,7 @@ internal sealed class QuoteClient : IChartDataBridge
     {
         if (EnsureConnected(true) != 0)
             return string.Empty;
-        string str = GetCachedValue(StringResources.DecodeString(-1158583527) + symbol);
+        string str = LookupEntry(StringResources.DecodeString(-1158583527) + symbol);
         if (channel != null)
         {
             ProtocolChannel current = channel;

@@ -253,7 +253,7 @@ internal sealed class QuoteListForm : ClientFormBase
       // The dialog is modal and must open on the UI thread. Invoke re-enters this method there.
       if (!this.InvokeRequired)
       {
-        new WatchlistForm(index).ShowDialog();
+        new TickerListForm(index).ShowDialog();
       }
       else
       {
@@ -961,7 +961,7 @@ internal sealed class QuoteListForm : ClientFormBase
 
     private void ShowlWatches_Click(object sender, EventArgs e)
     {
-        WatchlistForm wl = new WatchlistForm();
+        TickerListForm wl = new TickerListForm();
         wl.ShowDialog();
     }
 

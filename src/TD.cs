@@ -369,11 +369,15 @@ internal enum BackfillFlags : int
     SetDataSubscription = 1
 }
 
+/// <summary>
+/// Realtime, the mode the world quote watch registers, reads lines as Price does: four fields and
+/// the quote's own exchange offset.
+/// </summary>
 internal enum FetchMode : int
 {
     Price = 0,
     Time = 1,
-    Realtime = 2
+    Realtime = Price
 }
 
 internal enum ConnectionState : int

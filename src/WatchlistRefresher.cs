@@ -325,7 +325,7 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
         foreach (TickerInfo item in savedWatchlist)
         {
             calendarState = false;
-            Calendar feed = CalendarFactory.btx(item.GetDescription());
+            Calendar feed = CalendarFactory.GetCalendar(item.GetDescription());
             if (feed != null)
             {
                 calendarState = feed.fkb();
@@ -357,7 +357,8 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
             foreach (TickerInfo index in savedWatchlist)
             {
                 item = new QuoteRecord();
-                side = (bool)sideStates[index.GetDescription()];
+                // An item with no calendar has no state and counts as closed.
+                side = sideStates[index.GetDescription()] is bool && (bool)sideStates[index.GetDescription()];
 
                 // Items whose calendar state is false are left out of the query unless all items
                 // are included.

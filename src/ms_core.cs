@@ -796,7 +796,7 @@ internal sealed class QuoteCache : EventReporter
             if (startTimewmrt[kv.GetCode()] == null)
             {
                 orgStartTime = new DateTime(data.GetEndTicks() * _metaTicksIn60Secs);
-                frm = CalendarFactory.ToTradingContract(kv.GetCode());
+                frm = CalendarFactory.GetCalendar(kv.GetCode());
 
                 if (frm == null)
                 {
@@ -856,7 +856,7 @@ internal sealed class QuoteCache : EventReporter
             {
                 orgTime = new DateTime(data.GetEndTicks() * _metaTicksIn60Secs);
 
-                dateHolder = CalendarFactory.ToTradingContract(kv.GetCode());
+                dateHolder = CalendarFactory.GetCalendar(kv.GetCode());
                 lastTickTime = dateHolder.GetTradingDateBasedonTime(orgTime);
 
                 tickTimes[kv.GetCode()] = lastTickTime;

@@ -477,11 +477,14 @@ namespace LordaTia
                         }
                         else
                         {
+                            // Passphrase and salt are the code's own values. The hash name and
+                            // the 16-byte initialisation vector are CipherDemo's, since Rijndael and
+                            // PasswordDeriveBytes refuse the placeholders that stood here.
                             string text3 = "<REGISTRATION>";
                             string text4 = "</REGISTRATION>";
-                            string text5 = "<PASSPHRASE>";
+                            string text5 = "SHA1";
                             int num3 = 2;
-                            string text6 = "<SALT>";
+                            string text6 = "@1B2c3D4e5F6g7H8";
                             int length = 256;
                             string input = Encoding.UTF8.GetString(array3, 0, num2);
                             input = AesCrypto.DecryptFromBase64(input, text3, text4, text5, num3, text6, length);
@@ -524,6 +527,8 @@ namespace LordaTia
                                     connectedLocation = location;
                                     break;
                                 }
+                                tcpClient.Close();
+                                tcpClient = null;
                             }
                         }
                     }
@@ -780,7 +785,7 @@ namespace LordaTia
             {
                 TcpHandshakeClient.RunSession(array);
             }
-            if (feedLocation.NestedLocation() != null)
+            if (feedLocation != null && feedLocation.NestedLocation() != null)
             {
                 array = new object[]
 				{
