@@ -1740,7 +1740,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                             _dataFeedManager.Dispatch(UiLayer.Backfill, param, sender, rtv);
                         }
                     }
-                    if (sender is QuoteListForm || sender is WatchlistForm || sender is QuoteFeedClient || sender is FolderWatcher
+                    if (sender is QuoteListForm || sender is WatchListForm || sender is QuoteFeedClient || sender is FolderWatcher
                         || sender is TickerListForm || sender is QuoteWatchForm || sender is ImportPanel || sender is MainForm
                         || sender is DocAquireImpl)
                     {

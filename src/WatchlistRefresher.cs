@@ -121,6 +121,15 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
         ReloadSettings();
     }
 
+    /// <summary>
+    /// A licensed provider without a live feed polls through a refresher. Every refresher serves
+    /// the saved workspace watchlist; the provider only names it in the log.
+    /// </summary>
+    internal WatchlistRefresher(DataProvider provider) : this()
+    {
+        Diagnostics.Log(TraceCategory.Info, "Watchlist polling for {0}", provider);
+    }
+
     #region IDisposable Members
     /// <summary>
     /// Callback that gets called when script gets closed . Perform all resource cleanup in this callback

@@ -16,16 +16,8 @@ internal sealed class WatchlistService
 
     static int localOffset;
 
-    /// <summary>
-    /// Calls Tick once a second, the unit of the interval each slot is registered with
-    /// (ConfigStore.GetIntervalMinutes turns minutes into seconds). The next call is scheduled when
-    /// one ends, so two never overlap.
-    /// </summary>
-    private System.Threading.Timer secondTimer;
-
     private WatchlistService()
     {
-        secondTimer = new System.Threading.Timer(OnSecond, null, 1000, System.Threading.Timeout.Infinite);
         DateTime first = new DateTime(2010, 01, 01, 01, 01, 01);
         DateTime second = new DateTime(2010, 01, 01, 01, 01, 02);
         // Ticks in one second, 10,000,000, used to turn the tick difference below into seconds.
@@ -128,18 +120,6 @@ internal sealed class WatchlistService
             {
                 slot.SetPosition(slot.GetPosition() + 1);
             }
-        }
-    }
-
-    private void OnSecond(object state)
-    {
-        try
-        {
-            Tick();
-        }
-        finally
-        {
-            secondTimer.Change(1000, System.Threading.Timeout.Infinite);
         }
     }
 
