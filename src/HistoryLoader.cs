@@ -211,24 +211,24 @@ internal sealed class HistoryLoader
                                 int minuteOfDay = time.Hour *60 + time.Minute;
                                 if (minuteOfDay >= calendar.GetTradingSession().StartMinute() && minuteOfDay <= calendar.GetTradingSession().EndMinute())
                                 {
-                                    // Slots follow BarAggregator's layout: Low holds open, Ask
-                                    // holds low, High holds high, Bid holds close, Open holds
+                                    // Slots follow BarAggregator's layout: Bid holds open, Ask
+                                    // holds high, High holds low, Low holds close, Open holds
                                     // volume and Close is 0. The date goes in the same slots the
                                     // aggregator reads.
                                     SecurityRecord record = new SecurityRecord();
                                     record.Name(symbolName);
                                     record.Symbol(feedName);
-                                    record.Low(open);
+                                    record.Low(close);
                                     record.Session((byte)time.Day);
-                                    record.Ask(low);
+                                    record.Ask(high);
                                     record.Flags((byte)time.Hour);
-                                    record.High(high);
+                                    record.High(low);
                                     record.Lot((ushort)0);
                                     record.Sector((ushort)0);
                                     record.Category((byte)time.Minute);
                                     record.Decimals((byte)time.Month);
                                     record.Close(0f);
-                                    record.Bid(close);
+                                    record.Bid(open);
                                     record.Exchange((byte)time.Second);
                                     record.Open(volume);
                                     record.Volume((ushort)time.Year);
