@@ -84,7 +84,10 @@ internal sealed partial class SettingsDialog : Form, AppController
   }
 
   /// <summary>
-  /// The page order here is also the order in which ApplyChanges visits the pages.
+  /// The page order here is also the order in which ApplyChanges visits the pages. The connection,
+  /// alert and launcher pages are ConfigPanel, the program's page without fields: nothing in the
+  /// program reads or writes settings of theirs. SettingsPanel's one-argument form is the export
+  /// page (the folders the charting programs get their data in).
   /// </summary>
   private void AddTabs()
   {
