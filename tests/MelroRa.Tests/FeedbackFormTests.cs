@@ -1,0 +1,27 @@
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+public class FeedbackFormTests
+{
+    private static T Field<T>(object form, string name)
+    {
+        return (T)typeof(FeedbackForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+    }
+
+    [Fact]
+    public void AnEmptyEmailIsRefusedBeforeAnythingIsSent()
+    {
+        using (FeedbackForm form = new FeedbackForm("client-id"))
+        {
+            form.Show();
+            Assert.Equal("client-id", Field<TextBox>(form, "txtProj").Text);
+            Button submit = Field<Button>(form, "btnReg");
+
+            submit.PerformClick();
+
+            Assert.Equal("The value entered is not a valid email address", Field<Label>(form, "lblBad").Text);
+            Assert.True(submit.Enabled);
+        }
+    }
+}
