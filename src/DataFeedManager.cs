@@ -93,8 +93,7 @@ internal sealed class DataFeedManager : EventReporter
     }
 
     /// <summary>
-    /// The bars of each symbol are merged in time order through a file opened for that write; the
-    /// symbol's open file is closed first, so the next tick reopens it at the new last bar.
+    /// The bars of each symbol are merged into its file in time order.
     /// </summary>
     private void WriteBackfill(List<SecurityRecord> records)
     {
@@ -112,16 +111,7 @@ internal sealed class DataFeedManager : EventReporter
         foreach (KeyValuePair<string, List<PriceBar3>> pair in barsByTicker)
         {
             pair.Value.Sort(delegate(PriceBar3 left, PriceBar3 right) { return left.GetTimestamp().CompareTo(right.GetTimestamp()); });
-            RecordLog log;
-            if (_logs.TryGetValue(pair.Key, out log))
-            {
-                log.Dispose();
-                _logs.Remove(pair.Key);
-            }
-            using (log = new RecordLog(_folder, pair.Key, codes[pair.Key], 1))
-            {
-                log.WriteRecords(pair.Value);
-            }
+            GetLog(pair.Key, codes[pair.Key]).WriteRecords(pair.Value);
         }
     }
 

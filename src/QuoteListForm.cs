@@ -795,7 +795,7 @@ internal sealed class QuoteListForm : ClientFormBase
         string name = ConfigXml.GetDefaultEntry(segment);
         if (string.IsNullOrEmpty(name))
             return;
-        Dictionary<string, string> watchDict = ConfigXml.BuildComboType2Map(name);
+        Dictionary<string, string> watchDict = (segment == ExchangeSegment.Combo) ? ConfigXml.BuildComboMap(name) : ConfigXml.BuildComboType2Map(name);
         if (watchDict != null)
         {
             if (watchDict.Count == 0)
@@ -892,8 +892,8 @@ internal sealed class QuoteListForm : ClientFormBase
         PriceRangeDialog ac = new PriceRangeDialog(symbol, price);
         if (con != null)
         {
-            ac.HighValue(con.GetLowerThreshold());
-            ac.LowValue(con.GetUpperThreshold());
+            ac.HighValue(con.GetUpperThreshold());
+            ac.LowValue(con.GetLowerThreshold());
         }
         else
         {

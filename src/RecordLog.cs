@@ -270,8 +270,9 @@ internal sealed class RecordLog : IDisposable
             mem.WriteTo(stream);
             stream.Flush();
 
-            // Points at the start of the last record written, for Append.
+            // Points at the start of the last record written, and at its time, for Append.
             lastRecordPosition = stream.Position - PriceBar3.RecordLength(); //point at start of last one - sometimes needed
+            lastRecordTime = records[records.Count - 1].GetTimestamp();
 
         }
     }

@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Text;
 using Xunit;
 
@@ -20,26 +18,7 @@ public class LzmaTests
             text.AppendFormat("GOLD,{0},{1},{2},{3},{4},{5}\r\n", 370000000 + i * 60, price, price + random.Next(30), price - random.Next(30), price + random.Next(10), random.Next(100000));
         }
         byte[] original = Encoding.ASCII.GetBytes(text.ToString());
-        string path = Path.GetTempFileName();
-        try
-        {
-            File.WriteAllBytes(path, original);
-            ProcessStartInfo info = new ProcessStartInfo("xz", "--format=lzma --stdout \"" + path + "\"");
-            info.UseShellExecute = false;
-            info.RedirectStandardOutput = true;
-            using (Process xz = Process.Start(info))
-            using (MemoryStream output = new MemoryStream())
-            {
-                xz.StandardOutput.BaseStream.CopyTo(output);
-                xz.WaitForExit();
-                Assert.Equal(0, xz.ExitCode);
-                packed = output.ToArray();
-            }
-        }
-        finally
-        {
-            File.Delete(path);
-        }
+        packed = RecordDownloaderTests.PackWithXz(text.ToString());
         return original;
     }
 

@@ -12,7 +12,7 @@ using Xunit;
 /// </summary>
 public class RecordDownloaderTests
 {
-    private static byte[] PackWithXz(string text)
+    internal static byte[] PackWithXz(string text)
     {
         string path = Path.GetTempFileName();
         try
