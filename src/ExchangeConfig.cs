@@ -123,13 +123,12 @@ internal sealed class ExchangeConfig : XmlConfigStore2
             if (!LicenseManager.IsFuturesProduct() && !LicenseManager.IsIndexProduct())
             {
                 _XmlInfo_Nodes = _XmlInfo.GetElementsByTagName(StringResources.DecodeString(-1158655141));
-                if (_XmlInfo_Nodes != null)
+                if (_XmlInfo_Nodes != null && _XmlInfo_Nodes.Count > 0)
                 {
                     // Only the first element with this tag is used. Any further ones are ignored.
                     _Location = FileLocation.FromXmlNode(_XmlInfo_Nodes[0]);
-                    // Used when the downloaded element is missing (the list then gives null) or
-                    // cannot be read as a location. The value saved by an earlier run, or set by
-                    // hand, is parsed instead.
+                    // Used when the downloaded element exists but cannot be read as a location.
+                    // The value saved by an earlier run is parsed instead.
                     if (_Location == null)
                     {
                         string[] _Values = ReadAttributeValues(StringResources.DecodeString(-1158648041), StringResources.DecodeString(-1158655141), new string[] { StringResources.DecodeString(-1158655157) });
@@ -149,7 +148,7 @@ internal sealed class ExchangeConfig : XmlConfigStore2
                     s__Locations.Add(DataSource.MCXDirect, _Location);
                 }
                 _XmlInfo_Nodes = _XmlInfo.GetElementsByTagName(StringResources.DecodeString(-1158655123));
-                if (_XmlInfo_Nodes != null)
+                if (_XmlInfo_Nodes != null && _XmlInfo_Nodes.Count > 0)
                 {
                     _Location = FileLocation.FromXmlNode(_XmlInfo_Nodes[0]);
                     if (_Location == null)
@@ -166,7 +165,7 @@ internal sealed class ExchangeConfig : XmlConfigStore2
                     s__Locations.Add(DataSource.FnODirect, _Location);
                 }
                 _XmlInfo_Nodes = _XmlInfo.GetElementsByTagName(StringResources.DecodeString(-1158650295));
-                if (_XmlInfo_Nodes != null)
+                if (_XmlInfo_Nodes != null && _XmlInfo_Nodes.Count > 0)
                 {
                     _Location = FileLocation.FromXmlNode(_XmlInfo_Nodes[0]);
                     if (_Location == null)
@@ -183,7 +182,7 @@ internal sealed class ExchangeConfig : XmlConfigStore2
                     s__Locations.Add(DataSource.NCDEXDirect, _Location);
                 }
                 _XmlInfo_Nodes = _XmlInfo.GetElementsByTagName(StringResources.DecodeString(-1158655203));
-                if (_XmlInfo_Nodes != null)
+                if (_XmlInfo_Nodes != null && _XmlInfo_Nodes.Count > 0)
                 {
                     _Location = FileLocation.FromXmlNode(_XmlInfo_Nodes[0]);
                     if (_Location == null)
@@ -200,7 +199,7 @@ internal sealed class ExchangeConfig : XmlConfigStore2
                     s__Locations.Add(DataSource.CurrencyDer, _Location);
                 }
                 _XmlInfo_Nodes = _XmlInfo.GetElementsByTagName(StringResources.DecodeString(-1158645514));
-                if (_XmlInfo_Nodes != null)
+                if (_XmlInfo_Nodes != null && _XmlInfo_Nodes.Count > 0)
                 {
                     _Location = FileLocation.FromXmlNode(_XmlInfo_Nodes[0]);
                     if (_Location == null)
@@ -217,7 +216,7 @@ internal sealed class ExchangeConfig : XmlConfigStore2
                     s__Locations.Add(DataSource.Equity, _Location);
                 }
                 _XmlInfo_Nodes = _XmlInfo.GetElementsByTagName(StringResources.DecodeString(-1158650241));
-                if (_XmlInfo_Nodes != null)
+                if (_XmlInfo_Nodes != null && _XmlInfo_Nodes.Count > 0)
                 {
                     _Location = FileLocation.FromXmlNode(_XmlInfo_Nodes[0]);
                     if (_Location == null)
@@ -234,7 +233,7 @@ internal sealed class ExchangeConfig : XmlConfigStore2
                     s__Locations.Add(DataSource.Forex, _Location);
                 }
                 _XmlInfo_Nodes = _XmlInfo.GetElementsByTagName(StringResources.DecodeString(-1158655224));
-                if (_XmlInfo_Nodes != null)
+                if (_XmlInfo_Nodes != null && _XmlInfo_Nodes.Count > 0)
                 {
                     _Location = FileLocation.FromXmlNode(_XmlInfo_Nodes[0]);
                     if (_Location == null)
@@ -253,10 +252,10 @@ internal sealed class ExchangeConfig : XmlConfigStore2
             }
             else if (LicenseManager.IsFuturesProduct())
             {
-                // The futures product gets only the Combo location, from the download or else
-                // from the stored value.
+                // This block only runs when the download has a Combo element. Otherwise the
+                // futures product ends with an empty map.
                 _XmlInfo_Nodes = _XmlInfo.GetElementsByTagName(StringResources.DecodeString(-1158655177));
-                if (_XmlInfo_Nodes != null)
+                if (_XmlInfo_Nodes != null && _XmlInfo_Nodes.Count > 0)
                 {
                     _Location = FileLocation.FromXmlNode(_XmlInfo_Nodes[0]);
                     if (_Location == null)
@@ -277,7 +276,7 @@ internal sealed class ExchangeConfig : XmlConfigStore2
             {
                 // This path is taken for index products, since the futures check above came first.
                 _XmlInfo_Nodes = _XmlInfo.GetElementsByTagName(StringResources.DecodeString(-1158655195));
-                if (_XmlInfo_Nodes != null)
+                if (_XmlInfo_Nodes != null && _XmlInfo_Nodes.Count > 0)
                 {
                     _Location = FileLocation.FromXmlNode(_XmlInfo_Nodes[0]);
                     if (_Location == null)
