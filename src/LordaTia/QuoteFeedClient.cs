@@ -785,7 +785,7 @@ namespace LordaTia
             {
                 TcpHandshakeClient.RunSession(array);
             }
-            if (feedLocation != null && feedLocation.NestedLocation() != null)
+            if (feedLocation.NestedLocation() != null)
             {
                 array = new object[]
 				{
