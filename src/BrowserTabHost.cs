@@ -12,6 +12,7 @@ internal sealed class BrowserTabHost : ClientFormBase
 {
     private System.ComponentModel.IContainer components;
     private FarsiLibrary.Win.FATabStrip tabStrip;
+    private System.Windows.Forms.Timer navigateTimer;
 
     public BrowserTabHost()
     {
@@ -23,6 +24,12 @@ internal sealed class BrowserTabHost : ClientFormBase
         // This first tab has an empty title, so its Name stays empty and tabStrip1_Click treats it
         // as the blank tab to convert when it is selected.
         AddTab(string.Empty, string.Empty);
+        // Ticks the selected tab's countdown, which OnBrowserNavigateTimer takes 5 seconds off.
+        this.components = new System.ComponentModel.Container();
+        this.navigateTimer = new System.Windows.Forms.Timer(this.components);
+        this.navigateTimer.Interval = 5000;
+        this.navigateTimer.Tick += new EventHandler(this.OnBrowserNavigateTimer);
+        this.navigateTimer.Start();
     }
 
     /// <summary>

@@ -84,13 +84,13 @@ internal sealed class ConfigStore : XmlConfigStore2
 
 
     /// <summary>
-    /// Writes only the "Mins" attribute, with the value stored exactly as passed.
+    /// Writes the unit and the number that GetIntervalMinutes reads, so it reads back as passed.
     /// </summary>
     internal static void SetIntervalMinutes(int interval)
     {
         string valName = "GetMarketDataListPageIntervalList";
-        string[] paramList = new string[1] { "Mins" };
-        string[] valueList = new string[1] { interval.ToString() };
+        string[] paramList = new string[2] { "Mins", "Millisec" };
+        string[] valueList = new string[2] { "Millisec", interval.ToString() };
         WriteSettingValues(valName, paramList, valueList);
 
 

@@ -10,6 +10,8 @@ internal sealed class DataFeedManager : EventReporter
 {
     private string _folder;
     private Dictionary<string, RecordLog> _logs = new Dictionary<string, RecordLog>();
+    private Dictionary<string, PriceBar3> _bars = new Dictionary<string, PriceBar3>();
+    private Dictionary<string, DateTime> _lastSeen = new Dictionary<string, DateTime>();
 
     internal DataFeedManager()
     {
@@ -34,7 +36,7 @@ internal sealed class DataFeedManager : EventReporter
                                 // A quote that has had no price yet has no bar either.
                                 if (!(quote.GetClosePrice() <= 0f))
                                 {
-                                    GetLog(quote.GetName(), quote.GetCode()).Append(CreateBar(quote));
+                                    AddTick(quote);
                                 }
                             }
                         }
@@ -90,6 +92,39 @@ internal sealed class DataFeedManager : EventReporter
             _logs.Add(ticker, log);
         }
         return log;
+    }
+
+    /// <summary>
+    /// Ticks make one-minute bars as HistoricalDataCache stores them and BarAggregator merges them:
+    /// a tick with the same time as the symbol's last one is skipped, the first tick of a minute
+    /// opens its bar, and later ones raise the high, lower the low, set the close and add their
+    /// volume. The bar carries the minute's start, so the file's record of that minute is rewritten.
+    /// </summary>
+    private void AddTick(QuoteRecord quote)
+    {
+        DateTime time = quote.GetTimestamp();
+        DateTime lastSeen;
+        if (_lastSeen.TryGetValue(quote.GetName(), out lastSeen) && lastSeen == time)
+        {
+            return;
+        }
+        _lastSeen[quote.GetName()] = time;
+        DateTime minute = new DateTime(time.Year, time.Month, time.Day, time.Hour, time.Minute, 0);
+        PriceBar3 bar;
+        if (!_bars.TryGetValue(quote.GetName(), out bar) || bar.GetTimestamp() != minute)
+        {
+            bar = CreateBar(quote);
+            bar.SetTimestamp(minute);
+            _bars[quote.GetName()] = bar;
+        }
+        else
+        {
+            bar.SetHigh(Math.Max(bar.GetHigh(), quote.GetHighPrice()));
+            bar.SetLow(Math.Min(bar.GetLow(), quote.GetLowPrice()));
+            bar.SetClose(quote.GetClosePrice());
+            bar.SetVolume(bar.GetVolume() + quote.GetVolume());
+        }
+        GetLog(quote.GetName(), quote.GetCode()).Append(bar);
     }
 
     /// <summary>

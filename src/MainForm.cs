@@ -168,6 +168,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
         Rectangle bounds = CredentialStore.LoadBounds();
         if (bounds.Width > 0 && bounds.Height > 0)
         {
+            this.StartPosition = FormStartPosition.Manual;
             this.Location = new Point(bounds.X, bounds.Y);
         }
 

@@ -393,10 +393,10 @@ internal sealed class MarketDataClient
                                 DataRecord pNewData = new DataRecord();
                                 pNewData.SetSymbol(strSymbol);
                                 pNewData.SetName(strSymbol);
-                                pNewData.SetClose(fOpen);
-                                pNewData.SetHigh(fLow);
-                                pNewData.SetLow(fClose);
-                                pNewData.SetOpen(fHigh);
+                                pNewData.SetOpen(fOpen);
+                                pNewData.SetHigh(fHigh);
+                                pNewData.SetLow(fLow);
+                                pNewData.SetClose(fClose);
                                 pNewData.SetVolume(iCnt);
                                 pNewData.SetDate(dtDate);
                                 arrNewData.Add(pNewData);
@@ -881,10 +881,10 @@ internal sealed class MarketDataClient
                             pNewData.SetSymbol(strSymbol);
                             pNewData.SetName(strSymbol);
                             pNewData.SetDate(dtDate);
-                            pNewData.SetClose(fOpen);
+                            pNewData.SetOpen(fOpen);
                             pNewData.SetHigh(fHigh);
                             pNewData.SetLow(fLow);
-                            pNewData.SetOpen(fClose);
+                            pNewData.SetClose(fClose);
                             // Volume goes through float and is then truncated, so "1234.7" becomes
                             // 1234. Float holds about seven significant digits, so 123456789 is
                             // stored as 123456792.
@@ -1090,10 +1090,10 @@ internal sealed class MarketDataClient
                                 DataRecord pNewData = new DataRecord();
                                 pNewData.SetSymbol(strSymbolTmp);
                                 pNewData.SetDate(dtDate);
-                                pNewData.SetClose(fOpen);
+                                pNewData.SetOpen(fOpen);
                                 pNewData.SetHigh(fHigh);
                                 pNewData.SetLow(fLow);
-                                pNewData.SetOpen(fClose);
+                                pNewData.SetClose(fClose);
                                 pNewData.SetVolume((int)fVolume);
                                 arrNewData.Add(pNewData);
                             }

@@ -272,8 +272,18 @@ internal sealed class QuoteListForm : ClientFormBase
         }
     }
 
+    /// <summary>
+    /// Opens the alert dialog of the first selected row: its symbol, its code and the price in its
+    /// price cell, read as ProcessTick reads that cell.
+    /// </summary>
     private void HandleDoubleClick(object sender, EventArgs e)
     {
+        if (_lv.SelectedItems.Count == 0)
+            return;
+        ListViewItem item = _lv.SelectedItems[0];
+        decimal price;
+        decimal.TryParse(item.SubItems[1].Text, out price);
+        ShowAlertDialog(item.Text, item.Tag.ToString(), (float)price);
     }
 
     /// <summary>

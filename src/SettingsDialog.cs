@@ -79,6 +79,11 @@ internal sealed partial class SettingsDialog : Form, AppController
       case ActionKind2.Confirm:
         obj = this.OnSettingChanged(sender, args);
         break;
+      // The account page asks which of its buttons to show before it refills its fields, as the
+      // setup wizard's pages ask theirs: its own save button.
+      case ActionKind2.Validate:
+        obj = new List<AccountState> { AccountState.NEXT };
+        break;
     }
     return obj;
   }
@@ -100,6 +105,7 @@ internal sealed partial class SettingsDialog : Form, AppController
     this.tabControl.TabPages.Add(connectionTab);
     this.tabs.Add(connectionTab);
     CredentialsForm credentialsPanel = new CredentialsForm(this);
+    credentialsPanel.Dispatch(UiLayer.UIInternal, 5, this, null);
     CommandTab credentialsTab = new CommandTab(";oa", credentialsPanel);
     this.tabControl.TabPages.Add(credentialsTab);
     this.tabs.Add(credentialsTab);
@@ -176,6 +182,8 @@ internal sealed partial class SettingsDialog : Form, AppController
         break;
       case SettingsPage.YahooRelogin:
         panel = new CredentialsForm(this);
+        // The page refills its fields from the stored accounts (action 5).
+        panel.Dispatch(UiLayer.UIInternal, 5, this, null);
         break;
     }
     CommandTab tab = new CommandTab(page.ToString(), panel);

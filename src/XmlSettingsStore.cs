@@ -34,13 +34,6 @@ internal class XmlSettingsStore
             string l = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             settingsPath = System.IO.Path.Combine(l, StringResources.DecodeString(-1158652571));
             backupPath = System.IO.Path.Combine(l, StringResources.DecodeString(-1158652647));
-            // When the lower-cased path starts with the decoded prefix, six characters are cut
-            // from both paths together so the backup stays beside the main file.
-            if (settingsPath.ToLower().StartsWith(StringResources.DecodeString(-1158644849)))
-            {
-                settingsPath = settingsPath.Substring(6);
-                backupPath = backupPath.Substring(6);
-            }
             return settingsPath;
         }
     }

@@ -1,5 +1,7 @@
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using FarsiLibrary.Win;
 using Xunit;
@@ -80,7 +82,7 @@ public class BrowserTabHostTests
     }
 
     [Fact]
-    public void TimerMenuStartsTheSelectedTabsTimerAndSetsItsRefreshTime()
+    public void TimerMenuStartsTheSelectedTabsTimerAndSetsItsRefreshTimeAndTheTimerCountsItDown()
     {
         Form window;
         BrowserTabHost host = OpenHost(out window);
@@ -99,8 +101,15 @@ public class BrowserTabHostTests
 
             Assert.True(state.IsActive());
             Assert.Equal(30, state.GetTimeout());
-            // The countdown is pulled down to the shorter time.
+            // The countdown is pulled down to the shorter time, and the host's timer counts it down.
             Assert.Equal(30, state.GetPosition());
+            Stopwatch clock = Stopwatch.StartNew();
+            while (state.GetPosition() == 30 && clock.ElapsedMilliseconds < 8000)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Assert.Equal(25, state.GetPosition());
         }
         finally
         {

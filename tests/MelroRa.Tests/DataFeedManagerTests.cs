@@ -20,14 +20,19 @@ public class DataFeedManagerTests
             List<SecurityRecord> bars = new List<SecurityRecord> { Bar(10, 31, 100f), Bar(10, 30, 90f) };
             manager.Dispatch(UiLayer.Backfill, 1, null, bars);
 
-            // Two ticks of one candle after the backfill: the second updates the bar the first added.
+            // Ticks of one minute after the backfill make one bar of that minute; a tick sent again
+            // with the same time is not counted twice.
             QuoteRecord quote = new QuoteRecord("NSE", "ABC", 101f, 103f, 100f, 102f, 40f, 0f);
-            quote.SetTimestamp(new DateTime(2024, 1, 2, 10, 32, 0));
+            quote.SetTimestamp(new DateTime(2024, 1, 2, 10, 32, 5));
             ScanResult tick = new ScanResult();
             tick.SetResults(new List<QuoteRecord> { quote });
             manager.Dispatch(UiLayer.TickData, 0, null, tick);
+            quote.SetTimestamp(new DateTime(2024, 1, 2, 10, 32, 40));
+            quote.SetHighPrice(105f);
+            quote.SetLowPrice(99f);
             quote.SetClosePrice(104f);
-            quote.SetHighPrice(104f);
+            quote.SetVolume(30f);
+            manager.Dispatch(UiLayer.TickData, 0, null, tick);
             manager.Dispatch(UiLayer.TickData, 0, null, tick);
             manager.Dispatch(UiLayer.Dispose, -1, null, null);
 
@@ -38,8 +43,7 @@ public class DataFeedManagerTests
             Assert.Equal("ABC", header.GetSymbol());
             Assert.Equal(new[] { 30, 31, 32 }, written.ConvertAll(b => b.GetTimestamp().Minute).ToArray());
             Assert.Equal(new double[] { 90, 92, 89, 91, 5 }, new[] { written[0].GetOpen(), written[0].GetHigh(), written[0].GetLow(), written[0].GetClose(), written[0].GetVolume() });
-            Assert.Equal(104, written[2].GetClose());
-            Assert.Equal(104, written[2].GetHigh());
+            Assert.Equal(new double[] { 101, 105, 99, 104, 70 }, new[] { written[2].GetOpen(), written[2].GetHigh(), written[2].GetLow(), written[2].GetClose(), written[2].GetVolume() });
         }
         finally
         {

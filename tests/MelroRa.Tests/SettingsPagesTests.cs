@@ -202,8 +202,12 @@ public class SettingsPagesTests
                 Field<Button>(dialog, "applyButton").PerformClick();
             }
             Assert.True(CredentialStore.LoadToggleFour());
-            Assert.Equal("5", XmlConfigStore2.ReadAttributeValues("Config", "GetMarketDataListPageIntervalList", new string[] { "Mins" })[0]);
             Assert.Contains(UiLayer.ConfigChange, controller.Layers);
+            // The saved bar interval is what the page shows when the dialog is opened again.
+            using (SettingsDialog dialog = new SettingsDialog(10, 10))
+            {
+                Assert.Equal("5", Field<ComboBox>(Page<StartupOptionsForm>(dialog), "interval_comboBox").SelectedItem);
+            }
         }
         finally
         {

@@ -25,6 +25,18 @@ internal static class StartProbe
             }
             Console.WriteLine("registered: " + (registered == null ? "none" : registered.GetType().Name));
             Console.Out.Flush();
+            // Where the window stands once it is shown.
+            System.Windows.Forms.Form window = registered as System.Windows.Forms.Form;
+            for (int i = 0; i < 600 && window != null && !window.Visible; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Thread.Sleep(1000);
+            if (window != null)
+            {
+                Console.WriteLine("location: " + window.Location.X + "," + window.Location.Y);
+                Console.Out.Flush();
+            }
         });
         watcher.IsBackground = true;
         watcher.Start();
