@@ -2626,7 +2626,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
             _extraDataHandler = new DocAquireImpl();
         }
 
-        _mainPanel = new QuoteListForm();
+        _mainPanel = new MainPanel();
         _mainPanel.Dock = DockStyle.Fill;
         splitContainer1.Panel1.Controls.Add(_mainPanel);
         PathProvider.CompleteInitialization();

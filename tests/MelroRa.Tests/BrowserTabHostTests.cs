@@ -1,7 +1,7 @@
-using System.Diagnostics;
+using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using FarsiLibrary.Win;
 using Xunit;
@@ -103,12 +103,11 @@ public class BrowserTabHostTests
             Assert.Equal(30, state.GetTimeout());
             // The countdown is pulled down to the shorter time, and the host's timer counts it down.
             Assert.Equal(30, state.GetPosition());
-            Stopwatch clock = Stopwatch.StartNew();
-            while (state.GetPosition() == 30 && clock.ElapsedMilliseconds < 8000)
-            {
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
+            // One tick of the host's running 5-second timer, fired at once.
+            Timer ticker = ((IContainer)typeof(BrowserTabHost).GetField("components", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host)).Components.OfType<Timer>().Single();
+            Assert.True(ticker.Enabled);
+            Assert.Equal(5000, ticker.Interval);
+            typeof(Timer).GetMethod("OnTick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ticker, new object[] { EventArgs.Empty });
             Assert.Equal(25, state.GetPosition());
         }
         finally
