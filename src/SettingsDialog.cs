@@ -90,9 +90,10 @@ internal sealed partial class SettingsDialog : Form, AppController
 
   /// <summary>
   /// The page order here is also the order in which ApplyChanges visits the pages. The connection,
-  /// alert and launcher pages are ConfigPanel, the program's page without fields: nothing in the
-  /// program reads or writes settings of theirs. SettingsPanel's one-argument form is the export
-  /// page (the folders the charting programs get their data in).
+  /// alert and launcher pages are ConfigPanel, the program's page without fields: no class of the
+  /// program edits settings of theirs (the proxy profile the web sessions read has no writer).
+  /// SettingsPanel's one-argument form is the export page (the folders the charting programs get
+  /// their data in).
   /// </summary>
   private void AddTabs()
   {
