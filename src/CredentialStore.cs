@@ -87,6 +87,7 @@ internal static class CredentialStore
     public static void SaveToggleFour(bool value) { SaveToggle("ToggleFour", value); }
     public static bool LoadToggleFive() { return LoadToggle("ToggleFive"); }
     public static void SaveToggleFive(bool value) { SaveToggle("ToggleFive", value); }
+    public static bool LoadToggleSix() { return LoadToggle("ToggleSix"); }
     public static void SaveToggleSix(bool value) { SaveToggle("ToggleSix", value); }
     public static bool LoadToggleSeven() { return LoadToggle("ToggleSeven"); }
     public static void SaveToggleSeven(bool value) { SaveToggle("ToggleSeven", value); }

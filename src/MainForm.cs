@@ -162,6 +162,9 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
         this.SizeChanged += new EventHandler(MainForm_SizeChanged);
         this.LocationChanged += new EventHandler(MainForm_LocationChanged);
         this.FormClosing += new FormClosingEventHandler(this.MainForm_FormClosing);
+        // The options dialog opens from the window's context menu, where the menu was opened.
+        this.ContextMenuStrip = new ContextMenuStrip();
+        this.ContextMenuStrip.Items.Add("Options...", null, new EventHandler(OptionsMenuItem_Click));
 
         // Only the saved position is restored, not the size. A zero width or height means nothing
         // was saved.
@@ -813,6 +816,13 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
         SettingsDialog _frmWatchForex = new SettingsDialog(SettingsPage.FX);
         _frmWatchForex.StartPosition = FormStartPosition.CenterParent;
         _frmWatchForex.ShowDialog();
+    }
+
+    private void OptionsMenuItem_Click(object sender, EventArgs e)
+    {
+        SettingsDialog _frmOptions = new SettingsDialog(this.ContextMenuStrip.Left, this.ContextMenuStrip.Top);
+        _frmOptions.StartPosition = FormStartPosition.Manual;
+        _frmOptions.ShowDialog();
     }
 
     private void btnWO_Click(object sender, EventArgs e)
