@@ -162,9 +162,8 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
         this.SizeChanged += new EventHandler(MainForm_SizeChanged);
         this.LocationChanged += new EventHandler(MainForm_LocationChanged);
         this.FormClosing += new FormClosingEventHandler(this.MainForm_FormClosing);
-        // The options dialog opens from the window's context menu, where the menu was opened.
-        this.ContextMenuStrip = new ContextMenuStrip();
-        this.ContextMenuStrip.Items.Add("Options...", null, new EventHandler(OptionsMenuItem_Click));
+        // The options dialog opens from the window's context menu, where its item was clicked.
+        this.ContextMenu = new ContextMenu(new MenuItem[] { new MenuItem("Options...", new EventHandler(OptionsMenuItem_Click)) });
 
         // Only the saved position is restored, not the size. A zero width or height means nothing
         // was saved.
@@ -820,7 +819,7 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
 
     private void OptionsMenuItem_Click(object sender, EventArgs e)
     {
-        SettingsDialog _frmOptions = new SettingsDialog(this.ContextMenuStrip.Left, this.ContextMenuStrip.Top);
+        SettingsDialog _frmOptions = new SettingsDialog(Control.MousePosition.X, Control.MousePosition.Y);
         _frmOptions.StartPosition = FormStartPosition.Manual;
         _frmOptions.ShowDialog();
     }

@@ -63,7 +63,7 @@ public class StartTests
     }
 
     [Fact]
-    public void TheMainWindowsContextMenuOpensTheOptionsDialogWithItsSevenPagesWhereTheMenuWasOpened()
+    public void TheMainWindowsContextMenuOpensTheOptionsDialogWithItsSevenPagesWhereItsItemWasClicked()
     {
         CredentialStore.SaveToggleSix(true);
         // Windows always has the Run key the startup page reads; Mono's registry starts without it.
@@ -71,10 +71,10 @@ public class StartTests
         Start(output =>
         {
             string line;
-            while ((line = output.ReadLine()) != null && !line.StartsWith("menu: "))
+            while ((line = output.ReadLine()) != null && !line.StartsWith("pointer: "))
             {
             }
-            Assert.Equal("options: 7 pages at " + line.Substring("menu: ".Length), output.ReadLine());
+            Assert.Equal("options: 7 pages at " + line.Substring("pointer: ".Length), output.ReadLine());
         });
     }
 }

@@ -69,11 +69,11 @@ internal static class StartProbe
                 return;
             }
             Print("location: " + window.Location.X + "," + window.Location.Y);
-            // The options item of the window's context menu, opened at a point of the window.
+            // The options item of the window's context menu, clicked with the pointer on the window.
             window.BeginInvoke(new MethodInvoker(delegate ()
             {
-                window.ContextMenuStrip.Show(window, new Point(40, 30));
-                window.ContextMenuStrip.Items[0].PerformClick();
+                Cursor.Position = window.PointToScreen(new Point(40, 30));
+                window.ContextMenu.MenuItems[0].PerformClick();
             }));
             Form options = null;
             for (int i = 0; i < 600 && options == null; i++)
@@ -83,7 +83,7 @@ internal static class StartProbe
             }
             window.Invoke(new MethodInvoker(delegate ()
             {
-                Print("menu: " + window.ContextMenuStrip.Left + "," + window.ContextMenuStrip.Top);
+                Print("pointer: " + Cursor.Position.X + "," + Cursor.Position.Y);
                 Print("options: " + ((ICollection)options.GetType().GetField("tabs", Private).GetValue(options)).Count + " pages at " + options.Left + "," + options.Top);
             }));
         });
