@@ -819,7 +819,8 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
 
     private void OptionsMenuItem_Click(object sender, EventArgs e)
     {
-        SettingsDialog _frmOptions = new SettingsDialog(Control.MousePosition.X, Control.MousePosition.Y);
+        Point at = Control.MousePosition;
+        SettingsDialog _frmOptions = new SettingsDialog(at.X, at.Y);
         _frmOptions.StartPosition = FormStartPosition.Manual;
         _frmOptions.ShowDialog();
     }
