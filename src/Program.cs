@@ -4,24 +4,27 @@ using System.Windows.Forms;
 internal static class Program
 {
     /// <summary>
-    /// Shows the setup wizard on a machine that has not finished it, then creates the main window,
-    /// makes it the target of the message bus and runs it.
+    /// Creates the main window, makes it the target of the message bus and runs it; on a machine
+    /// that has not finished the setup wizard, the wizard shows over the main window once it is shown.
     /// </summary>
     [STAThread]
     private static void Main()
     {
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
+        MainForm mainForm = new MainForm();
+        MessageBus.Register(mainForm);
         // The wizard's finish sets toggle six; closed before that, it shows again at the next start.
         if (!CredentialStore.LoadToggleSix())
         {
-            using (MainForm2 wizard = new MainForm2())
+            mainForm.Shown += delegate
             {
-                wizard.ShowDialog();
-            }
+                using (MainForm2 wizard = new MainForm2())
+                {
+                    wizard.ShowDialog(mainForm);
+                }
+            };
         }
-        MainForm mainForm = new MainForm();
-        MessageBus.Register(mainForm);
         Application.Run(mainForm);
     }
 }

@@ -46,7 +46,7 @@ public class StartTests
     }
 
     [Fact]
-    public void AFirstStartShowsTheSetupWizardWhoseFinishSavesTheWorkFolderAndTheNextStartGoesStraightToTheMainWindow()
+    public void AFirstStartShowsTheMainWindowWithTheSetupWizardOverItWhoseFinishSavesTheWorkFolderAndTheNextStartShowsNoWizard()
     {
         using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\MelroRa"))
         {
@@ -55,11 +55,16 @@ public class StartTests
         }
         Start(output =>
         {
-            Assert.Equal("wizard: shown", output.ReadLine());
-            Assert.Equal("wizard: finished, toggle six True, work folder " + AppPaths.EnsureCacheDirectory(), output.ReadLine());
             Assert.Equal("registered: MainForm", output.ReadLine());
+            Assert.Equal("wizard: shown over MainForm", output.ReadLine());
+            Assert.Equal("wizard: finished, toggle six True, work folder " + AppPaths.EnsureCacheDirectory(), output.ReadLine());
+            Assert.StartsWith("location: ", output.ReadLine());
         });
-        Start(output => Assert.Equal("registered: MainForm", output.ReadLine()));
+        Start(output =>
+        {
+            Assert.Equal("registered: MainForm", output.ReadLine());
+            Assert.StartsWith("location: ", output.ReadLine());
+        });
     }
 
     [Fact]

@@ -7,11 +7,12 @@ using System.Windows.Forms;
 
 /// <summary>
 /// Test helper for StartTests: runs the program's own Main (the assembly named by the first
-/// argument) on this process's main thread, as the program starts. It finishes the setup wizard if
-/// one shows and prints what the wizard saved, prints the type of the controller that Main
-/// registers on the message bus and where the shown window stands, then opens the options dialog
-/// from the window's context menu and prints its pages and place. The test reads those lines and
-/// then ends this process, so the windows and QuoteCache's expiry path end with it.
+/// argument) on this process's main thread, as the program starts. It prints the type of the
+/// controller that Main registers on the message bus; if the settings say the setup wizard is due,
+/// it waits for the wizard, prints its owner, finishes it and prints what it saved; then it prints
+/// where the shown window stands, opens the options dialog from the window's context menu and
+/// prints its pages and place. The test reads those lines and then ends this process, so the
+/// windows and QuoteCache's expiry path end with it.
 /// </summary>
 internal static class StartProbe
 {
@@ -33,28 +34,15 @@ internal static class StartProbe
         }
         Assembly program = Assembly.LoadFrom(args[0]);
         FieldInfo target = program.GetType("MessageBus").GetField("target", BindingFlags.NonPublic | BindingFlags.Static);
+        Type store = program.GetType("CredentialStore");
+        bool wizardDue = !(bool)store.GetMethod("LoadToggleSix").Invoke(null, null);
         Thread watcher = new Thread(delegate ()
         {
             object registered = null;
-            bool wizardShown = false;
             for (int i = 0; i < 600 && registered == null; i++)
             {
                 Thread.Sleep(100);
                 registered = target.GetValue(null);
-                Form wizard = OpenForm("MainForm2");
-                if (registered == null && wizard != null && !wizardShown)
-                {
-                    wizardShown = true;
-                    Print("wizard: shown");
-                    // The wizard's own finish button, on its start page; then what it saved.
-                    wizard.Invoke(new MethodInvoker(delegate ()
-                    {
-                        Control page = ((Panel)wizard.GetType().GetField("panelOfSession", Private).GetValue(wizard)).Controls[0];
-                        ((Button)page.GetType().GetField("button_MT5", Private).GetValue(page)).PerformClick();
-                    }));
-                    Type store = program.GetType("CredentialStore");
-                    Print("wizard: finished, toggle six " + store.GetMethod("LoadToggleSix").Invoke(null, null) + ", work folder " + store.GetMethod("LoadTextEight").Invoke(null, null));
-                }
             }
             Print("registered: " + (registered == null ? "none" : registered.GetType().Name));
             // Where the window stands once it is shown.
@@ -62,6 +50,23 @@ internal static class StartProbe
             for (int i = 0; i < 600 && window != null && !window.Visible; i++)
             {
                 Thread.Sleep(100);
+            }
+            Form wizard = null;
+            for (int i = 0; i < 600 && wizardDue && wizard == null; i++)
+            {
+                Thread.Sleep(100);
+                wizard = OpenForm("MainForm2");
+            }
+            if (wizard != null)
+            {
+                // The wizard's own finish button, on its start page; then what it saved.
+                wizard.Invoke(new MethodInvoker(delegate ()
+                {
+                    Print("wizard: shown over " + (wizard.Owner == null ? "nothing" : wizard.Owner.GetType().Name));
+                    Control page = ((Panel)wizard.GetType().GetField("panelOfSession", Private).GetValue(wizard)).Controls[0];
+                    ((Button)page.GetType().GetField("button_MT5", Private).GetValue(page)).PerformClick();
+                }));
+                Print("wizard: finished, toggle six " + store.GetMethod("LoadToggleSix").Invoke(null, null) + ", work folder " + store.GetMethod("LoadTextEight").Invoke(null, null));
             }
             Thread.Sleep(1000);
             if (window == null)
