@@ -1,7 +1,7 @@
 using System;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static TestFields;
 
 public class AboutFormTests
 {
@@ -14,11 +14,6 @@ public class AboutFormTests
             LastLayer = layer;
             return null;
         }
-    }
-
-    private static T Field<T>(object form, string name)
-    {
-        return (T)typeof(AboutForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
     }
 
     [Fact]

@@ -1,15 +1,10 @@
 using System.Collections.Generic;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static TestFields;
 
 public class CredentialsFormTests
 {
-    private static T Field<T>(object owner, string name)
-    {
-        return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-    }
-
     private static CredentialsForm Page(SettingsDialog dialog)
     {
         return (CredentialsForm)Field<List<CommandTab>>(dialog, "tabs")[0].Controls[0];

@@ -1,14 +1,9 @@
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static TestFields;
 
 public class FeedbackFormTests
 {
-    private static T Field<T>(object form, string name)
-    {
-        return (T)typeof(FeedbackForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-    }
-
     [Fact]
     public void AnEmptyEmailIsRefusedBeforeAnythingIsSent()
     {

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using FarsiLibrary.Win;
 using Xunit;
+using static TestFields;
 
 /// <summary>
 /// The main window's views as LaunchComponents builds them: MainPanel in the window, with a
@@ -47,11 +47,6 @@ public class MainWindowViewsTests
     }
 
     private readonly MainWindow mainWindow = new MainWindow();
-
-    private static T Field<T>(object owner, string name)
-    {
-        return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-    }
 
     private static List<ContentTab> Tabs(Control host)
     {

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static TestFields;
 
 public class QuoteListFormTests
 {
@@ -20,11 +20,6 @@ public class QuoteListFormTests
             account.SetProvider(DataProvider.Equity);
             return account;
         }
-    }
-
-    private static T Field<T>(object owner, string name)
-    {
-        return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
     }
 
     [Fact]

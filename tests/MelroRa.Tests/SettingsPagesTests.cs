@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
+using static TestFields;
 
 /// <summary>
 /// The settings pages as MainForm opens them: each test starts from a first start (no settings
@@ -46,11 +46,6 @@ public class SettingsPagesTests
         File.Delete(XmlSettingsStore.GetSettingsPath());
         File.Delete(Path.Combine(Path.GetDirectoryName(XmlSettingsStore.GetSettingsPath()), StringResources.DecodeString(-1158652647)));
         MessageBus.Register(controller);
-    }
-
-    private static T Field<T>(object owner, string name)
-    {
-        return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
     }
 
     private static T Page<T>(SettingsDialog dialog, int index = 0)

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using FarsiLibrary.Win;
 using Xunit;
+using static TestFields;
 
 public class WorkspaceTests
 {
@@ -27,11 +27,6 @@ public class WorkspaceTests
                 yield return grandChild;
             }
         }
-    }
-
-    private static T Field<T>(object owner, string name)
-    {
-        return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
     }
 
     /// <summary>
