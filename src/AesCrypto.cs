@@ -305,9 +305,12 @@ public sealed class AesCrypto
         byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
         // Start decrypting.
-        int decryptedByteCount = cryptoStream.Read(plainTextBytes,
-                                                   0,
-                                                   plainTextBytes.Length);
+        int decryptedByteCount = 0;
+        int readCount;
+        while ((readCount = cryptoStream.Read(plainTextBytes,
+                                              decryptedByteCount,
+                                              plainTextBytes.Length - decryptedByteCount)) > 0)
+            decryptedByteCount += readCount;
 
         // Close both streams.
         memoryStream.Close();
@@ -388,9 +391,12 @@ public sealed class AesCrypto
         byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
         // Start decrypting.
-        int decryptedByteCount = cryptoStream.Read(plainTextBytes,
-                                                   0,
-                                                   plainTextBytes.Length);
+        int decryptedByteCount = 0;
+        int readCount;
+        while ((readCount = cryptoStream.Read(plainTextBytes,
+                                              decryptedByteCount,
+                                              plainTextBytes.Length - decryptedByteCount)) > 0)
+            decryptedByteCount += readCount;
 
         // Close both streams.
         memoryStream.Close();
@@ -465,9 +471,12 @@ public sealed class AesCrypto
         byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
         // Start decrypting.
-        int decryptedByteCount = cryptoStream.Read(plainTextBytes,
-                                                   0,
-                                                   plainTextBytes.Length);
+        int decryptedByteCount = 0;
+        int readCount;
+        while ((readCount = cryptoStream.Read(plainTextBytes,
+                                              decryptedByteCount,
+                                              plainTextBytes.Length - decryptedByteCount)) > 0)
+            decryptedByteCount += readCount;
 
         // Close both streams.
         memoryStream.Close();
