@@ -119,8 +119,8 @@ public sealed class Crc32 : HashAlgorithm
     }
 
     /// <summary>
-    /// Output is the register XORed with all ones, most significant byte first. The register is not
-    /// reset here.
+    /// Output is the register XORed with all ones, most significant byte first. The register is
+    /// reset here afterwards.
     /// </summary>
     protected override byte[] HashFinal()
     {
@@ -130,6 +130,7 @@ public sealed class Crc32 : HashAlgorithm
         result[1] = (byte)((value >> 16) & 0xFF);
         result[2] = (byte)((value >> 8) & 0xFF);
         result[3] = (byte)(value & 0xFF);
+        Initialize();
         return result;
     }
 
@@ -157,8 +158,8 @@ public sealed class Crc32 : HashAlgorithm
     }
 
     /// <summary>
-    /// HashStream, HashBytesRange and this method never call Initialize, so a second call on one
-    /// instance continues from the previous register. Null is hashed as an empty string.
+    /// HashStream, HashBytesRange and this method rely on HashFinal resetting the register, so a
+    /// second call on one instance starts fresh. Null is hashed as an empty string.
     /// </summary>
     public string HashString(string text)
     {
