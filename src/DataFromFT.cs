@@ -55,16 +55,20 @@ internal sealed class DataFromFT : EventReporter
                     // changed during a write.
                     lock (this)
                     {
-                        _timeBasedTicks.AddStreamingData(tick);
-                        List<PriceBar> tmpList = _timeBasedTicks.ProcessReturnEligableData();
+                        BarPeriod timeBasedTicks = _timeBasedTicks;
+                        if (_parent != null && timeBasedTicks != null)
+                        {
+                            timeBasedTicks.AddStreamingData(tick);
+                            List<PriceBar> tmpList = timeBasedTicks.ProcessReturnEligableData();
 
-                        // publish this data.
-                        ProcessIncomingData(tmpList);
+                            // publish this data.
+                            ProcessIncomingData(tmpList);
 
-                        // call this to clear out what we have already handled
-                        _timeBasedTicks.ProcessTrash();
+                            // call this to clear out what we have already handled
+                            timeBasedTicks.ProcessTrash();
 
-                        _mreWriteEvent.Set();
+                            _mreWriteEvent.Set();
+                        }
                     }
                 }
                 break;
@@ -216,10 +220,13 @@ internal sealed class DataFromFT : EventReporter
             return;
         }
 
-        if (_parent != null)
+        lock (this)
         {
-            _parent.Dispose();
-            _parent = null;
+            if (_parent != null)
+            {
+                _parent.Dispose();
+                _parent = null;
+            }
         }
         // Cleared together with the exporter, so every symbol is registered again through
         // AddSecurity with the new one.
