@@ -54,8 +54,10 @@ sealed class DateRangeDialog : System.Windows.Forms.Form
         // Show the host panel and then add this control to it.
         hostPanel.Visible = true;
         hostPanel.Size = this.Size;
+        this.TopLevel = false;
         hostPanel.Controls.Add(this);
         this.Dock = System.Windows.Forms.DockStyle.Fill;
+        this.Visible = true;
     }
 
     internal DateTime GetFromDate()
