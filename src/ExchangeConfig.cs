@@ -790,8 +790,7 @@ internal sealed class ExchangeConfig : XmlConfigStore2
                     }
                     else
                     {
-                        _ExchangeDetails = new Calendar(_Name, _TempIndexSet, _TempExchangeType, null, null);
-                        s__ExchangesDetails.Add(_Name, _ExchangeDetails);
+                        s__ExchangesDetails.Add(_Name, new Calendar(_Name, _TempIndexSet, _TempExchangeType, null, null));
                     }
                 }
             }
