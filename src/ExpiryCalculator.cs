@@ -131,6 +131,15 @@ internal sealed class ExpiryCalculator
 
         LoadExpiryDates();
 
+        if (expiryDates == null)
+        {
+            Diagnostics.Log(
+                TraceCategory.Medium_Impact,
+                "Invalid expiry dates. CD Expiry dates could not be loaded, {0}",
+                new object[] { str });
+            return null;
+        }
+
         DateCodeKind kind = DateCodeKind.Undefined;
 
         // An expiry on today's date is accepted; only dates before today are rejected.
@@ -256,7 +265,7 @@ internal sealed class ExpiryCalculator
             return;
         }
 
-        expiryDates = new List<DateTime>();
+        List<DateTime> dates = new List<DateTime>();
         // Each line is numeric day-month-year. Lines that are not three parsable parts are skipped
         // silently.
         foreach (string line in expiryDatesText.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
@@ -276,14 +285,14 @@ internal sealed class ExpiryCalculator
                         && int.TryParse(parts[2], out year))
                     {
                         DateTime current = new DateTime(year, month, day);
-                        expiryDates.Add(current);
+                        dates.Add(current);
 
                         // Each date is checked only against the last date added. The calendar must
                         // therefore list one expiry per month with no gaps; otherwise loading
                         // stops with an exception.
-                        if (expiryDates.Count > 1)
+                        if (dates.Count > 1)
                         {
-                            DateTime previous = expiryDates[expiryDates.Count - 2];
+                            DateTime previous = dates[dates.Count - 2];
                             if (previous.Year == current.Year)
                             {
                                 if (previous.Month != (current.Month - 1))
@@ -310,5 +319,7 @@ internal sealed class ExpiryCalculator
                 }
             }
         }
+
+        expiryDates = dates;
     }
 }
