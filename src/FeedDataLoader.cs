@@ -61,7 +61,13 @@ internal sealed class FeedDataLoader : XmlConfigStore2
             {
                 // A successful download overwrites the local copy so that a later failed download
                 // can fall back to it.
-                File.WriteAllText(fileName, content);
+                try
+                {
+                    File.WriteAllText(fileName, content);
+                }
+                catch
+                {
+                }
             }
             XmlDocument doc = new XmlDocument();
             // With no resolver, LoadXml does not fetch external DTDs or entities.
@@ -173,6 +179,10 @@ internal sealed class FeedDataLoader : XmlConfigStore2
             {
                 foreach (XmlNode securityNode in secNode.ChildNodes)
                 {
+                    if (securityNode.NodeType != XmlNodeType.Element)
+                    {
+                        continue;
+                    }
                     // Same attribute mapping as DownloadEntries. Keep the two in sync.
                     LocalizedEntry sec = new LocalizedEntry();
                     secList.Add(sec);
@@ -259,6 +269,10 @@ internal sealed class FeedDataLoader : XmlConfigStore2
             {
                 foreach (XmlNode holiday in hdNode.ChildNodes)
                 {
+                    if (holiday.NodeType != XmlNodeType.Element)
+                    {
+                        continue;
+                    }
                     // An entry is added only when its Date parses. Name may come before or after
                     // Date, because the same object is updated after it is added.
                     DatedLabel hi = new DatedLabel();
