@@ -209,7 +209,8 @@ internal sealed class HistoricalDataCache : EventReporter
                 // Stopping makes queued SaveWorker items return without writing. The loop then
                 // polls once a second until saves already in progress finish.
                 this.serviceState = ServiceState2.Stopping;
-                while (this.pendingSaves > 0)
+                Thread.MemoryBarrier();
+                while (Thread.VolatileRead(ref this.pendingSaves) > 0)
                 {
                     Diagnostics.Log(TraceCategory.Verbose, StringResources.DecodeString(-1158616083), new object[] { this.pendingSaves });
                     Thread.Sleep(1000);
@@ -272,12 +273,16 @@ internal sealed class HistoricalDataCache : EventReporter
             {
                 // Tables are cached under the lower-cased name, while lastSamples uses the name as
                 // given. Two spellings therefore share a table but are deduplicated separately.
-                NetSQL.Table table = (NetSQL.Table)tables[quote.GetName().ToLower()];
-                if (table == null)
+                NetSQL.Table table;
+                lock (this.tables)
                 {
-                    // 60 seconds per bar puts the file in the sub-day folder of GetTablePath.
-                    table = this.OpenTable(quote.GetName(), 60);
-                    tables[quote.GetName().ToLower()] = table;
+                    table = (NetSQL.Table)tables[quote.GetName().ToLower()];
+                    if (table == null)
+                    {
+                        // 60 seconds per bar puts the file in the sub-day folder of GetTablePath.
+                        table = this.OpenTable(quote.GetName(), 60);
+                        tables[quote.GetName().ToLower()] = table;
+                    }
                 }
                 // Negative volume writes no row and leaves the last sample untouched.
                 if (!(quote.GetVolume() < 0f))
@@ -330,7 +335,10 @@ internal sealed class HistoricalDataCache : EventReporter
                         Diagnostics.LogException(ex);
                         try
                         {
-                            tables.Remove(quote.GetName().ToLower());
+                            lock (this.tables)
+                            {
+                                tables.Remove(quote.GetName().ToLower());
+                            }
                             table.Dispose();
                         }
                         catch (Exception disposeError)
@@ -1168,17 +1176,17 @@ internal sealed class HistoricalDataCache : EventReporter
             string symbol = args[1] as string;
             List<SecurityRecord> bars = args[2] as List<SecurityRecord>;
             uint secondsPerBar = (uint)args[3];
-            // Queued work is dropped once the state is no longer Running, so Close waits only for
-            // saves that had already started.
-            if (this.serviceState != ServiceState2.Running)
-            {
-                return;
-            }
+            // Close polls this count. The finally keeps it balanced even when SaveBars throws,
+            // and that exception is discarded.
+            Interlocked.Increment(ref this.pendingSaves);
             try
             {
-                // Close polls this count. The finally keeps it balanced even when SaveBars throws,
-                // and that exception is discarded.
-                this.pendingSaves++;
+                // Queued work is dropped once the state is no longer Running, so Close waits only
+                // for saves that had already started.
+                if (this.serviceState != ServiceState2.Running)
+                {
+                    return;
+                }
                 this.SaveBars(source, symbol, bars, secondsPerBar);
             }
             catch
@@ -1186,7 +1194,7 @@ internal sealed class HistoricalDataCache : EventReporter
             }
             finally
             {
-                this.pendingSaves--;
+                Interlocked.Decrement(ref this.pendingSaves);
             }
         }
     }
@@ -1228,11 +1236,15 @@ internal sealed class HistoricalDataCache : EventReporter
                         lastTime = DateTime.Now.AddDays(100);
                         long fromTicks = firstTime.Ticks;
                         long toTicks = lastTime.Ticks;
-                        NetSQL.Table table = (NetSQL.Table)this.tables[symbol.ToLower()];
-                        if (table == null)
+                        NetSQL.Table table;
+                        lock (this.tables)
                         {
-                            table = this.OpenTable(symbol, secondsPerBar);
-                            this.tables[symbol.ToLower()] = table;
+                            table = (NetSQL.Table)this.tables[symbol.ToLower()];
+                            if (table == null)
+                            {
+                                table = this.OpenTable(symbol, secondsPerBar);
+                                this.tables[symbol.ToLower()] = table;
+                            }
                         }
                         try
                         {
@@ -1297,12 +1309,15 @@ internal sealed class HistoricalDataCache : EventReporter
                             // and interval, and a freshly created empty table goes into the cache.
                             Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158615679), new object[0]);
                             Diagnostics.LogMessageException(StringResources.DecodeString(-1158615595), ex);
-                            table.Dispose();
-                            string path = GetTablePath(symbol, secondsPerBar);
-                            File.Delete(path);
-                            table = this.OpenTable(symbol, secondsPerBar);
-                            this.tables.Remove(symbol.ToLower());
-                            this.tables.Add(symbol.ToLower(), table);
+                            lock (this.tables)
+                            {
+                                table.Dispose();
+                                string path = GetTablePath(symbol, secondsPerBar);
+                                File.Delete(path);
+                                table = this.OpenTable(symbol, secondsPerBar);
+                                this.tables.Remove(symbol.ToLower());
+                                this.tables.Add(symbol.ToLower(), table);
+                            }
                         }
                     }
                     catch (Exception ex)
@@ -1328,11 +1343,15 @@ internal sealed class HistoricalDataCache : EventReporter
             this.watchlist = MessageBus.Dispatch(UiLayer.GetWatchlist, -1, this, null) as List<TickerInfo>;
         }
         List<SecurityRecord> records = null;
-        NetSQL.Table table = (NetSQL.Table)this.tables[symbol.ToLower()];
-        if (table == null)
+        NetSQL.Table table;
+        lock (this.tables)
         {
-            table = this.OpenTable(symbol, secondsPerBar);
-            this.tables[symbol.ToLower()] = table;
+            table = (NetSQL.Table)this.tables[symbol.ToLower()];
+            if (table == null)
+            {
+                table = this.OpenTable(symbol, secondsPerBar);
+                this.tables[symbol.ToLower()] = table;
+            }
         }
         try
         {
@@ -1398,7 +1417,10 @@ internal sealed class HistoricalDataCache : EventReporter
             // stays null.
             Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158615483), new object[0]);
             Diagnostics.LogMessageException(StringResources.DecodeString(-1158615636), ex);
-            this.tables.Remove(symbol.ToLower());
+            lock (this.tables)
+            {
+                this.tables.Remove(symbol.ToLower());
+            }
             string path = table.File;
             table.Dispose();
             try
@@ -1478,11 +1500,12 @@ internal sealed class HistoricalDataCache : EventReporter
             bool canRequest = ThrottleGate.CanRequest(symbol, startTime, records);
             if (canRequest)
             {
-                // The download replaces the stored rows instead of merging with them, and a null
-                // download is returned as is.
-                records = this.FetchBarsSince(source, symbol, startTime, secondsPerBar);
-                if ((records != null) && (records.Count > 0))
+                // A non-empty download replaces the stored rows instead of merging with them;
+                // otherwise the stored rows are returned.
+                List<SecurityRecord> downloaded = this.FetchBarsSince(source, symbol, startTime, secondsPerBar);
+                if ((downloaded != null) && (downloaded.Count > 0))
                 {
+                    records = downloaded;
                     this.QueueSave(source, symbol, records, secondsPerBar);
                     ThrottleGate.MarkBlocked(symbol);
                     MessageBus.Dispatch(UiLayer.ConsoleLog, -1, this, StringResources.DecodeString(-1158615451) + symbol + StringResources.DecodeString(-1158660452) + records.Count.ToString());
@@ -1607,10 +1630,13 @@ internal sealed class HistoricalDataCache : EventReporter
 
     private void CloseAllTables()
     {
-        foreach (NetSQL.Table table in this.tables.Values)
+        lock (this.tables)
         {
-            table.Dispose();
+            foreach (NetSQL.Table table in this.tables.Values)
+            {
+                table.Dispose();
+            }
+            this.tables.Clear();
         }
-        this.tables.Clear();
     }
 }

@@ -16,6 +16,8 @@ public class HistoryTests
         internal BackfillWorker BackfillWorker = new BackfillWorker();
         internal HistoricalDataCache HistoricalDataCache = new HistoricalDataCache();
         internal List<object[]> Backfills = new List<object[]>();
+        internal List<TickerInfo> Watchlist = new List<TickerInfo>();
+        internal bool DownloadsEnabled = true;
         internal int CallerThread = Thread.CurrentThread.ManagedThreadId;
 
         public override object Dispatch(UiLayer layer, int code, object sender, object payload)
@@ -35,10 +37,10 @@ public class HistoryTests
                     return bars;
                 case UiLayer.GetRegistrationInfo:
                     AccountInfo account = new AccountInfo();
-                    account.SetIsEnabled(true);
+                    account.SetIsEnabled(DownloadsEnabled);
                     return account;
                 case UiLayer.GetWatchlist:
-                    return new List<TickerInfo>();
+                    return Watchlist;
             }
             return null;
         }
@@ -154,6 +156,11 @@ public class HistoryTests
             List<SecurityRecord> later = (List<SecurityRecord>)cache.Dispatch(UiLayer.GetHistory, -1, null, new object[] { "feed", symbols[1], start.AddMinutes(1), 60u });
             Assert.Equal(new byte[] { 1, 2 }, later.ConvertAll(bar => bar.Category()).ToArray());
             Assert.Equal(new float[] { 51f, 52f }, later.ConvertAll(bar => bar.Low()).ToArray());
+            // A watched symbol whose download gives nothing keeps its stored bars.
+            window.DownloadsEnabled = false;
+            window.Watchlist.Add(new TickerInfo(symbols[1], symbols[1], "MCX"));
+            later = (List<SecurityRecord>)cache.Dispatch(UiLayer.GetHistory, -1, null, new object[] { "feed", symbols[1], start.AddMinutes(1), 60u });
+            Assert.Equal(new byte[] { 1, 2 }, later.ConvertAll(bar => bar.Category()).ToArray());
             cache.Dispatch(UiLayer.Shutdown, -1, null, null);
         }
         finally
