@@ -467,6 +467,7 @@ internal sealed class ImportPanel : ClientFormBase
         this.btnSelectTickerPath.TabIndex = 3;
         this.btnSelectTickerPath.Text = StringResources.DecodeString(-1158673433);
         this.btnSelectTickerPath.UseVisualStyleBackColor = true;
+        this.btnSelectTickerPath.Click += new EventHandler(this.btnSelectTickerPath_Click);
         // 
         // groupBox3
         // 
@@ -747,6 +748,19 @@ internal sealed class ImportPanel : ClientFormBase
         }
 
         tBoxFtpDownloadDir.Text = dlg.SelectedPath;
+    }
+
+    private void btnSelectTickerPath_Click(object sender, EventArgs e)
+    {
+        FolderBrowserDialog dlg = new FolderBrowserDialog();
+        dlg.RootFolder = Environment.SpecialFolder.MyComputer;
+
+        if (dlg.ShowDialog() == DialogResult.Cancel)
+        {
+            return;
+        }
+
+        tBoxFileTickersPath.Text = dlg.SelectedPath;
     }
 
     /// <summary>
