@@ -438,7 +438,7 @@ namespace LordaTia
             FileLocation[] array = new FileLocation[]
 			{
 				feedLocation,
-				feedLocation.NestedLocation()
+				feedLocation == null ? null : feedLocation.NestedLocation()
 			};
             // Anything but a 16-character code (after trimming) stops the application, so no
             // connection is attempted with it.
@@ -768,6 +768,10 @@ namespace LordaTia
         void RecoverFeeds(bool async)
         {
             Diagnostics.Log(TraceCategory.Error, "Resubscribe to Primary and Secondary Feed.", new object[0]);
+            if (feedLocation == null)
+            {
+                return;
+            }
             string categoryString = "ERROR>>>ReconnectToFeed>>>RecoveringFeedsNow";
             WaitCallback callBack;
             object[] array = new object[]
