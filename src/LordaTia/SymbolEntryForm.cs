@@ -224,7 +224,7 @@ namespace LordaTia
         }
         void OkButtonClick(object sender, EventArgs e)
         {
-            if (GetFolderPath() == null || segmentComboBox.SelectedItem == null || fileTypeComboBox.SelectedItem == null)
+            if (string.IsNullOrEmpty(GetFolderPath()) || segmentComboBox.SelectedItem == null || fileTypeComboBox.SelectedItem == null)
             {
                 errorLabel.Text = "Please select file type and fill server watch dir";
                 return;
