@@ -744,10 +744,10 @@ internal sealed class MarketCodeCache {
                     // not the per-bar amount.
                     float this_close = candle.Open();
 
-                    if(candle.Open() > prev_candle_close) {
+                    if(candle.Open() >= prev_candle_close) {
                         candle.Open(candle.Open() - prev_candle_close);
                     } else {
-                        // A total that does not rise is left as the raw running total for that
+                        // A total that falls is left as the raw running total for that
                         // bar.
                         Diagnostics.Log(TraceCategory.Warn, "Candle sequence wrong: prev: " + prev_candle_close + ", current: " + candle.Open() + ".");
                     }
