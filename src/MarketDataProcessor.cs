@@ -214,7 +214,16 @@ internal sealed class MarketDataProcessor : EventReporter
 			}
 			else if (!start)
 			{
-				this.Shutdown();
+				// The lock is released while waiting, since the worker needs it to finish.
+				Monitor.Exit(lockObject);
+				try
+				{
+					this.Shutdown();
+				}
+				finally
+				{
+					Monitor.Enter(lockObject);
+				}
 				flag = true;
 			}
 		}
@@ -291,7 +300,7 @@ internal sealed class MarketDataProcessor : EventReporter
 						Monitor.Enter(lockObject = this);
 						try
 						{
-							this.pendingBatches.RemoveAt(0);
+							this.pendingBatches.Remove(list);
 						}
 						finally
 						{
