@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Timestamped record of a label and six float values, with optional category, sequence and
@@ -208,7 +209,7 @@ public sealed class Reading
     }
 
     /// <summary>
-    /// Expects "label,seconds,v1,v2,v3,v4,v5[,v6]" using the current culture's number format.
+    /// Expects "label,seconds,v1,v2,v3,v4,v5[,v6]" with values in the invariant culture's number format.
     /// Returns null for a null or empty line, fewer than 7 fields, or any unparsable field from
     /// index 1 to 6, logging an error in the last two cases. A category prefix written by ToString
     /// stays inside the label, and the category is not restored.
@@ -238,23 +239,23 @@ public sealed class Reading
                 {
                     Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158656449), new object[] { line });
                 }
-                else if (!float.TryParse(parts[2], out first))
+                else if (!float.TryParse(parts[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out first))
                 {
                     Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158656449), new object[] { line });
                 }
-                else if (!float.TryParse(parts[3], out second))
+                else if (!float.TryParse(parts[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out second))
                 {
                     Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158656296), new object[] { line });
                 }
-                else if (!float.TryParse(parts[4], out third))
+                else if (!float.TryParse(parts[4], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out third))
                 {
                     Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158656263), new object[] { line });
                 }
-                else if (!float.TryParse(parts[5], out fourth))
+                else if (!float.TryParse(parts[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fourth))
                 {
                     Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158656357), new object[] { line });
                 }
-                else if (!float.TryParse(parts[6], out fifth))
+                else if (!float.TryParse(parts[6], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fifth))
                 {
                     Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158656325), new object[] { line });
                 }
@@ -263,7 +264,7 @@ public sealed class Reading
                     // The sixth value is optional. If it is present but unparsable, the error is
                     // logged and the record is still built with 0, because TryParse leaves 0 on
                     // failure.
-                    if ((parts.Length > 7) && !float.TryParse(parts[7], out sixth))
+                    if ((parts.Length > 7) && !float.TryParse(parts[7], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out sixth))
                     {
                         Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158656166), new object[] { line });
                     }
@@ -318,17 +319,17 @@ public sealed class Reading
         builder.Append(',');
         builder.Append(seconds.ToString());
         builder.Append(',');
-        builder.Append(this.firstValue.ToString());
+        builder.Append(this.firstValue.ToString(CultureInfo.InvariantCulture));
         builder.Append(',');
-        builder.Append(this.secondValue.ToString());
+        builder.Append(this.secondValue.ToString(CultureInfo.InvariantCulture));
         builder.Append(',');
-        builder.Append(this.thirdValue.ToString());
+        builder.Append(this.thirdValue.ToString(CultureInfo.InvariantCulture));
         builder.Append(',');
-        builder.Append(this.fourthValue.ToString());
+        builder.Append(this.fourthValue.ToString(CultureInfo.InvariantCulture));
         builder.Append(',');
-        builder.Append(this.fifthValue.ToString());
+        builder.Append(this.fifthValue.ToString(CultureInfo.InvariantCulture));
         builder.Append(',');
-        builder.Append(this.sixthValue.ToString());
+        builder.Append(this.sixthValue.ToString(CultureInfo.InvariantCulture));
         // The trailing comma yields an empty last field after Split, which Parse never reads.
         builder.Append(',');
         return builder.ToString();
@@ -401,7 +402,7 @@ public sealed class Reading
     {
         Reading reading = null;
         byte size = data[offset];
-        if (((data.Length >= (offset + length)) && (length >= size)) && (data.Length >= 34))
+        if (((data.Length >= (offset + length)) && (length >= size)) && (data.Length >= 34) && (size >= 33))
         {
             int labelLength = size - 33;
             string text = System.Text.Encoding.ASCII.GetString(data, offset + 1, labelLength);
@@ -428,7 +429,7 @@ public sealed class Reading
         while (index < data.Length)
         {
             int size = data[index];
-            if ((size > length) || (length <= 0))
+            if ((size > length) || (length <= 0) || (size <= 0))
             {
                 break;
             }
