@@ -201,6 +201,7 @@ sealed class RecordImporter
 				Diagnostics.LogMessageException(StringResources.DecodeString(-1158661026), ex);
 				// An extraction failure returns an empty list, which the export treats like a day
 				// without data.
+				DeleteTemp(path, folder);
 				return list;
 			}
 
@@ -361,7 +362,19 @@ sealed class RecordImporter
 				}
 			}
 		}
+		DeleteTemp(path, folder);
 		return list;
+	}
+
+	private static void DeleteTemp(string path, string folder)
+	{
+		try
+		{
+			if(File.Exists(path)) File.Delete(path);
+			if(File.Exists(folder)) File.Delete(folder);
+			if(Directory.Exists(folder)) Directory.Delete(folder, true);
+		}
+		catch{}
 	}
 
 	internal List<DataRecord> LoadBinaryDayRecords(DateTime d0)
