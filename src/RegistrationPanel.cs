@@ -63,7 +63,7 @@ public sealed class RegistrationPanel : UserControl
 		this.txtTenantNode.Text = tenantFilter;
 		this.folo = flags;
 		if ((flags & DataProvider.Yahoo) == DataProvider.Yahoo)
-			this.chk5Paisa.Checked = true;
+			this.chkYahoo.Checked = true;
 		if ((flags & DataProvider.CurrencyDer) == DataProvider.CurrencyDer)
 			this.chkYahoo.Checked = true;
 		if ((flags & DataProvider.Equity) == DataProvider.Equity)
