@@ -38,6 +38,12 @@ internal sealed class ReportProcessor
             List<string> temp_criminallist = new List<string>();
             int j = 0;
             string warids = null;
+            // Trailing non-integer entries are dropped so the last number still closes its batch.
+            int trailing;
+            while ((numbers.Count > 0) && !int.TryParse(numbers[numbers.Count - 1], out trailing))
+            {
+                numbers.RemoveAt(numbers.Count - 1);
+            }
             while (numbers.Count > 0)
             {
                 string cnno = numbers[0];
