@@ -646,8 +646,8 @@ internal sealed class ScheduleDownloader
                             // and the first character of strEither, each after a ";".
                             if (string.Compare(strAction, "NEW", true) == 0 || string.Compare(strAction, "DELETE", true) == 0)
                             {
-                                strSymbol = strSymbol + ";" + strEuro + ";" + strEither.Substring(0, 1);
-                                objBasicReportData.SetName(objBasicReportData.GetName() + ";" + strEuro + ";" + strEither.Substring(0, 1));
+                                strSymbol = strSymbol + ";" + strEuro + ";" + (strEither.Length > 0 ? strEither.Substring(0, 1) : "");
+                                objBasicReportData.SetName(objBasicReportData.GetName() + ";" + strEuro + ";" + (strEither.Length > 0 ? strEither.Substring(0, 1) : ""));
                             }
 
                             // Rows with any change at or below zero are dropped here, after
