@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.ServiceModel;
 using System.IO;
+using System.Globalization;
 
 
 
@@ -283,35 +284,35 @@ internal sealed class ScheduleFetcher
                                 }
                                 else if (columnName == StringResources.DecodeString(-1158618674))
                                 {
-                                    if (!float.TryParse(spl0[i], out symbolAsk))
+                                    if (!float.TryParse(spl0[i], NumberStyles.Float, CultureInfo.InvariantCulture, out symbolAsk))
                                     {
                                         Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158618747), new object[0]);
                                     }
                                 }
                                 else if (columnName == StringResources.DecodeString(-1158618630))
                                 {
-                                    if (!float.TryParse(spl0[i], out symbolAskMax))
+                                    if (!float.TryParse(spl0[i], NumberStyles.Float, CultureInfo.InvariantCulture, out symbolAskMax))
                                     {
                                         Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158618747), new object[0]);
                                     }
                                 }
                                 else if (columnName == StringResources.DecodeString(-1158618649))
                                 {
-                                    if (!float.TryParse(spl0[i], out symbolAskMin))
+                                    if (!float.TryParse(spl0[i], NumberStyles.Float, CultureInfo.InvariantCulture, out symbolAskMin))
                                     {
                                         Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158618747), new object[0]);
                                     }
                                 }
                                 else if (columnName == StringResources.DecodeString(-1158618643))
                                 {
-                                    if (!float.TryParse(spl0[i], out symbolAskClose))
+                                    if (!float.TryParse(spl0[i], NumberStyles.Float, CultureInfo.InvariantCulture, out symbolAskClose))
                                     {
                                         Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158618747), new object[0]);
                                     }
                                 }
                                 else if (columnName == StringResources.DecodeString(-1158618726))
                                 {
-                                    if (!float.TryParse(spl0[i], out spreadPointsVariance))
+                                    if (!float.TryParse(spl0[i], NumberStyles.Float, CultureInfo.InvariantCulture, out spreadPointsVariance))
                                     {
                                         Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158618747), new object[0]);
                                     }
