@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -19,7 +20,8 @@ class ScriptTableParser
     internal static List<KeyValueEntry> ReadKeyValuePairs(String filePath)
     {
         byte[] mediaList = new byte[9] { 0x73, 0x63, 0x72, 0x69, 0x70, 0x43, 0x6F, 0x64, 0x65 };//scripCode
-        FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+        using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        {
         List<KeyValueEntry> annotationList = new List<KeyValueEntry>();
         int foundAnnotationFlag = 0;
         if (FindMarker(stream, mediaList))
@@ -42,6 +44,7 @@ class ScriptTableParser
             }
         }
         return annotationList;
+        }
     }
 
     /// <summary>
@@ -51,7 +54,8 @@ class ScriptTableParser
     internal static List<KeyValueEntry> ReadKeyValuePairsAlt(String filePath)
     {
         byte[] mediaList = new byte[9] { 0x73, 0x63, 0x72, 0x69, 0x70, 0x43, 0x6F, 0x64, 0x65 };//scripCode
-        FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+        using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        {
         List<KeyValueEntry> annotationList = new List<KeyValueEntry>();
         int foundAnnotationFlag = 0;
         if (FindMarker(stream, mediaList))
@@ -80,6 +84,7 @@ class ScriptTableParser
             }
         }
         return annotationList;
+        }
     }
 
     /// <summary>
@@ -89,7 +94,8 @@ class ScriptTableParser
     internal static List<KeyValueEntry> ReadKeyValueRecords(String filePath)
     {
         byte[] mediaList = new byte[9] { 0x73, 0x63, 0x72, 0x69, 0x70, 0x43, 0x6F, 0x64, 0x65 };//scripCode
-        FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+        using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        {
         List<KeyValueEntry> annotationList = new List<KeyValueEntry>();
         int foundAnnotationFlag = 0;
         if (FindMarker(stream, mediaList))
@@ -107,6 +113,7 @@ class ScriptTableParser
             }
         }
         return annotationList;
+        }
     }
 
     /// <summary>
@@ -489,29 +496,29 @@ class ScriptTableParser
                             }
                             else if (string.Compare(child.Name, StringResources.DecodeString(-1158656533), true) == 0)
                             {
-                                // float.Parse uses the current culture, so "1.5" fails where the
-                                // comma is the decimal separator.
-                                float iStartSS = float.Parse(child.InnerText);
+                                // float.Parse uses the invariant culture, so the dot is the
+                                // decimal separator on every machine.
+                                float iStartSS = float.Parse(child.InnerText, CultureInfo.InvariantCulture);
                                 bp.Open(iStartSS);
                             }
                             else if (string.Compare(child.Name, StringResources.DecodeString(-1158656623), true) == 0)
                             {
-                                float lat = float.Parse(child.InnerText);
+                                float lat = float.Parse(child.InnerText, CultureInfo.InvariantCulture);
                                 bp.Bid(lat);
                             }
                             else if (string.Compare(child.Name, StringResources.DecodeString(-1158656610), true) == 0)
                             {
-                                float lon = float.Parse(child.InnerText);
+                                float lon = float.Parse(child.InnerText, CultureInfo.InvariantCulture);
                                 bp.Ask(lon);
                             }
                             else if (string.Compare(child.Name, StringResources.DecodeString(-1158656629), true) == 0)
                             {
-                                float alt = float.Parse(child.InnerText);
+                                float alt = float.Parse(child.InnerText, CultureInfo.InvariantCulture);
                                 bp.High(alt);
                             }
                             else if (string.Compare(child.Name, StringResources.DecodeString(-1158656591), true) == 0)
                             {
-                                float heading = float.Parse(child.InnerText);
+                                float heading = float.Parse(child.InnerText, CultureInfo.InvariantCulture);
                                 bp.Low(heading);
                             }
                         }
