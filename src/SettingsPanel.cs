@@ -109,9 +109,10 @@ internal sealed class SettingsPanel : ClientFormBase
     internal SettingsPanel(AppController myParentCallerIn, string optionTab)
         : this(myParentCallerIn)
     {
-        // Only these four groups start visible from the designer; gbOption and gbOther start
-        // hidden there. Each branch below shows one group and moves it to (12, 10).
+        // These five groups are hidden here; gbOption and gbOther start hidden from the designer. Each branch below shows one group and moves it to (12, 10).
         gbDBConnection.Visible = false;
+
+        gbModules.Visible = false;
 
         gbTickLog.Visible = false;
 
@@ -1178,7 +1179,7 @@ internal sealed class SettingsPanel : ClientFormBase
                             MessageBox.Show(tmpPath + StringResources.DecodeString(-1158598520), StringResources.DecodeString(-1158658861));
                             // On a clash nothing is stored and dataChanged stays set, so a later
                             // Apply or Ok tries again.
-                            return true;
+                            return false;
                         }
                     }
                 }
