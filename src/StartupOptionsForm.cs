@@ -458,7 +458,7 @@ internal sealed class StartupOptionsForm : ClientFormBase
     {
         bool IsPresent = false;
 
-        string btfoldername = System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase;
+        string btfoldername = System.Reflection.Assembly.GetExecutingAssembly().Location;
         // The path is quoted so a location with spaces is read as one command.
         btfoldername = @"""" + btfoldername + @"""";
 
