@@ -4,6 +4,7 @@ using System.ComponentModel.Design;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
+using System.Text;
 
 /// <summary>
 /// Get whereis enquiry details.
@@ -170,6 +171,29 @@ public sealed class SubmissionFormControl : UserControl
         return categories;
     }
 
+    // Make text safe to place inside a JSON string value.
+    private static string EscapeJson ( string value ) {
+        if ( value == null )
+            return string.Empty;
+        StringBuilder sb = new StringBuilder ( value.Length );
+        foreach ( char c in value ) {
+            switch ( c ) {
+                case '"': sb.Append ( "\\\"" ); break;
+                case '\\': sb.Append ( "\\\\" ); break;
+                case '\n': sb.Append ( "\\n" ); break;
+                case '\r': sb.Append ( "\\r" ); break;
+                case '\t': sb.Append ( "\\t" ); break;
+                default:
+                    if ( c < ' ' )
+                        sb.Append ( "\\u" ).Append ( ((int)c).ToString ( "x4" ) );
+                    else
+                        sb.Append ( c );
+                    break;
+            }
+        }
+        return sb.ToString ();
+    }
+
     // Send whereis enquiry.
     private void sendBtn_Click(object o, EventArgs e) {
         // Check if we are allowed to send.
@@ -189,15 +213,17 @@ public sealed class SubmissionFormControl : UserControl
         string comments = commentsTb.Text;
         if ( comments == null )
             comments = string.Empty;
-        request = request.Replace ( "{2}", businessNameTb.Text );
-        request = request.Replace ( "{3}", emailTb.Text );
-        request = request.Replace ( "{1}", categories );
-        request = request.Replace ( "{0}", requestFormatCb.SelectedItem.ToString () );
-        request = request.Replace ( "{7}", addressTb.Text );
-        request = request.Replace ( "{5}", countryTownTb.Text );
-        request = request.Replace ( "{8}", businessPhoneTb.Text );
-        request = request.Replace ( "{9}", cellphoneTb.Text );
-        request = request.Replace ( "{10}", comments );
+        request = request.Replace ( "{2}", EscapeJson ( businessNameTb.Text ) );
+        request = request.Replace ( "{3}", EscapeJson ( businessNameTb.Text ) );
+        request = request.Replace ( "{4}", EscapeJson ( emailTb.Text ) );
+        request = request.Replace ( "{1}", EscapeJson ( categories ) );
+        request = request.Replace ( "{0}", EscapeJson ( requestFormatCb.SelectedItem.ToString () ) );
+        request = request.Replace ( "{5}", EscapeJson ( addressTb.Text ) );
+        request = request.Replace ( "{6}", EscapeJson ( countryTownTb.Text ) );
+        request = request.Replace ( "{7}", EscapeJson ( countryTownTb.Text ) );
+        request = request.Replace ( "{8}", EscapeJson ( businessPhoneTb.Text ) );
+        request = request.Replace ( "{9}", EscapeJson ( cellphoneTb.Text ) );
+        request = request.Replace ( "{10}", EscapeJson ( comments ) );
 
         int hash = request.Length + 67529752;
         string signature = Crc32.Md5Signature ( hash.ToString () );
@@ -495,7 +521,7 @@ public sealed class SubmissionFormControl : UserControl
         northEastChk.Name = "northEastChk";
         northEastChk.Size = new Size(68, 17);
         northEastChk.TabIndex = 30;
-        northEastChk.Text = "N West";
+        northEastChk.Text = "N East";
         northEastChk.UseVisualStyleBackColor = true;
         // 
         // southChk
@@ -555,7 +581,7 @@ public sealed class SubmissionFormControl : UserControl
         northWestChk.Name = "nwChk";
         northWestChk.Size = new Size(101, 17);
         northWestChk.TabIndex = 31;
-        northWestChk.Text = "N East";
+        northWestChk.Text = "N West";
         northWestChk.UseVisualStyleBackColor = true;
         // 
         // SubmissionFormControl
