@@ -224,10 +224,10 @@ internal sealed class SymbolSelectionForm2 : ClientFormBase
 
         comboBoxLists.SelectedItem = defaultEntry;
         // Called directly because the handler is attached only after this line. The check handler
-        // is attached last, so checks made during setup do not reach listViewAvailable_ItemCheck.
+        // is attached first, so checks made while loading the list reach listViewAvailable_ItemCheck.
+        listViewAvailable.ItemCheck += new ItemCheckEventHandler( listViewAvailable_ItemCheck );
         comboBoxLists_SelectedIndexChanged( this, new EventArgs() );
         comboBoxLists.SelectedIndexChanged += new EventHandler( comboBoxLists_SelectedIndexChanged );
-        listViewAvailable.ItemCheck += new ItemCheckEventHandler( listViewAvailable_ItemCheck );
     }
 
     /// <summary>
