@@ -85,7 +85,7 @@ internal sealed class TabbedForm : ClientFormBase
                 break;
 
             case ActionKind2.NextStep:
-                result = EnterAllTabs();
+                result = ExitAllTabs();
                 break;
 
             case ActionKind2.PreviousStep:
