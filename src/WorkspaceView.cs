@@ -19,12 +19,15 @@ internal sealed class WorkspaceView : ClientFormBase
 		// dispatched by hand below.
 		this.LoadTabs();
 		this.tabstripMain.TabStripItemSelectionChanged += new TabStripItemChangedHandler(this.TabStrip_SelectionChanged);
-		FATabStripItem selectedItem = this.tabstripMain.Items[0];
-		this.tabstripMain.SelectedItem = selectedItem;
-		ContentTab tab = selectedItem as ContentTab;
-		if (tab != null)
+		if (this.tabstripMain.Items.Count > 0)
 		{
-			tab.Dispatch(UiLayer.Focus, -1, null, null);
+			FATabStripItem selectedItem = this.tabstripMain.Items[0];
+			this.tabstripMain.SelectedItem = selectedItem;
+			ContentTab tab = selectedItem as ContentTab;
+			if (tab != null)
+			{
+				tab.Dispatch(UiLayer.Focus, -1, null, null);
+			}
 		}
 		// Product code 83 leaves only "All Stocks" visible; 84 leaves only "This Day". "This Week"
 		// is hidden in the designer.
