@@ -261,6 +261,10 @@ internal sealed class XmlConfigStore : XmlSettingsStore
 	/// </summary>
 	private static XmlNode FindChild(XmlNode parent, string name, string attributeName, string attributeValue, bool ignoreCase) {
 		XmlNode found = null;
+		if (parent == null)
+		{
+			return found;
+		}
 		IEnumerator enumerator = parent.ChildNodes.GetEnumerator();
 		try
 		{
