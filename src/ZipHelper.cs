@@ -53,6 +53,7 @@ public static class ZipHelper
                 Byte[] buffer = new Byte[fileStream.Length];
                 fileStream.Read(buffer, 0, buffer.Length);
                 zipStream.Write(buffer, 0, buffer.Length);
+                fileStream.Close();
             }
         }
 
