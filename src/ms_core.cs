@@ -637,6 +637,7 @@ internal sealed class QuoteCache : EventReporter
                 break;
 
             case FeedDataType.WorldIndicesLTP:
+                lock (typeof(QuoteCache))
                 foreach (ItemPair pair in subscribers.Values)
                 {
                     if (pair.GetSecondItem() == FeedDataType.WorldIndicesLTP)
