@@ -16,10 +16,10 @@ static class DirectoryScanner
         #endregion
         string SystemFilePath = CredentialStore.LoadTextEleven();
         // A saved root that is empty or no longer exists is replaced by the one from
-        // PathProvider.cuy and saved, so later runs reuse it.
+        // PathProvider.GetTickersFolder and saved, so later runs reuse it.
         if (string.IsNullOrEmpty(SystemFilePath) || !Directory.Exists(SystemFilePath))
         {
-            SystemFilePath = PathProvider.cuy();
+            SystemFilePath = PathProvider.GetTickersFolder();
             CredentialStore.SaveTextEleven(SystemFilePath);
         }
         // The replacement may also be missing. Then nothing is scanned, but the start and end log

@@ -74,7 +74,7 @@ internal sealed class ImportPanel : ClientFormBase
         // A default path is saved at once so later loads find it stored.
         if (String.IsNullOrEmpty(path))
         {
-            path = PathProvider.cuy();
+            path = PathProvider.GetTickersFolder();
             CredentialStore.SaveTextEleven(path);
         }
         tBoxFileTickersPath.Text = path;

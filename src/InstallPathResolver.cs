@@ -7,7 +7,7 @@ internal static class InstallPathResolver
     {
         if (string.IsNullOrEmpty(CacheItemStore.GetActiveName()))
         {
-            CacheItemStore.SetActiveName(PathProvider.cuy());
+            CacheItemStore.SetActiveName(PathProvider.GetTickersFolder());
         }
     }
 }

@@ -41,7 +41,7 @@ internal static class PathProvider
     /// <summary>
     /// The default folder of the ticker files.
     /// </summary>
-    public static string cuy()
+    public static string GetTickersFolder()
     {
         return Path.Combine(GetDataFolder(), "Tickers");
     }
