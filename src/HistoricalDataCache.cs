@@ -730,7 +730,7 @@ internal sealed class HistoricalDataCache : EventReporter
                             extraBars = null;
                             // Recent bars are fetched on every day but Sunday, or whenever one of
                             // the two other checks passes.
-                            if (fundCalendar.fkb() || (marketNow.DayOfWeek != DayOfWeek.Sunday) || KeyFactory.fsd(symbol))
+                            if (fundCalendar.fkb() || (marketNow.DayOfWeek != DayOfWeek.Sunday) || KeyFactory.TradesOnSunday(symbol))
                             {
                                 extraBars = RecordDownloader.LoadRecordsByKindForDaysAgo(source, symbol, secondsPerBar, days);
                             }

@@ -26,9 +26,9 @@ internal static class KeyFactory
     /// Builds the provider's symbol map in the background, so the feed's first request for its
     /// symbols does not wait for the downloads.
     /// </summary>
-    public static void fsc(DataProvider provider)
+    public static void LoadSymbolsInBackground(DataProvider provider)
     {
-        ThreadPool.QueueUserWorkItem(state => ecp(provider, true));
+        ThreadPool.QueueUserWorkItem(state => GetSymbolMarkets(provider, true));
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ internal static class KeyFactory
     /// keeps the first. The map is built again when reload is set or none was built yet; a market
     /// whose list could not be downloaded adds nothing.
     /// </summary>
-    public static Dictionary<string, string> ecp(DataProvider provider, bool reload)
+    public static Dictionary<string, string> GetSymbolMarkets(DataProvider provider, bool reload)
     {
         lock (symbolsByProvider)
         {
@@ -71,7 +71,7 @@ internal static class KeyFactory
     /// views name it, matched ignoring case; null for a key that names no market, so that entry
     /// is skipped.
     /// </summary>
-    public static string ecp(string market)
+    public static string GetFeedCode(string market)
     {
         foreach (string known in Markets)
         {
@@ -87,7 +87,7 @@ internal static class KeyFactory
     /// Whether the symbol also trades on Sunday. The markets' lists carry no trading days, so no
     /// symbol is known to: false.
     /// </summary>
-    public static bool fsd(string symbol)
+    public static bool TradesOnSunday(string symbol)
     {
         return false;
     }

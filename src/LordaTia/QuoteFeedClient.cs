@@ -45,7 +45,7 @@ namespace LordaTia
             watchlist.SetSource(FeedDataType.ComboRTData);
             watchlist.SetResults(new List<QuoteRecord>());
             dataProvider = provider;
-            KeyFactory.fsc(provider);
+            KeyFactory.LoadSymbolsInBackground(provider);
             feedThread = WorkerThread.Start(new WorkerThread.TaskCallback(FeedLoop));
             watchdogThread = WorkerThread.Start(new WorkerThread.TaskCallback(WatchdogLoop));
         }
@@ -63,7 +63,7 @@ namespace LordaTia
 			case UiLayer.GetAvailableSymbolList:
 				try
 				{
-					Dictionary<string, string> dictionary = KeyFactory.ecp(dataProvider, true);
+					Dictionary<string, string> dictionary = KeyFactory.GetSymbolMarkets(dataProvider, true);
 					// Combo providers get the whole dictionary. Every other provider gets a
 					// one-element list holding the keys joined by '|', e.g. keys A and B give
 					// ["A|B"].
@@ -646,7 +646,7 @@ namespace LordaTia
                         {
                             continue;
                         }
-                        text4 = KeyFactory.ecp(array[0]);
+                        text4 = KeyFactory.GetFeedCode(array[0]);
                         text5 = array[1].ToUpper();
                     }
                     else
@@ -868,7 +868,7 @@ namespace LordaTia
                 bool flag = false;
                 TickerInfo item = new TickerInfo(quote.GetName(), quote.GetName(), quote.GetCode());
                 // Saturday backfills only "Eq.Cd." quotes. Sunday backfills those that
-                // KeyFactory.fsd also accepts. Weekdays backfill every quote.
+                // KeyFactory.TradesOnSunday also accepts. Weekdays backfill every quote.
                 if (value.DayOfWeek == DayOfWeek.Saturday)
                 {
                     if (quote.GetCode() == "Eq.Cd.")
@@ -878,7 +878,7 @@ namespace LordaTia
                 }
                 else if (value.DayOfWeek == DayOfWeek.Sunday)
                 {
-                    if (quote.GetCode() == "Eq.Cd." && KeyFactory.fsd(quote.GetName()))
+                    if (quote.GetCode() == "Eq.Cd." && KeyFactory.TradesOnSunday(quote.GetName()))
                     {
                         flag = true;
                     }
