@@ -68,7 +68,7 @@ internal sealed class Calendar
     /// <summary>
     /// True when today, in the exchange's time, has a special trading session.
     /// </summary>
-    internal bool fkb()
+    internal bool HasSpecialSessionToday()
     {
         DateTime today = GetTradingDateBasedonTime(DateTime.Now).Date;
         foreach (DatedLabel day in specialSessions)

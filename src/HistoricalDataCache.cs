@@ -596,7 +596,7 @@ internal sealed class HistoricalDataCache : EventReporter
                             // weekday when the last bar's date (Volume, Decimals, Session) differs
                             // from today on the offset clock. Undated symbols fetch one day of
                             // recent bars; dated contracts fetch the full span.
-                            if (calendar.fkb() || ((marketNow.DayOfWeek != DayOfWeek.Saturday) && (marketNow.DayOfWeek != DayOfWeek.Sunday) && ((bars == null) || (bars.Count <= 0) || (bars[bars.Count - 1].Volume() != marketNow.Year) || (bars[bars.Count - 1].Decimals() != marketNow.Month) || (bars[bars.Count - 1].Session() != marketNow.Day))))
+                            if (calendar.HasSpecialSessionToday() || ((marketNow.DayOfWeek != DayOfWeek.Saturday) && (marketNow.DayOfWeek != DayOfWeek.Sunday) && ((bars == null) || (bars.Count <= 0) || (bars[bars.Count - 1].Volume() != marketNow.Year) || (bars[bars.Count - 1].Decimals() != marketNow.Month) || (bars[bars.Count - 1].Session() != marketNow.Day))))
                             {
                                 if (string.IsNullOrEmpty(expiry))
                                 {
@@ -653,7 +653,7 @@ internal sealed class HistoricalDataCache : EventReporter
                                 bars = new List<SecurityRecord>();
                             }
                             extraBars = null;
-                            if (indexCalendar.fkb() || !weekend)
+                            if (indexCalendar.HasSpecialSessionToday() || !weekend)
                             {
                                 // The first three characters of code are dropped for the recent
                                 // download, while the historical call above used code whole.
@@ -681,7 +681,7 @@ internal sealed class HistoricalDataCache : EventReporter
                                 bars = new List<SecurityRecord>();
                             }
                             extraBars = null;
-                            if (cryptoCalendar.fkb() || !weekend)
+                            if (cryptoCalendar.HasSpecialSessionToday() || !weekend)
                             {
                                 extraBars = RecordDownloader.LoadRecordsByKindForDaysAgo(source, symbol, secondsPerBar, days);
                             }
@@ -708,7 +708,7 @@ internal sealed class HistoricalDataCache : EventReporter
                                 bars = new List<SecurityRecord>();
                             }
                             extraBars = null;
-                            if (forexCalendar.fkb() || !weekend)
+                            if (forexCalendar.HasSpecialSessionToday() || !weekend)
                             {
                                 extraBars = RecordDownloader.LoadRecordsByKindForDaysAgo(source, symbol, secondsPerBar, days);
                             }
@@ -730,7 +730,7 @@ internal sealed class HistoricalDataCache : EventReporter
                             extraBars = null;
                             // Recent bars are fetched on every day but Sunday, or whenever one of
                             // the two other checks passes.
-                            if (fundCalendar.fkb() || (marketNow.DayOfWeek != DayOfWeek.Sunday) || KeyFactory.TradesOnSunday(symbol))
+                            if (fundCalendar.HasSpecialSessionToday() || (marketNow.DayOfWeek != DayOfWeek.Sunday) || KeyFactory.TradesOnSunday(symbol))
                             {
                                 extraBars = RecordDownloader.LoadRecordsByKindForDaysAgo(source, symbol, secondsPerBar, days);
                             }

@@ -337,7 +337,7 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
             Calendar feed = CalendarFactory.GetCalendar(item.GetDescription());
             if (feed != null)
             {
-                calendarState = feed.fkb();
+                calendarState = feed.HasSpecialSessionToday();
                 if (sideStates[item.GetDescription()] == null)
                 {
                     flag = true;
