@@ -63,7 +63,7 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 	}
 
 	/// <summary>
-	/// Connects only when bsv returns true. Every failure path leaves comType and comInstance null,
+	/// Connects only when TryAcquire returns true. Every failure path leaves comType and comInstance null,
 	/// so the next SendRecords calls Connect again.
 	/// </summary>
 	private void Connect(string folder)
@@ -74,7 +74,7 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 		int visibleCount = 0;
 		int killedCount = 0;
 		bool registered = false;
-		registered = fl.bsv(this);
+		registered = ConnectionHolder.TryAcquire(this);
 		if (!registered)
 		{
 			Diagnostics.Log(TraceCategory.Error, StringResources.DecodeString(-1158647002), new object[0]);
@@ -85,7 +85,7 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 			{
 				// Instance checks run at most once per 10 seconds. For example, a check at
 				// 12:00:00 blocks one at 12:00:07 but allows one at 12:00:11. A throttled call
-				// connects nothing, so bsw is called below.
+				// connects nothing, so Release is called below.
 				if (DateTime.Now > this.lastRefresh.AddSeconds(10.0))
 				{
 					this.lastRefresh = DateTime.Now;
@@ -188,12 +188,12 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 				this.comInstance = null;
 			}
 		}
-		// Success needs both comInstance and comType. If bsv returned true but either field is
-		// still null, bsw is called.
+		// Success needs both comInstance and comType. If TryAcquire returned true but either field is
+		// still null, Release is called.
 		if (registered && (this.comInstance == null || this.comType == null))
 		{
 			Diagnostics.Log(TraceCategory.Info, StringResources.DecodeString(-1158646504), new object[0]);
-			fl.bsw(this);
+			ConnectionHolder.Release(this);
 		}
 		else
 		{
@@ -350,7 +350,7 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 						});
 						this.comType = null;
 						this.comInstance = null;
-						fl.bsw(this);
+						ConnectionHolder.Release(this);
 						folderMatches = false;
 					}
 				}
@@ -376,7 +376,7 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 			Diagnostics.LogMessageException(StringResources.DecodeString(-1158646120), error);
 			this.comInstance = null;
 			this.comType = null;
-			fl.bsw(this);
+			ConnectionHolder.Release(this);
 		}
 		finally
 		{
@@ -524,7 +524,7 @@ internal sealed partial class ComWorker : IStatusProvider, IDisposable
 	}
 
 	public void Dispose() {
-		fl.bsw(this);
+		ConnectionHolder.Release(this);
 	}
 
 	/// <summary>

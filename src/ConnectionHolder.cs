@@ -1,7 +1,7 @@
 /// <summary>
 /// Hands the one charting-application connection to one IStatusProvider at a time.
 /// </summary>
-internal static class fl
+internal static class ConnectionHolder
 {
 	private static IStatusProvider holder;
 
@@ -9,9 +9,9 @@ internal static class fl
 	/// Registers provider as the holder and returns true. A different holder that is still
 	/// connected is first asked to let go through IsAvailable; if it refuses, provider is refused.
 	/// </summary>
-	internal static bool bsv(IStatusProvider provider)
+	internal static bool TryAcquire(IStatusProvider provider)
 	{
-		lock (typeof(fl))
+		lock (typeof(ConnectionHolder))
 		{
 			if (holder != null && holder != provider && !holder.IsSuspended() && !holder.IsAvailable())
 			{
@@ -25,9 +25,9 @@ internal static class fl
 	/// <summary>
 	/// Releases the connection if provider holds it; otherwise does nothing.
 	/// </summary>
-	internal static void bsw(IStatusProvider provider)
+	internal static void Release(IStatusProvider provider)
 	{
-		lock (typeof(fl))
+		lock (typeof(ConnectionHolder))
 		{
 			if (holder == provider)
 			{
