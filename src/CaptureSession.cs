@@ -6,7 +6,7 @@ using System.Threading;
 internal sealed partial class CaptureSession : EventReporter
 {
 	internal CaptureSession() {
-		this.vv();
+		this.StartWorker();
 	}
 
 	private WorkerThread worker;
@@ -31,7 +31,7 @@ internal sealed partial class CaptureSession : EventReporter
 	/// Reads the charting database folder and, when it exists, starts the worker that imports the
 	/// queued samples through a ComWorker for that folder. Without a folder nothing is captured.
 	/// </summary>
-	private void vv()
+	private void StartWorker()
 	{
 		this.folder = CredentialStore.LoadTextFour();
 		this.stopping = false;
@@ -94,7 +94,7 @@ internal sealed partial class CaptureSession : EventReporter
 				if (string.Compare(CredentialStore.LoadTextFour(), this.folder, true) != 0)
 				{
 					this.Shutdown();
-					this.vv();
+					this.StartWorker();
 				}
 				break;
 			case UiLayer.Dispose:
