@@ -330,7 +330,7 @@ internal sealed class SymbolPickerForm : global::System.Windows.Forms.Form
         this.isDirty = false;
         TextInputDialog inputDialog = new TextInputDialog(StringResources.DecodeString(-1158597039), StringResources.DecodeString(-1158597048), false);
         inputDialog.ShowDialog();
-        if (inputDialog.IsSucceeded()) {
+        if (inputDialog.IsCancelled()) {
             return;
         }
         string text = inputDialog.GetInputText();

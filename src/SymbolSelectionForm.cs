@@ -328,7 +328,7 @@ internal sealed class SymbolSelectionForm : Form
         this.isModified = false;
         TextInputDialog inputDialog = new TextInputDialog(StringResources.DecodeString(-1158597039), StringResources.DecodeString(-1158597048), false);
         inputDialog.ShowDialog();
-        if (inputDialog.IsSucceeded())
+        if (inputDialog.IsCancelled())
         {
             return;
         }

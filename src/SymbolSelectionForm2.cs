@@ -585,7 +585,7 @@ internal sealed class SymbolSelectionForm2 : ClientFormBase
 
         TextInputDialog dialog = new TextInputDialog( StringResources.DecodeString( -1158597039 ), StringResources.DecodeString( -1158597048 ), false );
         dialog.ShowDialog();
-        if( dialog.IsSucceeded() )
+        if( dialog.IsCancelled() )
         {
             return;
         }

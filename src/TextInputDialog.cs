@@ -26,10 +26,10 @@ internal sealed class TextInputDialog : Form
     }
 
     /// <summary>
-    /// As the callers read it: true when the dialog gave no text to use, that is it was cancelled
-    /// or, unless empty text is allowed, left empty.
+    /// True when the dialog gave no text to use: it was cancelled or, unless empty text is
+    /// allowed, left empty.
     /// </summary>
-    public bool IsSucceeded()
+    public bool IsCancelled()
     {
         return DialogResult != DialogResult.OK || (!allowEmpty && GetInputText().Length == 0);
     }
