@@ -309,7 +309,7 @@ internal sealed class StartupOptionsForm : ClientFormBase
             }
         }
 
-        //Get checkbox data (#210)
+        //Get checkbox data
         CredentialStore.LoadEntryList();
 
         // The box reflects the startup entry, not a stored toggle, so it stays in line with that
@@ -392,7 +392,7 @@ internal sealed class StartupOptionsForm : ClientFormBase
             // checked adds it, matching how Init derives the box from the entry being present.
             SetBSServer(oldmen_checkBox.Checked == false);
 
-            //#210 Save Data
+            //Save Data
             CredentialStore.SaveToggleFour(autdsp_checkBox.Checked);
             CredentialStore.SaveToggleSeven(snddsp_checkBox.Checked);
             CredentialStore.SaveToggleFive(SndDsm_checkBox.Checked);
