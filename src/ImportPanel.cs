@@ -752,15 +752,12 @@ internal sealed class ImportPanel : ClientFormBase
 
     private void btnSelectTickerPath_Click(object sender, EventArgs e)
     {
-        FolderBrowserDialog dlg = new FolderBrowserDialog();
-        dlg.RootFolder = Environment.SpecialFolder.MyComputer;
-
-        if (dlg.ShowDialog() == DialogResult.Cancel)
+        // A cancelled dialog gives an empty path and keeps the current text.
+        string path = AppPaths.ShowPathDialog();
+        if (path.Length > 0)
         {
-            return;
+            tBoxFileTickersPath.Text = path;
         }
-
-        tBoxFileTickersPath.Text = dlg.SelectedPath;
     }
 
     /// <summary>
