@@ -305,12 +305,7 @@ public sealed class AesCrypto
         byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
         // Start decrypting.
-        int decryptedByteCount = 0;
-        int readCount;
-        while ((readCount = cryptoStream.Read(plainTextBytes,
-                                              decryptedByteCount,
-                                              plainTextBytes.Length - decryptedByteCount)) > 0)
-            decryptedByteCount += readCount;
+        int decryptedByteCount = ReadAll(cryptoStream, plainTextBytes);
 
         // Close both streams.
         memoryStream.Close();
@@ -391,12 +386,7 @@ public sealed class AesCrypto
         byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
         // Start decrypting.
-        int decryptedByteCount = 0;
-        int readCount;
-        while ((readCount = cryptoStream.Read(plainTextBytes,
-                                              decryptedByteCount,
-                                              plainTextBytes.Length - decryptedByteCount)) > 0)
-            decryptedByteCount += readCount;
+        int decryptedByteCount = ReadAll(cryptoStream, plainTextBytes);
 
         // Close both streams.
         memoryStream.Close();
@@ -471,12 +461,7 @@ public sealed class AesCrypto
         byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
         // Start decrypting.
-        int decryptedByteCount = 0;
-        int readCount;
-        while ((readCount = cryptoStream.Read(plainTextBytes,
-                                              decryptedByteCount,
-                                              plainTextBytes.Length - decryptedByteCount)) > 0)
-            decryptedByteCount += readCount;
+        int decryptedByteCount = ReadAll(cryptoStream, plainTextBytes);
 
         // Close both streams.
         memoryStream.Close();
@@ -490,5 +475,18 @@ public sealed class AesCrypto
             copyData[count1] = plainTextBytes[count1];
         }
         return copyData;
+    }
+
+    /// <summary>
+    /// Reads until the buffer is full or the stream ends, since one Read may return fewer bytes
+    /// than are left; returns the count read.
+    /// </summary>
+    private static int ReadAll(CryptoStream cryptoStream, byte[] buffer)
+    {
+        int count = 0;
+        int readCount;
+        while ((readCount = cryptoStream.Read(buffer, count, buffer.Length - count)) > 0)
+            count += readCount;
+        return count;
     }
 }
