@@ -273,17 +273,8 @@ internal sealed class HistoricalDataCache : EventReporter
             {
                 // Tables are cached under the lower-cased name, while lastSamples uses the name as
                 // given. Two spellings therefore share a table but are deduplicated separately.
-                NetSQL.Table table;
-                lock (this.tables)
-                {
-                    table = (NetSQL.Table)tables[quote.GetName().ToLower()];
-                    if (table == null)
-                    {
-                        // 60 seconds per bar puts the file in the sub-day folder of GetTablePath.
-                        table = this.OpenTable(quote.GetName(), 60);
-                        tables[quote.GetName().ToLower()] = table;
-                    }
-                }
+                // 60 seconds per bar puts the file in the sub-day folder of GetTablePath.
+                NetSQL.Table table = this.GetTable(quote.GetName(), 60);
                 // Negative volume writes no row and leaves the last sample untouched.
                 if (!(quote.GetVolume() < 0f))
                 {
@@ -1236,16 +1227,7 @@ internal sealed class HistoricalDataCache : EventReporter
                         lastTime = DateTime.Now.AddDays(100);
                         long fromTicks = firstTime.Ticks;
                         long toTicks = lastTime.Ticks;
-                        NetSQL.Table table;
-                        lock (this.tables)
-                        {
-                            table = (NetSQL.Table)this.tables[symbol.ToLower()];
-                            if (table == null)
-                            {
-                                table = this.OpenTable(symbol, secondsPerBar);
-                                this.tables[symbol.ToLower()] = table;
-                            }
-                        }
+                        NetSQL.Table table = this.GetTable(symbol, secondsPerBar);
                         try
                         {
                             object syncRoot = table;
@@ -1343,16 +1325,7 @@ internal sealed class HistoricalDataCache : EventReporter
             this.watchlist = MessageBus.Dispatch(UiLayer.GetWatchlist, -1, this, null) as List<TickerInfo>;
         }
         List<SecurityRecord> records = null;
-        NetSQL.Table table;
-        lock (this.tables)
-        {
-            table = (NetSQL.Table)this.tables[symbol.ToLower()];
-            if (table == null)
-            {
-                table = this.OpenTable(symbol, secondsPerBar);
-                this.tables[symbol.ToLower()] = table;
-            }
-        }
+        NetSQL.Table table = this.GetTable(symbol, secondsPerBar);
         try
         {
             object syncRoot = table;
@@ -1606,6 +1579,21 @@ internal sealed class HistoricalDataCache : EventReporter
         }
         path = Path.Combine(path, symbol);
         return path;
+    }
+
+    private NetSQL.Table GetTable(string symbol, uint secondsPerBar)
+    {
+        // Under the lock, so two threads asking for the same symbol do not open its file twice.
+        lock (this.tables)
+        {
+            NetSQL.Table table = (NetSQL.Table)this.tables[symbol.ToLower()];
+            if (table == null)
+            {
+                table = this.OpenTable(symbol, secondsPerBar);
+                this.tables[symbol.ToLower()] = table;
+            }
+            return table;
+        }
     }
 
     /// <summary>
