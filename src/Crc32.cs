@@ -58,7 +58,7 @@ public sealed class Crc32 : HashAlgorithm
 
     public static uint Polynomial()
     {
-        return 0x04C11DB7u;
+        return 0xEDB88320u;
     }
 
     public static bool IsCacheEnabled()
