@@ -1089,6 +1089,7 @@ internal sealed class MarketDataClient
 
                                 DataRecord pNewData = new DataRecord();
                                 pNewData.SetSymbol(strSymbolTmp);
+                                pNewData.SetName(strSymbolTmp);
                                 pNewData.SetDate(dtDate);
                                 pNewData.SetOpen(fOpen);
                                 pNewData.SetHigh(fHigh);
