@@ -1789,15 +1789,17 @@ internal sealed class MainForm : Form, AppController, ICommandRouter
                     sBackfillIntervalfolder = CredentialStore.LoadTextNine();
                     Diagnostics.Log(TraceCategory.Info, StringResources.DecodeString(-1158635557), new object[] { sBackfillIntervalfolder });
 
-                    // An export writer is created once its folder exists. It is not removed here
-                    // when the folder setting is cleared.
+                    // An export writer is created, and subscribed to ticks, once its folder exists.
+                    // It is not removed here when the folder setting is cleared.
                     if (!string.IsNullOrEmpty(sBackfillIntervalfolder) && System.IO.Directory.Exists(sBackfillIntervalfolder) && _exportWriter == null)
                     {
                         _exportWriter = new DataFromFT();
+                        _quoteCache.Dispatch(UiLayer.SubscribeWatch, -1, null, new ItemPair((AppController)_exportWriter, FeedDataType.Tick));
                     }
                     if (CredentialStore.LoadToggleEighteen() && _marketDataProcessor == null)
                     {
                         _marketDataProcessor = new MarketDataProcessor();
+                        _quoteCache.Dispatch(UiLayer.SubscribeWatch, -1, null, new ItemPair((AppController)_marketDataProcessor, FeedDataType.Tick));
                     }
                     SymbolLookup.LoadSymbolMap();
                     FileLogger.Configure();
