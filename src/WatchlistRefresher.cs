@@ -593,88 +593,94 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
         // Is data refreshing already in progress?
         lock (this)
         {
-            // refreshCount counts RefreshQuotes calls in progress and is decremented at the end.
+            // refreshCount counts RefreshQuotes calls in progress and is decremented at the end,
+            // also when the refresh throws.
             this.refreshCount++;
         }
 
-        // Reload if change in minute
-        DateTime now = DateTime.Now;
-        // currentMinute is -1 after a load, which never equals a minute of 0 to 59, so the first
-        // refresh always rebuilds.
-        if (now.Minute != this.currentMinute || rebuildWatchlist == true)
+        try
         {
-            lock (this)
+            // Reload if change in minute
+            DateTime now = DateTime.Now;
+            // currentMinute is -1 after a load, which never equals a minute of 0 to 59, so the
+            // first refresh always rebuilds.
+            if (now.Minute != this.currentMinute || rebuildWatchlist == true)
             {
-                // Only when this is the sole refresh in progress is the query rebuilt. That
-                // happens once per clock minute or when a rebuild is flagged.
-                if (this.refreshCount == 1)
+                lock (this)
                 {
-                    // First data download call
-                    RebuildQuoteTable();
-                    this.currentMinute = DateTime.Now.Minute;
+                    // Only when this is the sole refresh in progress is the query rebuilt. That
+                    // happens once per clock minute or when a rebuild is flagged.
+                    if (this.refreshCount == 1)
+                    {
+                        // First data download call
+                        RebuildQuoteTable();
+                        this.currentMinute = DateTime.Now.Minute;
+                    }
                 }
             }
-        }
 
-        if (this.watchlist != null && this.watchlist.GetResults().Count > 0)
-        {
-            ret = WebSession2.AcquireSession(false);
-
-            if (ret != null)
+            if (this.watchlist != null && this.watchlist.GetResults().Count > 0)
             {
-                // The temporary file holds the downloaded response and is deleted in the finally
-                // block even when parsing fails.
-                string path = System.IO.Path.GetTempFileName();
-                try
+                ret = WebSession2.AcquireSession(false);
+
+                if (ret != null)
                 {
-                    // Record current refresh sequence
-                    Int64 index = this.watchlist.GetStartTicks();
-
-                    // Record the refresh time
-                    this.watchlist.SetTimestamp(DateTime.Now);
-
-                    ret
-                        .SendMessageWithFlag(this.watchlistUrl, "GET", path, true);
-
-                    this.ParseWatchlist(path);
-
-                    // The same watchlist object is published on every refresh.
-                    MessageBus.Dispatch(UiLayer.WatchlistRefresh, -1, this, this.watchlist);
-
-                    if (index < this.watchlist.GetStartTicks())
-                    {
-                        Diagnostics.Log(TraceCategory.Info, "Refresh order is tampered with");
-                    }
-
-                    this.watchlist
-                        .SetStartTicks(
-                        this.watchlist.GetStartTicks() + 1);
-                }
-                catch (Exception ex)
-                {
-                    Diagnostics.Log(TraceCategory.Error, "", ex.Message, ex.StackTrace);
-                }
-                finally
-                {
-                    // Delete the file
+                    // The temporary file holds the downloaded response and is deleted in the
+                    // finally block even when parsing fails.
+                    string path = System.IO.Path.GetTempFileName();
                     try
                     {
-                        if (File.Exists(path))
+                        // Record current refresh sequence
+                        Int64 index = this.watchlist.GetStartTicks();
+
+                        // Record the refresh time
+                        this.watchlist.SetTimestamp(DateTime.Now);
+
+                        ret
+                            .SendMessageWithFlag(this.watchlistUrl, "GET", path, true);
+
+                        this.ParseWatchlist(path);
+
+                        // The same watchlist object is published on every refresh.
+                        MessageBus.Dispatch(UiLayer.WatchlistRefresh, -1, this, this.watchlist);
+
+                        if (index < this.watchlist.GetStartTicks())
                         {
-                            File.Delete(path);
+                            Diagnostics.Log(TraceCategory.Info, "Refresh order is tampered with");
                         }
+
+                        this.watchlist
+                            .SetStartTicks(
+                            this.watchlist.GetStartTicks() + 1);
                     }
                     catch (Exception ex)
                     {
-                        Diagnostics.LogMessageException("Deleting file", ex);
+                        Diagnostics.Log(TraceCategory.Error, "", ex.Message, ex.StackTrace);
+                    }
+                    finally
+                    {
+                        // Delete the file
+                        try
+                        {
+                            if (File.Exists(path))
+                            {
+                                File.Delete(path);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Diagnostics.LogMessageException("Deleting file", ex);
+                        }
                     }
                 }
             }
         }
-
-        lock (this)
+        finally
         {
-            this.refreshCount--;
+            lock (this)
+            {
+                this.refreshCount--;
+            }
         }
         Diagnostics.Log(TraceCategory.Info, "Script premier refresh loop after monitor : {0}", this.refreshCount);
     }
@@ -869,11 +875,12 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
 
                             symbolname = componenets[0];
 
-                            string sym = this.savedWatchlist[k].GetExchange();
+                            string sym = SymbolLookup.MapFromDisplay(mField.GetName());
 
                             // The symbol is stripped of quotes and '^' and cut at the first dot,
                             // so "\"RELIANCE.NS\"" gives "RELIANCE". The line is used only if the
-                            // saved entry at the same position starts with it.
+                            // saved entry that the record at the same position was built from
+                            // starts with it.
                             if (sym.StartsWith(symbolname) == false)
                             {
                                 k++;
@@ -935,6 +942,7 @@ internal sealed class WatchlistRefresher : EventReporter, IDisposable
                 catch (Exception ex)
                 {
                     Diagnostics.Log(TraceCategory.Error, "", ex.Message, ex.StackTrace);
+                    k++;
                 }
             }
         }
