@@ -430,7 +430,7 @@ internal sealed class WatchlistService
                                 if (time > quoteNow.AddMinutes(1.0d))
                                 {
                                     time = time.AddDays(-1.0d);
-                                    if (time > DateTime.Now.AddMinutes(1.0d))
+                                    if (time > quoteNow.AddMinutes(1.0d))
                                     {
                                         row = row + 1;
                                         Diagnostics.Log(TraceCategory.Error, "时间错误[{0}]", time.ToString());
