@@ -321,22 +321,23 @@ internal sealed class ScheduleFetcher
 
 
                             // The cast to long keeps the product from overflowing int. For
-                            // example, periodSec 300 and bar 10 give 50. If stop minus start is
-                            // 40, the bar becomes 40, and the flag stays set for the rest of the
-                            // file.
+                            // example, periodSec 300 and bar 10 give 50 minutes. If stop minus
+                            // start is 40, the bar becomes 8, the last one in those 40 minutes,
+                            // and the flag stays set for the rest of the file.
                             if ((long)utcStartsInSeconds * periodSec / 60 > fileStopSeconds - fileStartSecondsInGMT0)
                             {
                                 Diagnostics.Log(TraceCategory.Warning, StringResources.DecodeString(-1158618715), new object[0]);
-                                utcStartsInSeconds = fileStopSeconds - fileStartSecondsInGMT0;
+                                utcStartsInSeconds = (int)((fileStopSeconds - fileStartSecondsInGMT0) * 60 / periodSec);
                                 barCountReachedByFile = true;
                             }
 
 
                             DateTime dtBarStarts = new DateTime(lastDateTimeLine.Year, lastDateTimeLine.Month, lastDateTimeLine.Day, 0, 0, 0);
 
-                            // The time is midnight of the base day plus (start + bar) minutes.
-                            // Start 540 and bar 3 give 09:03.
-                            dtBarStarts = dtBarStarts.AddSeconds((fileStartSecondsInGMT0 + utcStartsInSeconds) * 60);
+                            // The time is midnight of the base day plus start minutes plus bar
+                            // times periodSec seconds. Start 540, bar 3 and periodSec 60 give
+                            // 09:03; with periodSec 300 they give 09:15.
+                            dtBarStarts = dtBarStarts.AddSeconds(fileStartSecondsInGMT0 * 60 + (long)utcStartsInSeconds * periodSec);
 
 
                             SecurityRecord dBriefBarSec = new SecurityRecord();
