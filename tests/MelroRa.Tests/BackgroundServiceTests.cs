@@ -30,7 +30,7 @@ public class BackgroundServiceTests
     /// slot, added as QuoteWatchForm adds them (index 0 refreshes on every tick), holds the quote.
     /// The service refreshes it until the host is told.
     /// </summary>
-    private static ModuleSlot RefreshOnce(QuoteRecord quote, FetchMode mode, string reply)
+    private static void RefreshOnce(QuoteRecord quote, FetchMode mode, string reply)
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -67,7 +67,6 @@ public class BackgroundServiceTests
         {
             Assert.True(host.Ticked.WaitOne(10000));
             Assert.Same(module, host.Slot.GetModule());
-            return host.Slot;
         }
         finally
         {
