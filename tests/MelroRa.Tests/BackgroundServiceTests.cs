@@ -93,7 +93,7 @@ public class BackgroundServiceTests
     {
         int localOffset = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalSeconds;
         DateTime row = DateTime.Now.AddSeconds(localOffset).AddHours(27);
-        string line = "123.5," + row.ToString("M/d/yyyy", CultureInfo.InvariantCulture) + "," + row.ToString("h:mm", CultureInfo.InvariantCulture) + (row.Hour < 12 ? "AM" : "PM") + ",120";
+        string line = "123.5," + row.ToString("M/d/yyyy,h:mmtt", CultureInfo.InvariantCulture) + ",120";
         QuoteRecord quote = new QuoteRecord("NSE", "AAPL", 0f, 0f, 0f, 0f, 0f, 0f);
 
         RefreshOnce(quote, FetchMode.Price, line + "\r\n");
